@@ -1,0 +1,964 @@
+namespace PrivoMex
+{
+    using Communication;
+    using System;
+    using System.Collections;
+    using System.Text;
+    using System.Threading;
+
+    public class Test
+    {
+        private static Project proj;
+        private static ArrayList regsList;
+        private static ArrayList InputsList;
+        private static ArrayList OutputsList;
+        private static int[] noIO;
+        private static bool isSetVal = false;
+        private static int address;
+        private static int setVal;
+        private static bool digitalIO;
+        private static int addressIO;
+        private static int setValIO;
+        private static UpdateMode updateMode;
+        private static Thread thread;
+
+        public static void Exit()
+        {
+            if (thread != null)
+            {
+                thread.Abort();
+                while (PrivoMex.Configuration.InTest)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
+        public static void Restart()
+        {
+            if (thread != null)
+            {
+                thread.Abort();
+                while (PrivoMex.Configuration.InTest)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+            Start(null, null, null);
+        }
+
+        public static void SetIO(IOPin iopin, int val)
+        {
+            int num;
+            if (iopin.IOType == IOType.Digital)
+            {
+                num = 0;
+                // Digital pins are grouped sixteen to a word. The word is rebuilt from the current
+                // values of the other inputs, with the given pin replaced by val.
+                int num4 = iopin.Nr / 0x10;
+                // The start index is clamped to the last digital input. The highest index is
+                // shifted in first, so the lowest pin number ends in bit 0.
+                for (int i = Math.Min((num4 * 0x10) + 0x10, noIO[0] - 1); i >= (num4 * 0x10); i--)
+                {
+                    num = num << 1;
+                    if (i == iopin.Nr)
+                    {
+                        num |= val;
+                        continue;
+                    }
+                    num |= ((IOPin) InputsList[i]).GetValue();
+                }
+                setValIO = num;
+                addressIO = iopin.Nr / 0x10;
+                digitalIO = true;
+            }
+            else
+            {
+                string deviceName = proj.DeviceName;
+                if (proj.DeviceName.Length > 4)
+                {
+                    deviceName = proj.DeviceName.Substring(0, 5);
+                }
+                // Number of words used by the digital inputs, rounded up. For 17 inputs this is 2.
+                // It is forced to 0 when there are none, since (0 - 1) / 16 + 1 would give 1.
+                int num3 = ((noIO[0] - 1) / 0x10) + 1;
+                if (noIO[0] == 0)
+                {
+                    num3 = 0;
+                }
+                if (((deviceName == "ELP07") || (deviceName == "ELP09")) || (deviceName == "ELP10"))
+                {
+                    addressIO = num3 + (iopin.Nr - noIO[0]);
+                }
+                else
+                {
+                    // Analog pins are numbered after the digital pins, so Nr - noIO[0] is the
+                    // analog index. Outside these devices each analog input takes two words.
+                    addressIO = num3 + ((iopin.Nr - noIO[0]) * 2);
+                }
+                // The scaled value is truncated to an int before it is sent.
+                setValIO = (int) ((val * iopin.scaleIO) + iopin.translateIO);
+                digitalIO = false;
+            }
+        }
+
+        /// <summary>
+        /// The value is only queued here. The polling thread writes it on its next cycle and clears
+        /// the flag once the device acknowledges it.
+        /// </summary>
+        public static void SetValue(int addr, int val)
+        {
+            address = addr;
+            setVal = val;
+            isSetVal = true;
+        }
+
+        /// <summary>
+        /// Passing null for p or um keeps the previous project or callback, which lets Restart
+        /// reuse them. vlgf is passed straight to the log.
+        /// </summary>
+        public static void Start(Project p, UpdateMode um, VariableLogGraphForm vlgf)
+        {
+            if (p != null)
+            {
+                proj = p;
+            }
+            if (um != null)
+            {
+                updateMode = um;
+            }
+            // InTest is set before the thread starts. The thread clears it on exit, and Stop, Exit
+            // and Restart wait for that.
+            PrivoMex.Configuration.InTest = true;
+            isSetVal = false;
+            ArrayList list = new ArrayList();
+            foreach (PrivoMex.Object obj2 in proj.Objects)
+            {
+                if (obj2.ObjType == ObjectType.Variable)
+                {
+                    list.Add(obj2);
+                    foreach (VarValue value2 in ((Variable) obj2).Regs)
+                    {
+                        value2.TestInit();
+                    }
+                    continue;
+                }
+                foreach (IOPin pin in obj2.I_list)
+                {
+                    pin.TestInit();
+                }
+                foreach (IOPin pin2 in obj2.O_list)
+                {
+                    pin2.TestInit();
+                }
+            }
+            InputsList = proj.I_list;
+            OutputsList = proj.O_list;
+            noIO = proj.noIO;
+            foreach (IOPin pin3 in InputsList)
+            {
+                pin3.TestInit();
+            }
+            foreach (IOPin pin4 in OutputsList)
+            {
+                pin4.TestInit();
+            }
+            regsList = new ArrayList();
+            // Variables are ordered by Index so that list position i matches the register pair the
+            // device reports for variable i. A missing index is skipped, which shifts every later
+            // variable.
+            for (int i = 0; i < list.Count; i++)
+            {
+                foreach (Variable variable in list)
+                {
+                    if (variable.Index == i)
+                    {
+                        regsList.Add(variable);
+                        break;
+                    }
+                }
+            }
+            PrivoMex.LogValues.NewLog(regsList, vlgf);
+            // Polling runs on a background thread. All UI updates go through mainForm.Invoke.
+            thread = new Thread(new ThreadStart(Test.run));
+            thread.Start();
+        }
+
+        /// <summary>
+        /// The abort lands in run's catch block, which closes the port and clears InTest. This
+        /// method blocks until that has happened.
+        /// </summary>
+        public static void Stop()
+        {
+            if (thread != null)
+            {
+                thread.Abort();
+                while (PrivoMex.Configuration.InTest)
+                {
+                    Thread.Sleep(100);
+                }
+                proj.mainForm.SetMode(Mode.Edit);
+                proj.mainForm.panelMain.Invalidate();
+            }
+        }
+
+        /// <summary>
+        /// Called on the polling thread when connecting fails. The mode change is marshalled to the
+        /// UI thread.
+        /// </summary>
+        private static void abortFromThread()
+        {
+            PrivoMex.Configuration.InTest = false;
+            Communication.Connection.Close();
+            proj.mainForm.Invoke(updateMode, new object[] { Mode.Edit });
+            proj.mainForm.panelMain.Invalidate();
+        }
+
+        /// <summary>
+        /// The outer loop reconnects after a send error. The session ends when the thread is
+        /// aborted or when the initial connection or checks fail.
+        /// </summary>
+        private static void run()
+        {
+            try
+            {
+                while (true)
+                {
+                    bool flag;
+                    byte num = 0;
+                    bool flag2 = false;
+                    string deviceName = proj.DeviceName;
+                    if (proj.DeviceName.Length > 4)
+                    {
+                        deviceName = proj.DeviceName.Substring(0, 5);
+                    }
+                    // Only the first five characters of the device name are compared. A name of
+                    // exactly five characters is used whole.
+                    if (((deviceName == "ELP07") || (deviceName == "ELP09")) || (deviceName == "ELP10"))
+                    {
+                        flag2 = true;
+                    }
+                    try
+                    {
+                        flag = Communication.Connection.ComOpen(false);
+                    }
+                    catch (Exception exception)
+                    {
+                        proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { exception.Message });
+                        abortFromThread();
+                        return;
+                    }
+                    if (!flag)
+                    {
+                        proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { "Can't open communication port!\nPlease check connection." });
+                        abortFromThread();
+                        return;
+                    }
+                    proj.mainForm.Invoke(updateMode, new object[] { Mode.Test });
+                    byte[] buffer = new byte[0x800];
+                    int length = 0;
+                    int num3 = 0;
+                    do
+                    {
+                        // Request 0x11 reads the device identity. Only an 18-byte reply is
+                        // accepted, with up to three tries.
+                        buffer[0] = Communication.Configuration.Current.DeviceAddr;
+                        buffer[1] = 0x11;
+                        try
+                        {
+                            Communication.Connection.Send(buffer, 2, num);
+                            length = Communication.Connection.Receive(ref buffer, num);
+                        }
+                        catch (Exception)
+                        {
+                            length = 0;
+                        }
+                        // The sequence byte num is passed to every Send and Receive and is
+                        // incremented after each exchange. It wraps at 256.
+                        num = (byte) (num + 1);
+                        if (length != 0x12)
+                        {
+                            num3++;
+                        }
+                    }
+                    while ((length != 0x12) && (num3 < 3));
+                    if (length != 0x12)
+                    {
+                        proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { "Can't connect to device!\nPlease check connection." });
+                        abortFromThread();
+                        return;
+                    }
+                    Encoding aSCII = Encoding.ASCII;
+                    // The name starts at byte 7 and ends at the first 0x00 or 0xFF byte, or at
+                    // byte 18.
+                    int index = 7;
+                    while (index < 0x12)
+                    {
+                        if ((buffer[index] == 0xff) || (buffer[index] == 0))
+                        {
+                            break;
+                        }
+                        index++;
+                    }
+                    string str3 = aSCII.GetString(buffer, 7, index - 7);
+                    // A name shorter than three characters, on either side, is rejected even when
+                    // both names match.
+                    if (((proj.DeviceName.Length < 3) || (str3.Length < 3)) || (proj.DeviceName != str3))
+                    {
+                        proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { "Connected device is different then project!\n\rConnected device name: " + str3 + "\n\rDevice in project: " + proj.DeviceName });
+                        abortFromThread();
+                        return;
+                    }
+                    num3 = 0;
+                    do
+                    {
+                        buffer[0] = Communication.Configuration.Current.DeviceAddr;
+                        // Request 0x7c reads the application version name from the device, decoded
+                        // the same way as the identity reply.
+                        buffer[1] = 0x7c;
+                        try
+                        {
+                            Communication.Connection.Send(buffer, 2, num);
+                            length = Communication.Connection.Receive(ref buffer, num);
+                        }
+                        catch (Exception)
+                        {
+                            length = 0;
+                        }
+                        num = (byte) (num + 1);
+                        if (length != 0x12)
+                        {
+                            num3++;
+                        }
+                    }
+                    while ((length != 0x12) && (num3 < 3));
+                    if (length != 0x12)
+                    {
+                        proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { "Can't get information about application!\nPlease check connection." });
+                        abortFromThread();
+                        return;
+                    }
+                    Encoding encoding2 = Encoding.ASCII;
+                    index = 7;
+                    while (index < 0x12)
+                    {
+                        if ((buffer[index] == 0xff) || (buffer[index] == 0))
+                        {
+                            break;
+                        }
+                        index++;
+                    }
+                    string str4 = encoding2.GetString(buffer, 7, index - 7);
+                    // VersionForm is not disposed when the versions differ and the method returns.
+                    VersionForm form = new VersionForm(Project.ProjectFolder + "version.hex", proj.Name);
+                    if (form.VersionName != str4)
+                    {
+                        proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { "Connected device have different application then current project!\n\rApplication readed from device: " + str4 + "\n\rCurrent project application: " + form.VersionName });
+                        abortFromThread();
+                        return;
+                    }
+                    form.Dispose();
+                    if (PrivoMex.Configuration.EmulateIO && ((noIO[0] + noIO[1]) > 0))
+                    {
+                        // Before polling starts, every emulated digital input is pushed once,
+                        // sixteen pins per word with the lowest pin number in bit 0.
+                        for (addressIO = 0; addressIO < ((noIO[0] + 15) / 0x10); addressIO++)
+                        {
+                            setValIO = 0;
+                            // The upper bound is clamped to the last digital input, so a partial
+                            // final word sends fewer bits.
+                            index = Math.Min((addressIO * 0x10) + 0x10, noIO[0] - 1);
+                            while (index >= (addressIO * 0x10))
+                            {
+                                setValIO = setValIO << 1;
+                                IOPin pin = (IOPin) InputsList[index];
+                                setValIO |= pin.GetValue();
+                                index--;
+                            }
+                            num3 = 0;
+                            do
+                            {
+                                buffer[0] = Communication.Configuration.Current.DeviceAddr;
+                                buffer[1] = 6;
+                                buffer[2] = 0x80;
+                                buffer[3] = (byte) addressIO;
+                                buffer[4] = (byte) (setValIO >> 8);
+                                buffer[5] = (byte) setValIO;
+                                try
+                                {
+                                    Communication.Connection.Send(buffer, 6, num);
+                                    length = Communication.Connection.Receive(ref buffer, num);
+                                }
+                                catch (Exception)
+                                {
+                                    length = 0;
+                                }
+                                num = (byte) (num + 1);
+                                if ((length < 3) || (buffer[1] != 6))
+                                {
+                                    num3++;
+                                }
+                                else
+                                {
+                                    num3 = 0;
+                                }
+                            }
+                            while ((num3 > 0) && (num3 < 3));
+                            if (num3 >= 3)
+                            {
+                                proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { "Can't set emulation on digital inputs!\nCommunication stopped." });
+                                abortFromThread();
+                                return;
+                            }
+                        }
+                        for (index = 0; index < noIO[1]; index++)
+                        {
+                            num3 = 0;
+                            do
+                            {
+                                if (flag2)
+                                {
+                                    if (noIO[0] > 0)
+                                    {
+                                        // Analog inputs follow the digital input words. For
+                                        // example, 20 digital inputs use words 0 and 1, so analog
+                                        // input 0 goes to word 2.
+                                        addressIO = ((noIO[0] - 1) / 0x10) + 1 + index;
+                                    }
+                                    else
+                                    {
+                                        addressIO = index;
+                                    }
+                                    IOPin pin2 = (IOPin) InputsList[noIO[0] + index];
+                                    // The pin value is scaled and offset before sending, then
+                                    // truncated to an int.
+                                    setValIO = (int) ((pin2.GetValue() * pin2.scaleIO) + pin2.translateIO);
+                                    buffer[0] = Communication.Configuration.Current.DeviceAddr;
+                                    buffer[1] = 6;
+                                    buffer[2] = 0x80;
+                                    buffer[3] = (byte) addressIO;
+                                    buffer[4] = (byte) (setValIO >> 8);
+                                    buffer[5] = (byte) setValIO;
+                                    try
+                                    {
+                                        Communication.Connection.Send(buffer, 6, num);
+                                        length = Communication.Connection.Receive(ref buffer, num);
+                                    }
+                                    catch (Exception)
+                                    {
+                                        length = 0;
+                                    }
+                                    num = (byte) (num + 1);
+                                }
+                                else
+                                {
+                                    if (noIO[0] > 0)
+                                    {
+                                        // On these devices each analog input uses two words, so
+                                        // input k starts at word base + 2k.
+                                        addressIO = (((noIO[0] - 1) / 0x10) + 1) + (index * 2);
+                                    }
+                                    else
+                                    {
+                                        addressIO = index * 2;
+                                    }
+                                    IOPin pin3 = (IOPin) InputsList[noIO[0] + index];
+                                    setValIO = (int) ((pin3.GetValue() * pin3.scaleIO) + pin3.translateIO);
+                                    buffer[0] = Communication.Configuration.Current.DeviceAddr;
+                                    buffer[1] = 6;
+                                    buffer[2] = 0x80;
+                                    buffer[3] = (byte) addressIO;
+                                    buffer[4] = (byte) (setValIO >> 8);
+                                    buffer[5] = (byte) setValIO;
+                                    try
+                                    {
+                                        Communication.Connection.Send(buffer, 6, num);
+                                        length = Communication.Connection.Receive(ref buffer, num);
+                                    }
+                                    catch (Exception)
+                                    {
+                                        length = 0;
+                                    }
+                                    num = (byte) (num + 1);
+                                    buffer[0] = Communication.Configuration.Current.DeviceAddr;
+                                    buffer[1] = 6;
+                                    buffer[2] = 0x80;
+                                    buffer[3] = (byte) (addressIO + 1);
+                                    buffer[4] = (byte) (setValIO >> 0x18);
+                                    buffer[5] = (byte) (setValIO >> 0x10);
+                                    try
+                                    {
+                                        Communication.Connection.Send(buffer, 6, num);
+                                        length = Communication.Connection.Receive(ref buffer, num);
+                                    }
+                                    catch (Exception)
+                                    {
+                                        length = 0;
+                                    }
+                                    num = (byte) (num + 1);
+                                }
+                                if ((length < 3) || (buffer[1] != 6))
+                                {
+                                    num3++;
+                                }
+                                else
+                                {
+                                    num3 = 0;
+                                }
+                            }
+                            while ((num3 > 0) && (num3 < 3));
+                            if (num3 >= 3)
+                            {
+                                proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { "Can't set emulation on analog inputs!\nCommunication stopped." });
+                                abortFromThread();
+                                return;
+                            }
+                        }
+                    }
+                    bool flag3 = false;
+                    bool flag4 = false;
+                    while (true)
+                    {
+                        if (isSetVal)
+                        {
+                            num3 = 0;
+                            do
+                            {
+                                buffer[0] = Communication.Configuration.Current.DeviceAddr;
+                                buffer[1] = 0x10;
+                                // The variable is written as two words at twice its address, low
+                                // word first, the same layout the block read decodes.
+                                int num5 = address * 2;
+                                buffer[2] = (byte) (num5 >> 8);
+                                buffer[3] = (byte) num5;
+                                buffer[4] = 0;
+                                buffer[5] = 2;
+                                buffer[6] = 4;
+                                buffer[7] = (byte) (setVal >> 8);
+                                buffer[8] = (byte) setVal;
+                                buffer[9] = (byte) (setVal >> 0x18);
+                                buffer[10] = (byte) (setVal >> 0x10);
+                                try
+                                {
+                                    Communication.Connection.Send(buffer, 11, num);
+                                }
+                                catch (Exception)
+                                {
+                                    flag4 = true;
+                                    break;
+                                }
+                                try
+                                {
+                                    length = Communication.Connection.Receive(ref buffer, num);
+                                }
+                                catch (Exception)
+                                {
+                                    length = 0;
+                                }
+                                num = (byte) (num + 1);
+                                // The pending write stays set after three failures, so it is tried
+                                // again on the next cycle.
+                                if ((length == 6) && (buffer[1] == 0x10))
+                                {
+                                    isSetVal = false;
+                                    num3 = 0;
+                                }
+                                else
+                                {
+                                    num3++;
+                                }
+                            }
+                            while ((num3 > 0) && (num3 < 3));
+                            // The first retry failure switches the display to Offline and the next
+                            // pass switches it back to Test. While flag3 is set, any later pass,
+                            // failed or not, clears it again, so the mode can alternate on every
+                            // cycle while the link is down.
+                            if ((num3 >= 3) && !flag3)
+                            {
+                                proj.mainForm.Invoke(updateMode, new object[] { Mode.Offline });
+                                flag3 = true;
+                            }
+                            else if (flag3)
+                            {
+                                proj.mainForm.Invoke(updateMode, new object[] { Mode.Test });
+                                flag3 = false;
+                            }
+                        }
+                        // A send that throws sets flag4 and ends the polling loop. The outer loop
+                        // then closes the port and reconnects from the identification step.
+                        if (flag4)
+                        {
+                            break;
+                        }
+                        if (PrivoMex.Configuration.EmulateIO && ((noIO[0] + noIO[1]) > 0))
+                        {
+                            num3 = 0;
+                            do
+                            {
+                                // SetIO leaves one pending value in addressIO and setValIO, and it
+                                // is written again on every cycle. Digital inputs and analog
+                                // inputs on these devices need one word; other analog inputs need
+                                // a second word holding the high half.
+                                if (flag2 || digitalIO)
+                                {
+                                    buffer[0] = Communication.Configuration.Current.DeviceAddr;
+                                    buffer[1] = 6;
+                                    buffer[2] = 0x80;
+                                    buffer[3] = (byte) addressIO;
+                                    buffer[4] = (byte) (setValIO >> 8);
+                                    buffer[5] = (byte) setValIO;
+                                    try
+                                    {
+                                        Communication.Connection.Send(buffer, 6, num);
+                                    }
+                                    catch (Exception)
+                                    {
+                                        flag4 = true;
+                                        break;
+                                    }
+                                    try
+                                    {
+                                        length = Communication.Connection.Receive(ref buffer, num);
+                                    }
+                                    catch (Exception)
+                                    {
+                                        length = 0;
+                                    }
+                                    num = (byte) (num + 1);
+                                    if ((length != 6) || (buffer[1] != 6))
+                                    {
+                                        num3++;
+                                    }
+                                    else
+                                    {
+                                        num3 = 0;
+                                    }
+                                }
+                                else
+                                {
+                                    buffer[0] = Communication.Configuration.Current.DeviceAddr;
+                                    buffer[1] = 6;
+                                    buffer[2] = 0x80;
+                                    buffer[3] = (byte) addressIO;
+                                    buffer[4] = (byte) (setValIO >> 8);
+                                    buffer[5] = (byte) setValIO;
+                                    try
+                                    {
+                                        Communication.Connection.Send(buffer, 6, num);
+                                    }
+                                    catch (Exception)
+                                    {
+                                        flag4 = true;
+                                        break;
+                                    }
+                                    try
+                                    {
+                                        length = Communication.Connection.Receive(ref buffer, num);
+                                    }
+                                    catch (Exception)
+                                    {
+                                        length = 0;
+                                    }
+                                    num = (byte) (num + 1);
+                                    // The high word is sent only after the low word is
+                                    // acknowledged. If the low word fails, num3 is not counted, so
+                                    // the loop ends with no retry.
+                                    if ((length == 6) && (buffer[1] == 6))
+                                    {
+                                        buffer[0] = Communication.Configuration.Current.DeviceAddr;
+                                        buffer[1] = 6;
+                                        buffer[2] = 0x80;
+                                        buffer[3] = (byte) (addressIO + 1);
+                                        buffer[4] = (byte) (setValIO >> 0x18);
+                                        buffer[5] = (byte) (setValIO >> 0x10);
+                                        try
+                                        {
+                                            Communication.Connection.Send(buffer, 6, num);
+                                        }
+                                        catch (Exception)
+                                        {
+                                            flag4 = true;
+                                            break;
+                                        }
+                                        try
+                                        {
+                                            length = Communication.Connection.Receive(ref buffer, num);
+                                        }
+                                        catch (Exception)
+                                        {
+                                            length = 0;
+                                        }
+                                        num = (byte) (num + 1);
+                                        if ((length != 6) || (buffer[1] != 6))
+                                        {
+                                            num3++;
+                                        }
+                                        else
+                                        {
+                                            num3 = 0;
+                                        }
+                                    }
+                                }
+                            }
+                            while ((num3 > 0) && (num3 < 3));
+                            if ((num3 >= 3) && !flag3)
+                            {
+                                proj.mainForm.Invoke(updateMode, new object[] { Mode.Offline });
+                                flag3 = true;
+                            }
+                            else if (flag3)
+                            {
+                                proj.mainForm.Invoke(updateMode, new object[] { Mode.Test });
+                                flag3 = false;
+                            }
+                        }
+                        if (flag4)
+                        {
+                            break;
+                        }
+                        int num8 = 0;
+                        if (regsList.Count > 0)
+                        {
+                            do
+                            {
+                                num3 = 0;
+                                do
+                                {
+                                    buffer[0] = Communication.Configuration.Current.DeviceAddr;
+                                    buffer[1] = 3;
+                                    buffer[2] = (byte) (num8 >> 8);
+                                    buffer[3] = (byte) num8;
+                                    buffer[4] = 0;
+                                    buffer[5] = 0x7e;
+                                    try
+                                    {
+                                        Communication.Connection.Send(buffer, 6, num);
+                                    }
+                                    catch (Exception)
+                                    {
+                                        flag4 = true;
+                                        break;
+                                    }
+                                    try
+                                    {
+                                        length = Communication.Connection.Receive(ref buffer, num);
+                                    }
+                                    catch (Exception)
+                                    {
+                                        length = 0;
+                                    }
+                                    num = (byte) (num + 1);
+                                    // A block is accepted only when the function code echoes 3 and
+                                    // the byte count in buffer[2] matches the received length
+                                    // minus the three header bytes; anything else counts as a
+                                    // failed try.
+                                    if (((length > 2) && (buffer[1] == 3)) && ((length - 3) == buffer[2]))
+                                    {
+                                        uint[] numArray = new uint[buffer[2] / 4];
+                                        for (index = 0; index < (buffer[2] / 4); index++)
+                                        {
+                                            // Each 32-bit value arrives as two 16-bit words, low
+                                            // word first, each word big-endian. For bytes 12 34 56
+                                            // 78 the result is 0x56781234.
+                                            numArray[index] = (((uint) buffer[3 + (index * 4)]) << 8) | buffer[(3 + (index * 4)) + 1];
+                                            numArray[index] |= ((uint) buffer[(3 + (index * 4)) + 2]) << 0x18;
+                                            numArray[index] |= ((uint) buffer[(3 + (index * 4)) + 3]) << 0x10;
+                                        }
+                                        for (index = 0; index < numArray.Length; index++)
+                                        {
+                                            // The last block can hold more words than there are
+                                            // variables; values past the end of regsList are
+                                            // dropped.
+                                            if (((num8 / 2) + index) < regsList.Count)
+                                            {
+                                                Variable variable = (Variable) regsList[(num8 / 2) + index];
+                                                variable.CurVal = (int) numArray[index];
+                                                if (variable.SType == SubType.Analog)
+                                                {
+                                                    ((VarValue) variable.Regs[0]).CurVal = (int) numArray[index];
+                                                }
+                                                else
+                                                {
+                                                    // Non-analog variables spread the value over their
+                                                    // registers one bit each, least significant bit into
+                                                    // the first register.
+                                                    foreach (VarValue value2 in variable.Regs)
+                                                    {
+                                                        value2.CurVal = ((int) numArray[index]) & 1;
+                                                        numArray[index] = numArray[index] >> 1;
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        // The read offset counts 16-bit words, so each variable
+                                        // takes two words and the variable index is num8 / 2. Each
+                                        // block asks for 0x7e words, which is 63 variables.
+                                        num8 += 0x7e;
+                                        num3 = 0;
+                                        continue;
+                                    }
+                                    // Only a failure on the first block is retried. A failure on a
+                                    // later block leaves num3 at 0, so the inner loop ends without
+                                    // counting it.
+                                    if (num8 == 0)
+                                    {
+                                        num3++;
+                                    }
+                                }
+                                while ((num3 > 0) && (num3 < 3));
+                                if ((num3 >= 3) && !flag3)
+                                {
+                                    proj.mainForm.Invoke(updateMode, new object[] { Mode.Offline });
+                                    flag3 = true;
+                                }
+                                else if (flag3)
+                                {
+                                    proj.mainForm.Invoke(updateMode, new object[] { Mode.Test });
+                                    flag3 = false;
+                                }
+                            }
+                            while (!flag4 && ((buffer[2] / 2) == 0x7e));
+                            if (flag4)
+                            {
+                                break;
+                            }
+                            string str5 = PrivoMex.LogValues.StoreValues(regsList);
+                            proj.mainForm.Invoke(proj.mainForm.DUpdateTestLogGraphForm, new object[] { str5 });
+                        }
+                        if ((noIO[2] + noIO[3]) > 0)
+                        {
+                            num3 = 0;
+                            do
+                            {
+                                int num7;
+                                buffer[0] = Communication.Configuration.Current.DeviceAddr;
+                                buffer[1] = 3;
+                                buffer[2] = 0x80;
+                                if (noIO[0] > 0)
+                                {
+                                    num7 = ((noIO[0] - 1) / 0x10) + 1;
+                                }
+                                else
+                                {
+                                    num7 = 0;
+                                }
+                                if (flag2)
+                                {
+                                    // The read starts after the emulated inputs, which hold the
+                                    // digital input words followed by one word per analog input
+                                    // here and two words per analog input otherwise. The start
+                                    // address fits in a single byte.
+                                    buffer[3] = (byte) (num7 + noIO[1]);
+                                }
+                                else
+                                {
+                                    buffer[3] = (byte) (num7 + (noIO[1] * 2));
+                                }
+                                buffer[4] = 0;
+                                if (noIO[2] > 0)
+                                {
+                                    num7 = ((noIO[2] - 1) / 0x10) + 1;
+                                }
+                                else
+                                {
+                                    num7 = 0;
+                                }
+                                if (flag2)
+                                {
+                                    // The count covers the digital output words plus the analog
+                                    // outputs, one word each here and two words each otherwise.
+                                    buffer[5] = (byte) (num7 + noIO[3]);
+                                }
+                                else
+                                {
+                                    buffer[5] = (byte) (num7 + (noIO[3] * 2));
+                                }
+                                try
+                                {
+                                    Communication.Connection.Send(buffer, 6, num);
+                                }
+                                catch (Exception)
+                                {
+                                    flag4 = true;
+                                    break;
+                                }
+                                try
+                                {
+                                    length = Communication.Connection.Receive(ref buffer, num);
+                                }
+                                catch (Exception)
+                                {
+                                    length = 0;
+                                }
+                                num = (byte) (num + 1);
+                                if ((length < 3) || (buffer[1] != 3))
+                                {
+                                    num3++;
+                                }
+                                else
+                                {
+                                    num3 = 0;
+                                }
+                            }
+                            while ((num3 > 0) && (num3 < 3));
+                            if ((num3 >= 3) && !flag3)
+                            {
+                                proj.mainForm.Invoke(updateMode, new object[] { Mode.Offline });
+                                flag3 = true;
+                            }
+                            else if (flag3)
+                            {
+                                proj.mainForm.Invoke(updateMode, new object[] { Mode.Test });
+                                flag3 = false;
+                            }
+                        }
+                        if (flag4)
+                        {
+                            break;
+                        }
+                        for (index = 0; index < noIO[2]; index++)
+                        {
+                            IOPin pin4 = (IOPin) OutputsList[index];
+                            // Digital outputs are packed sixteen to a word, each word big-endian,
+                            // with output n at bit n % 16 of word n / 16.
+                            int num9 = (buffer[3 + ((index / 0x10) * 2)] << 8) | buffer[4 + ((index / 0x10) * 2)];
+                            pin4.SetValue((num9 >> (index % 0x10)) & 1);
+                        }
+                        for (index = 0; index < noIO[3]; index++)
+                        {
+                            IOPin pin5 = (IOPin) OutputsList[index + noIO[2]];
+                            float num10;
+                            if (flag2)
+                            {
+                                // On these devices each analog output takes one 16-bit word after
+                                // the digital words. On other devices it takes two words, low word
+                                // first, as in the variable block.
+                                num10 = (buffer[3 + (((noIO[2] + 15) / 0x10) * 2) + (index * 2)] * 0x100) + buffer[4 + (((noIO[2] + 15) / 0x10) * 2) + (index * 2)];
+                            }
+                            else
+                            {
+                                num10 = buffer[3 + (((noIO[2] + 15) / 0x10) * 2) + (index * 4)] * 0x100;
+                                num10 += buffer[4 + (((noIO[2] + 15) / 0x10) * 2) + (index * 4)];
+                                num10 += (buffer[5 + (((noIO[2] + 15) / 0x10) * 2) + (index * 4)] << 0x18) + (buffer[6 + (((noIO[2] + 15) / 0x10) * 2) + (index * 4)] << 0x10);
+                            }
+                            num10 = (num10 * pin5.scaleIO) + pin5.translateIO;
+                            pin5.SetValue((int) num10);
+                        }
+                        proj.mainForm.panelMain.Invalidate();
+                        // The polling interval is about half a second plus the time spent
+                        // communicating.
+                        Thread.Sleep(500);
+                    }
+                    Communication.Connection.Close();
+                }
+            }
+            catch (Exception)
+            {
+                Communication.Connection.Close();
+                PrivoMex.Configuration.InTest = false;
+            }
+        }
+
+        public delegate void UpdateMode(Mode mode);
+    }
+}
