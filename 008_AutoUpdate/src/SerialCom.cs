@@ -96,6 +96,9 @@ namespace AutoUpdate
         public static void SetDelay(int d)
         {
             Delay = d;
+            // UDP waits on the socket's own timeout, so it follows the new delay too.
+            if (Port == "UDP" && socket != null)
+                socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, Delay);
         }
 
         /// <summary>
