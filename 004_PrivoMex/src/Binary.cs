@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
-using PrivoMex.XML.CtrlMainTableAdapters;
 using System.Collections;
 
 namespace PrivoMex
@@ -164,7 +163,7 @@ namespace PrivoMex
         {
             base.AddProperties(dg);
 
-            this.dataGridView.Rows.Add(new Object[] { "Variable", data.VarUID });
+            this.dataGridView.Rows.Add(new object[] { "Variable", data.VarUID });
             DataGridViewComboBoxCell regGHVarCell = new DataGridViewComboBoxCell();
             foreach (Variable r in registersList)
             {
@@ -176,12 +175,12 @@ namespace PrivoMex
             // before these; the cell handler switches on the same numbers.
             this.dataGridView[1, 7] = regGHVarCell;
 
-            this.dataGridView.Rows.Add(new Object[] { "Var.bit", data.VarBit });
-            this.dataGridView.Rows.Add(new Object[] { "Editable", data.Editable });
+            this.dataGridView.Rows.Add(new object[] { "Var.bit", data.VarBit });
+            this.dataGridView.Rows.Add(new object[] { "Editable", data.Editable });
             this.dataGridView[1, 9] = new DataGridViewCheckBoxCell();
             this.dataGridView[1, 9].Value = data.Editable;
 
-            this.dataGridView.Rows.Add(new Object[] { "Test Value", value });
+            this.dataGridView.Rows.Add(new object[] { "Test Value", value });
             DataGridViewComboBoxCell TestCell = new DataGridViewComboBoxCell();
             foreach (string s in testValue)
                 TestCell.Items.Add(s);

@@ -34,7 +34,7 @@ namespace PrivoMex
             foreach (Variable v in vars)
             {
                 string stype;
-                if (v.SType == IODefType.Digital)
+                if (v.SType == SubType.Digital)
                     stype = "Digital";
                 else
                     stype = "Analog";

@@ -141,6 +141,13 @@ namespace PrivoMex
         // custom color picker
         public static int[] CustomColors = null;
 
+        // The link settings of Communication.cnf, for the baud rate detection (InfoForm).
+        public static int ComTimeout { get { return global::Communication.Configuration.Current.ComTimeout; } }
+        public static string localAddr { get { return global::Communication.Configuration.Current.localAddr; } }
+        public static string remoteAddr { get { return global::Communication.Configuration.Current.remoteAddr; } }
+        public static int Port { get { return global::Communication.Configuration.Current.Port; } }
+        public static bool Server { get { return global::Communication.Configuration.Current.Server; } }
+
         /**
          * zapis konfigurace do souboru v plapu.. serializace
          * */

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using System.IO;
-using Controller;
 using PrivoMex.XML;
 
 namespace PrivoMex

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using PrivoMex.XML;
-using PrivoMex.XML.CtrlMainTableAdapters;
 using System.Drawing;
 using System.Windows.Forms;
 

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using PrivoMex.XML.CtrlMain;
+using static PrivoMex.XML.CtrlMain;
 
 namespace PrivoMex
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using PrivoMex.XML;
 using System.Windows.Forms;
-using PrivoMex.XML.CtrlMainTableAdapters;
 
 
 namespace PrivoMex

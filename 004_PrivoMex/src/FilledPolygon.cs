@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
-using PrivoMex.Languages;
-using PrivoMex.XML.CtrlMainTableAdapters;
 using PrivoMex.XML;
 
 namespace PrivoMex

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using PrivoMex.XML.CtrlMain;
+using static PrivoMex.XML.CtrlMain;
 
 namespace PrivoMex
 {

@@ -7,9 +7,8 @@ namespace PrivoMex
     using System.IO;
     using System.Windows.Forms;
 
-    using PrivoMex.ShareData;
-    using PrivoMex.XML.CtrlConf;
-    using PrivoMex.XML.CtrlMain;
+    using static PrivoMex.XML.CtrlConf;
+    using static PrivoMex.XML.CtrlMain;
 
     public class HMI_MainPages : UserControl
     {

@@ -142,7 +142,7 @@ namespace PrivoMex
             int _ID = ndata.ID;
             // This copies the whole row and then restores the new row's own ID, so the copy does
             // not take the source's key. The source values come from mi_data, not from data.
-            ndata.ItemArray = mi_data.ItemArray.Clone() as Object[];
+            ndata.ItemArray = mi_data.ItemArray.Clone() as object[];
             ndata.ID = _ID;
 
             return new IconMenuItem(Parent, ndata, registersList, langData);
@@ -358,7 +358,7 @@ namespace PrivoMex
 
         #region PropertiesEvents
 
-        void pointsButton_Click(Object sender, EventArgs e)
+        void pointsButton_Click(object sender, EventArgs e)
         {
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.Filter = "Image Files(*.jpg;*.bmp;*.gif;*.png)|*.jpg;*.bmp;*.gif;*.png";
@@ -400,7 +400,7 @@ namespace PrivoMex
             dialog.Dispose();
         }
 
-        void foreColorLabel_Click(Object sender, EventArgs e)
+        void foreColorLabel_Click(object sender, EventArgs e)
         {
             fcp.Visible = false;
             fcl.Visible = false;
@@ -410,7 +410,7 @@ namespace PrivoMex
             dataGridView.BeginEdit(true);
         }
 
-        void foreColorPanel_Click(Object sender, EventArgs e)
+        void foreColorPanel_Click(object sender, EventArgs e)
         {
             ColorDialog tmpDialog = new ColorDialog();
             tmpDialog.SolidColorOnly = true;
@@ -426,7 +426,7 @@ namespace PrivoMex
             Parent.Invalidate();
         }
 
-        void backColorLabel_Click(Object sender, EventArgs e)
+        void backColorLabel_Click(object sender, EventArgs e)
         {
             bcp.Visible = false;
             bcl.Visible = false;
@@ -434,7 +434,7 @@ namespace PrivoMex
             dataGridView.BeginEdit(true);
         }
 
-        void backColorPanel_Click(Object sender, EventArgs e)
+        void backColorPanel_Click(object sender, EventArgs e)
         {
             ColorDialog tmpDialog = new ColorDialog();
             tmpDialog.SolidColorOnly = true;
@@ -650,7 +650,7 @@ namespace PrivoMex
             DataGridView_ColumnWidthChanged(null, null);
         }
 
-        public override void DataGridView_CellValueChanged(Object sender, DataGridViewCellEventArgs e)
+        public override void DataGridView_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
             Color color;
             switch (e.RowIndex)
@@ -864,7 +864,7 @@ namespace PrivoMex
             Parent.UpdateSelectionArea();
         }
 
-        public override void DataGridView_ColumnWidthChanged(Object sender, DataGridViewColumnEventArgs e)
+        public override void DataGridView_ColumnWidthChanged(object sender, DataGridViewColumnEventArgs e)
         {
             if (!init)
             {

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 using System.Drawing;
-using PrivoMex.XML.CtrlMain;
+using static PrivoMex.XML.CtrlMain;
 
 namespace PrivoMex
 {
@@ -101,13 +101,13 @@ namespace PrivoMex
 			MainItemRow new_mi = mi_data.Table.NewRow() as MainItemRow;
 			
 			int id = new_mi.ID;
-			new_mi.ItemArray = mi_data.ItemArray.Clone() as Object[];
+			new_mi.ItemArray = mi_data.ItemArray.Clone() as object[];
 			new_mi.ID = id;
 			
 			VariableRow new_v = data.Table.NewRow() as VariableRow;
 			
 			id = new_v.ID;
-			new_v.ItemArray = data.ItemArray.Clone() as Object[];
+			new_v.ItemArray = data.ItemArray.Clone() as object[];
 			new_v.ID = id;
 			
 			// Points the copied variable row at the copied main item row, not at the source item.
@@ -907,7 +907,7 @@ namespace PrivoMex
 			StaticItemRow new_si = si_data.Table.NewRow() as StaticItemRow;
 			
 			int id = new_si.ID;
-			new_si.ItemArray = si_data.ItemArray.Clone() as Object[];
+			new_si.ItemArray = si_data.ItemArray.Clone() as object[];
 			new_si.ID = id;
 			
 			new_si.Parent_ID = parent_id;
@@ -915,7 +915,7 @@ namespace PrivoMex
 			StaticLinesRow new_v = data.Table.NewRow() as StaticLinesRow;
 			
 			id = new_v.ID;
-			new_v.ItemArray = data.ItemArray.Clone() as Object[];
+			new_v.ItemArray = data.ItemArray.Clone() as object[];
 			new_v.ID = id;
 			
 			new_v.Parent_ID = new_si.ID;

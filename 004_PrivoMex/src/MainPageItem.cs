@@ -6,12 +6,15 @@ using Communication;
 
 namespace PrivoMex
 {
+	// An older, 3-value copy of MainPageItemType; the one in MainPageItemType.cs is built.
+#if OLD_MAINPAGEITEMTYPE
 	public enum MainPageItemType
 	{
 		IOListItem = 0,
 		RegisterListItem,
 		AlarmListItem
 	}
+#endif
 
 	/// <summary>
 	/// Item for Main Tree Node 

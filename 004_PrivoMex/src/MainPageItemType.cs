@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using PrivoMex.XML;
-using PrivoMex.XML.CtrlMainTableAdapters;
 
 namespace PrivoMex
 {

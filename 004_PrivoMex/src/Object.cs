@@ -427,7 +427,7 @@ namespace PrivoMex
 			// name plus register position (for example "T0", "T1"); other variables give one
 			// analog pin each way, named after the variable.
 			foreach(Variable v in vars) {
-				if (v.SType == StorageType.REGISTER_ARRAY) {
+				if (v.SType == SubType.Digital) {
 					foreach(VarValue var in v.Regs) {
 						if (((IOPin)var.I_list[0]).ConnectionList.Count == 0) {
 							ObjectsLibrary.MIORow mior = objLib.MIO.NewMIORow();

@@ -107,7 +107,7 @@ namespace PrivoMex
         public override void Remove()
         {
             StaticGroupTable.RemoveStaticGroupRow(data);
-            foreach (Object o in staticElements)
+            foreach (object o in staticElements)
                 ((StaticItem)o).Remove();
             base.Remove();
         }
@@ -140,7 +140,7 @@ namespace PrivoMex
             }
 
             sg.data = sgr;
-            foreach (Object o in staticElements)
+            foreach (object o in staticElements)
             {
                 Item i = ((StaticItem)o).Copy(sgr.ID);
                 sg.staticElements.Add(i);
@@ -157,7 +157,7 @@ namespace PrivoMex
 
         public override void Insert(MainPage parent)
         {
-            foreach (Object o in staticElements)
+            foreach (object o in staticElements)
             ((StaticItem)o).Insert(parent);
             StaticGroupTable.AddStaticGroupRow(data);
             base.Insert(parent);
@@ -165,7 +165,7 @@ namespace PrivoMex
 
         public override bool IsSelected(int x, int y)
         {
-            foreach (Object o in staticElements)
+            foreach (object o in staticElements)
                 if (((StaticItem)o).IsSelected(x, y)) return true;
             return false;
         }
@@ -192,7 +192,7 @@ namespace PrivoMex
             }
             if (new_index < 0) 
                 new_index = old_index;
-            Object o = staticElements[old_index];
+            object o = staticElements[old_index];
             staticElements.RemoveAt(old_index);
             staticElements.Insert(new_index, o);
 
@@ -240,7 +240,7 @@ namespace PrivoMex
             get
             {
                 short x = 10000;
-                foreach (Object o in staticElements)
+                foreach (object o in staticElements)
                 {
                     Rectangle r = ((StaticItem)o).Bound;
                     if (r.X < x) x = (short)r.X;
@@ -250,7 +250,7 @@ namespace PrivoMex
             set
             {
                 short dx = (short)(value - X);
-                foreach (Object o in staticElements)
+                foreach (object o in staticElements)
                 {
                     ((StaticItem)o).X += dx;
                 }
@@ -262,7 +262,7 @@ namespace PrivoMex
             get
             {
                 short x = 10000;
-                foreach (Object o in staticElements)
+                foreach (object o in staticElements)
                 {
                     Rectangle r = ((StaticItem)o).Bound;
                     if (r.Y < x) x = (short)r.Y;
@@ -272,7 +272,7 @@ namespace PrivoMex
             set
             {
                 short dy = (short)(value - Y);
-                foreach (Object o in staticElements)
+                foreach (object o in staticElements)
                 {
                     ((StaticItem)o).Y += dy;
                 }
@@ -284,13 +284,13 @@ namespace PrivoMex
             get
             {
                 Rectangle r = new Rectangle( 10000, 10000, 0, 0 );
-                foreach (Object o in staticElements)
+                foreach (object o in staticElements)
                 {
                     Rectangle ri = ((StaticItem)o).Bound;
                     if (ri.X < r.X) r.X = ri.X;
                     if (ri.Y < r.Y) r.Y = ri.Y;
                 }
-                foreach (Object o in staticElements)
+                foreach (object o in staticElements)
                 {
                     Rectangle ri = ((StaticItem)o).Bound;
                     if ((ri.X + ri.Width) > (r.X + r.Width)) r.Width = ri.X + ri.Width - r.X;
@@ -373,7 +373,7 @@ namespace PrivoMex
 
         public override void UpdateBackColor(Color old_color, Color new_color)
         {
-            foreach(Object o in staticElements)
+            foreach(object o in staticElements)
             {
                 StaticItem si = (StaticItem)o;
                 if (si.BackColor == old_color)
@@ -384,14 +384,14 @@ namespace PrivoMex
         public override void Paint(Graphics g)
         {
             base.Paint(g);
-            foreach (Object o in staticElements)
+            foreach (object o in staticElements)
             {
                 ((StaticItem)o).Paint(g);
             }
         }
         public override void DrawSelectionFrame(Graphics g, Pen p)
         {
-            foreach (Object o in staticElements)
+            foreach (object o in staticElements)
             {
                 ((StaticItem)o).DrawSelectionFrame(g, p);
             }

@@ -2,8 +2,8 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using PrivoMex.XML;
-using PrivoMex.XML.CtrlMain;
-using PrivoMex.XML.CtrlConf;
+using static PrivoMex.XML.CtrlMain;
+using static PrivoMex.XML.CtrlConf;
 
 namespace PrivoMex
 {
@@ -19,6 +19,26 @@ namespace PrivoMex
 		public static StaticItemDataTable StaticItemTable;
 
 		protected StaticItemRow si_data;
+
+		// Gives static items and every kind of static element new, empty tables.
+		public static void Clear()
+		{
+			StaticItemTable = new StaticItemDataTable();
+			StaticText.Clear();
+			HorizontalLine.Clear();
+			VerticalLine.Clear();
+			Frame.Clear();
+			RectangleG.Clear();
+			Ellipse.Clear();
+			FilledEllipse.Clear();
+			Polygon.Clear();
+			FilledPolygon.Clear();
+			Lines.Clear();
+			ImagePNG.Clear();
+			AnimationPNG.Clear();
+			AnimationFrame.Clear();
+			GPoints.Clear();
+		}
 
 		// Create specified static item
 		public static StaticItem CreateStaticItem(MainPage p, StaticItemRow sir, LanguagesDataTable ln)

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using PrivoMex.XML.CtrlMain;
+using static PrivoMex.XML.CtrlMain;
 
 namespace PrivoMex
 {

@@ -50,7 +50,7 @@ namespace PrivoMex
         public static void SetIO(IOPin iopin, int val)
         {
             int num;
-            if (iopin.IOType == IOType.Digital)
+            if (iopin.IOType == IOType.DI)
             {
                 num = 0;
                 // Digital pins are grouped sixteen to a word. The word is rebuilt from the current

@@ -73,7 +73,7 @@ namespace PrivoMex
             if (!l.Empty && !updateBlock)
             {
                 ValFormat f = ((VarValue)(Variable.Regs[0])).Format;
-                if (Variable.SType == ScaledType.Unscaled)
+                if (Variable.SType == SubType.Digital)
                     f = ValFormat.Decimal;
                 textBoxVal.Text = Common.FormatValue(l.Value, f);
             }
@@ -162,7 +162,7 @@ namespace PrivoMex
                     try
                     {
                         ValFormat f = ((VarValue)Variable.Regs[0]).Format;
-                        if (Variable.SType == ScaledType.Unscaled)
+                        if (Variable.SType == SubType.Digital)
                             f = ValFormat.Decimal;
                         i = Common.DeformatValue(textBoxVal.Text, f);
                     }

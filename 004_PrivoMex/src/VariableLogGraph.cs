@@ -87,7 +87,7 @@ namespace PrivoMex
                                 // The format of the last variable with a value wins and decides
                                 // the axis rounding and labels.
                                 format = ((VarValue)vl.Variable.Regs[0]).Format;
-                                if (vl.Variable.SType == SType.DO)
+                                if (vl.Variable.SType == SubType.Digital)
                                     format = ValFormat.Digital;
                             }
 
@@ -140,7 +140,7 @@ namespace PrivoMex
                                 if (vl.Variable != null)
                                 {
                                     format = ((VarValue)vl.Variable.Regs[0]).Format;
-                                    if (vl.Variable.SType == SType.DO)
+                                    if (vl.Variable.SType == SubType.Digital)
                                         format = ValFormat.Digital;
                                 }
 

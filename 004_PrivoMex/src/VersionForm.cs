@@ -1,0 +1,78 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+
+namespace PrivoMex
+{
+    /// <summary>
+    /// The application's version name, which the uploader sends to the controller: 16 bytes of
+    /// ASCII in version.hex, padded with zeros. A project without the file is named after the
+    /// project.
+    /// </summary>
+    public class VersionForm : Form
+    {
+        private string filename;
+        private TextBox textBoxName;
+
+        public VersionForm(string fn, string projectName)
+        {
+            filename = fn;
+            InitializeComponent();
+            VersionName = projectName;
+            try
+            {
+                byte[] b = File.ReadAllBytes(filename);
+                int n = 0;
+                while (n < b.Length && n < 16 && b[n] != 0 && b[n] != 0xFF)
+                    n++;
+                VersionName = Encoding.ASCII.GetString(b, 0, n);
+            }
+            catch (IOException)
+            {
+            }
+            textBoxName.Text = VersionName;
+        }
+
+        public string VersionName { get; private set; }
+
+        private void buttonOK_Click(object sender, EventArgs e)
+        {
+            VersionName = textBoxName.Text;
+            byte[] b = new byte[16];
+            Encoding.ASCII.GetBytes(VersionName, 0, VersionName.Length, b, 0);
+            File.WriteAllBytes(filename, b);
+            DialogResult = DialogResult.OK;
+        }
+
+        private void InitializeComponent()
+        {
+            Label label = new Label();
+            label.Text = "Application name:";
+            label.Location = new Point(12, 15);
+            label.AutoSize = true;
+            textBoxName = new TextBox();
+            // The device reports the name in 11 bytes.
+            textBoxName.MaxLength = 11;
+            textBoxName.Location = new Point(120, 12);
+            textBoxName.Width = 150;
+            Button ok = new Button();
+            ok.Text = "OK";
+            ok.Location = new Point(114, 45);
+            ok.Click += buttonOK_Click;
+            Button cancel = new Button();
+            cancel.Text = "Cancel";
+            cancel.DialogResult = DialogResult.Cancel;
+            cancel.Location = new Point(195, 45);
+            Controls.AddRange(new Control[] { label, textBoxName, ok, cancel });
+            AcceptButton = ok;
+            CancelButton = cancel;
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            MaximizeBox = MinimizeBox = false;
+            ClientSize = new Size(285, 80);
+            StartPosition = FormStartPosition.CenterParent;
+            Text = "Application Info";
+        }
+    }
+}
