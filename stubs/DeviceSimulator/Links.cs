@@ -26,6 +26,7 @@ namespace DeviceSimulator
             udp = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
             udp.Bind(new IPEndPoint(address, port));
             tcp = new TcpListener(address, port);
+            tcp.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             tcp.Start();
             Start(RunUdp);
             Start(RunTcp);
