@@ -119,7 +119,7 @@ namespace BACnetIntegrator
                     {
                         BACnet.BACnetDevice deviceResponse = null;
                         BACnet.BACnetObject objectResponse = null;
-                        if (BACnet.BACnetInvoke.GetObjectByInvoke(buffer, ref deviceResponse, ref objectResponse) == BACnet.BACNET_COMMUNICATE.OK)
+                        if (BACnet.BACnetInvoke.GetObjectByInvoke(buffer, out deviceResponse, out objectResponse) == BACnet.BACNET_COMMUNICATE.READ_DEVICE_ACK)
                             if (deviceResponse != null && objectResponse == null)
                             {
                                 deviceResponse.DecodeReadDeviceAllProperties(buffer);
@@ -151,7 +151,7 @@ namespace BACnetIntegrator
                         {
                             BACnet.BACnetDevice deviceResponse = null;
                             BACnet.BACnetObject objectResponse = null;
-                            if (BACnet.BACnetInvoke.GetObjectByInvoke(buffer, ref deviceResponse, ref objectResponse) == BACnet.BACNET_COMMUNICATE.OK)
+                            if (BACnet.BACnetInvoke.GetObjectByInvoke(buffer, out deviceResponse, out objectResponse) == BACnet.BACNET_COMMUNICATE.READ_DEVICE_ACK)
                                 if (deviceResponse != null && objectResponse == null)
                                 {
                                     deviceResponse.DecodeReadDeviceAllProperties(buffer);

@@ -457,7 +457,7 @@ namespace BACnetIntegrator
                         {
                             BACnetDevice retDevice = null;
                             BACnetObject retObject = null;
-                            BACnetInvoke.GetObjectByInvoke(buffer, ref retDevice, ref retObject);
+                            BACnetInvoke.GetObjectByInvoke(buffer, out retDevice, out retObject);
                             // Replies are matched to this device through their invoke id. Replies
                             // for any other device are dropped.
                             if (dev == retDevice)
@@ -501,7 +501,7 @@ namespace BACnetIntegrator
                         {
                             BACnetDevice retDevice = null;
                             BACnetObject retObject = null;
-                            BACnetInvoke.GetObjectByInvoke(buffer, ref retDevice, ref retObject);
+                            BACnetInvoke.GetObjectByInvoke(buffer, out retDevice, out retObject);
                             // A reply counts only if its invoke id maps to this very device and
                             // object and the reply decodes. Only then is the object put in the
                             // tree, through Invoke because this runs on the worker thread. An
@@ -961,7 +961,7 @@ namespace BACnetIntegrator
                     {
                         byte[] buffer = new byte[1500];
                         int tmp = 0;
-                        tmp = dev.EncodeWriteDeviceProperties(ref buffer, BACNET_PROPERTY_ID.PROP_OBJECT_IDENTIFIER, DIForm.DevInstance, 0);
+                        tmp = dev.EncodeWriteDeviceProperties(ref buffer, BACNET_PROPERTY_ID.BACNET_PROP_ID_OBJECT_IDENTIFIER, DIForm.DevInstance, 0);
 
                         Connection.BACnetSendPDU(dev.IP, buffer, tmp);
                         Timer t = new Timer(Communication.Configuration.Current.BACnetTimeout);
@@ -979,17 +979,17 @@ namespace BACnetIntegrator
                                 // Only a WriteProperty reply whose invoke id maps to this device
                                 // is taken. The first such reply ends the wait, whatever its
                                 // result.
-                                if (BACnetInvoke.GetObjectByInvoke(buffer, ref retDevice, ref retObject) == BACNET_COMMUNICATE.BCT_WriteProperty)
+                                if (BACnetInvoke.GetObjectByInvoke(buffer, out retDevice, out retObject) == BACNET_COMMUNICATE.WRITE_DEVICE_ACK)
                                 {
                                     if (dev == retDevice)
                                     {
                                         BACNET_PDU_TYPE pduType = 0;
                                         ushort ErClass = 0;
                                         ushort ErCode = 0;
-                                        // When DecodeSimpleACK returns false, pduType still picks
-                                        // the message, and a SIMPLE_ACK there also counts as
-                                        // success.
-                                        if (dev.DecodeSimpleACK(buffer, ref pduType, ref ErClass, ref ErCode))
+                                        // DecodeSimpleACK returns true only for a reply it cannot
+                                        // read; else pduType picks the message, and a SIMPLE_ACK
+                                        // counts as success.
+                                        if (!dev.DecodeSimpleACK(buffer, out pduType, out ErClass, out ErCode) && pduType == BACNET_PDU_TYPE.SIMPLE_ACK)
                                         {
                                             success = true;
                                         }
@@ -997,16 +997,16 @@ namespace BACnetIntegrator
                                         {
                                             switch (pduType)
                                             {
-                                                case BACNET_PDU_TYPE.PDU_TYPE_ERROR:
+                                                case BACNET_PDU_TYPE.ERROR:
                                                     MessageBox.Show(this, "Error class: " + BACnet.Name.BACNET_ERROR_CLASS[ErClass] + "\r\n" + "Error code: " + BACnet.Name.BACNET_ERROR_CODE[ErCode], "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                                     break;
-                                                case BACNET_PDU_TYPE.PDU_TYPE_ABORT:
-                                                    MessageBox.Show(this, "Abort reason: " + BACnet.Name.BACNET_ABORT_REASON[ErCode], "Abort", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                                case BACNET_PDU_TYPE.ABORT:
+                                                    MessageBox.Show(this, "Abort reason: " + BACnet.Name.BACNET_ABORT_REASON[ErClass], "Abort", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                                     break;
-                                                case BACNET_PDU_TYPE.PDU_TYPE_REJECT:
-                                                    MessageBox.Show(this, "Reject reason: " + BACnet.Name.BACNET_REJECT_REASON[ErCode], "Reject", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                                case BACNET_PDU_TYPE.REJECT:
+                                                    MessageBox.Show(this, "Reject reason: " + BACnet.Name.BACNET_REJECT_REASON[ErClass], "Reject", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                                     break;
-                                                case BACNET_PDU_TYPE.PDU_TYPE_SIMPLE_ACK:
+                                                case BACNET_PDU_TYPE.SIMPLE_ACK:
                                                     success = true;
                                                     break;
                                             }

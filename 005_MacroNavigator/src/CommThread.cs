@@ -1097,7 +1097,7 @@ namespace MacroNavigator
 								list2remove.Add(rec);
 
 								// when write device identifier - also update new ID in device list
-								if (dev_obj && prop_id==BACNET_PROPERTY_ID.OBJECT_IDENTIFIER)
+								if (dev_obj && prop_id==BACNET_PROPERTY_ID.BACNET_PROP_ID_OBJECT_IDENTIFIER)
 									dev.ID=(uint)val[0];
 
 								done=true;
@@ -1209,7 +1209,7 @@ namespace MacroNavigator
 						// chunk.
 						do
 							{
-							len=program2write.ParentDevice.EncodeWriteObjectProgram(ref PDU,program2write,BACNET_PROPERTY_ID.PROGRAM_CODE,data,count,i);
+							len=program2write.ParentDevice.EncodeWriteObjectProgram(ref PDU,program2write,BACNET_PROPERTY_ID.BACNET_PROP_ID_PROGRAM_CODE,data,count,i);
 							Connection.BACnetSendPDU(program2write.ParentDevice.IP,PDU,len);
 							Timer tim=new Timer(Communication.Configuration.Current.BACnetTimeout);
 							bool done=false;
@@ -1310,7 +1310,7 @@ namespace MacroNavigator
 						int resp=0;
 						do
 							{
-							len=program2write.ParentDevice.EncodeWriteObjectProgram(ref PDU,program2write,BACNET_PROPERTY_ID.PROGRAM_NET_OBJECTS,data,count,i);
+							len=program2write.ParentDevice.EncodeWriteObjectProgram(ref PDU,program2write,BACNET_PROPERTY_ID.BACNET_PROP_ID_PROGRAM_NET_OBJECTS,data,count,i);
 							Connection.BACnetSendPDU(program2write.ParentDevice.IP,PDU,len);
 							Timer tim=new Timer(Communication.Configuration.Current.BACnetTimeout);
 							bool done=false;
@@ -1402,7 +1402,7 @@ namespace MacroNavigator
 						int resp=0;
 						do
 							{
-							len=program2write.ParentDevice.EncodeWriteObjectProgram(ref PDU,program2write,BACNET_PROPERTY_ID.PROGRAM_SOURCE,data,count,i);
+							len=program2write.ParentDevice.EncodeWriteObjectProgram(ref PDU,program2write,BACNET_PROPERTY_ID.BACNET_PROP_ID_PROGRAM_SOURCE,data,count,i);
 							Connection.BACnetSendPDU(program2write.ParentDevice.IP,PDU,len);
 							Timer tim=new Timer(Communication.Configuration.Current.BACnetTimeout);
 							bool done=false;
@@ -1485,7 +1485,7 @@ namespace MacroNavigator
 				// download if noting wrong
 				if (!failed)
 					// start download and running project
-					SetProperties(false, program2write, BACNET_PROPERTY_ID.PROGRAM_CHANGE, new object[] {(byte)PROGRAM_REQUEST.RUN});
+					SetProperties(false, program2write, BACNET_PROPERTY_ID.BACNET_PROP_ID_PROGRAM_CHANGE, new object[] {(byte)PROGRAM_REQUEST.RUN});
 
 				} // if program
 
