@@ -58,11 +58,11 @@ namespace DeviceSimulator
                 byte[] npdu = new byte[n - 4];
                 Array.Copy(buf, 4, npdu, 0, npdu.Length);
                 int apdu = ApduStart(npdu);
-                if (apdu < 0 || apdu + 4 > npdu.Length)
+                if (apdu < 0 || apdu + 2 > npdu.Length)
                     continue;
                 bool handled = false;
                 Service(npdu, apdu, npdu.Length, (IPEndPoint)from, ref handled);
-                if (!handled && npdu[apdu] >> 4 == 0 && npdu[apdu + 3] == ServiceConfirmedPrivateTransfer)
+                if (!handled && npdu[apdu] >> 4 == 0 && apdu + 4 <= npdu.Length && npdu[apdu + 3] == ServiceConfirmedPrivateTransfer)
                     Tunnel(npdu, apdu, (IPEndPoint)from);
             }
         }
