@@ -693,6 +693,10 @@ namespace PrivoMex
             ExpandedRealHeight = smac.ExpandedRealHeight;
             RealWidth = smac.RealWidth;
             isExpanded = ObjType == ObjectType.Project;
+            foreach (IOPin p in I_list)
+                p.isExpanded = isExpanded;
+            foreach (IOPin p in O_list)
+                p.isExpanded = isExpanded;
             Objects = new ArrayList();
             ConnectionsList = new ArrayList();
             if (smac.Objects != null)

@@ -32,12 +32,13 @@ namespace PrivoMex
         private int currentLang;
         private HMI_MainPages hmi;
         private TreeView treeViewElements;
-        private ListBox listBoxItems;
+        private ListView listViewItems;
         private DataGridView dataGridViewProperties;
         private ComboBox comboBoxSize;
         private Panel panelHMI;
         private Point dragStart;
         private Item dragItem;
+        private bool filling;
 
         public MainPagesEditorForm(string fn, CtrlConf.MenuItemDataTable menuTab, CtrlConf.RegisterDataTable regTab,
             ArrayList regList, CtrlConf.LanguagesDataTable ln, int lang)
@@ -258,18 +259,31 @@ namespace PrivoMex
 
         private void showProperties(Item item)
         {
+            filling = true;
             dataGridViewProperties.Rows.Clear();
             dataGridViewProperties.Controls.Clear();
             dataGridViewProperties.Tag = item;
             if (item != null)
                 item.AddProperties(dataGridViewProperties);
+            filling = false;
         }
 
+        // Only the user's edits of a value reach the item: the grid also reports the cells that
+        // the item itself fills in, and an item may refill its rows while handling an edit.
         private void dataGridViewProperties_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
             Item item = dataGridViewProperties.Tag as Item;
-            if (item != null && e.RowIndex >= 0)
+            if (filling || item == null || e.RowIndex < 0 || e.ColumnIndex != 1)
+                return;
+            filling = true;
+            try
+            {
                 item.DataGridView_CellValueChanged(sender, e);
+            }
+            finally
+            {
+                filling = false;
+            }
         }
 
         private void dataGridViewProperties_ColumnWidthChanged(object sender, DataGridViewColumnEventArgs e)
@@ -296,11 +310,9 @@ namespace PrivoMex
             }
         }
 
-        private void listBoxItems_MouseDown(object sender, MouseEventArgs e)
+        private void listViewItems_ItemDrag(object sender, ItemDragEventArgs e)
         {
-            int i = listBoxItems.IndexFromPoint(e.Location);
-            if (i >= 0)
-                listBoxItems.DoDragDrop(itemKinds[i], DragDropEffects.Copy);
+            listViewItems.DoDragDrop(((ListViewItem)e.Item).Text, DragDropEffects.Copy);
         }
 
         private void comboBoxSize_SelectedIndexChanged(object sender, EventArgs e)
@@ -362,11 +374,13 @@ namespace PrivoMex
             comboBoxSize.Items.AddRange(new object[] { "320x240", "480x272", "800x480" });
             comboBoxSize.Dock = DockStyle.Top;
             comboBoxSize.SelectedIndexChanged += comboBoxSize_SelectedIndexChanged;
-            listBoxItems = new ListBox();
-            listBoxItems.Items.AddRange(itemKinds);
-            listBoxItems.Dock = DockStyle.Top;
-            listBoxItems.Height = 220;
-            listBoxItems.MouseDown += listBoxItems_MouseDown;
+            listViewItems = new ListView();
+            listViewItems.View = View.List;
+            foreach (string k in itemKinds)
+                listViewItems.Items.Add(k);
+            listViewItems.Dock = DockStyle.Top;
+            listViewItems.Height = 220;
+            listViewItems.ItemDrag += listViewItems_ItemDrag;
             dataGridViewProperties = new DataGridView();
             dataGridViewProperties.Dock = DockStyle.Fill;
             dataGridViewProperties.AllowUserToAddRows = false;
@@ -379,7 +393,7 @@ namespace PrivoMex
             dataGridViewProperties.CellValueChanged += dataGridViewProperties_CellValueChanged;
             dataGridViewProperties.ColumnWidthChanged += dataGridViewProperties_ColumnWidthChanged;
             right.Controls.Add(dataGridViewProperties);
-            right.Controls.Add(listBoxItems);
+            right.Controls.Add(listViewItems);
             right.Controls.Add(comboBoxSize);
             panelHMI = new Panel();
             panelHMI.Dock = DockStyle.Fill;
