@@ -112,8 +112,7 @@ namespace PrivoMex
         /// </summary>
         public virtual void UpdateNodesPointers(TreeNodeCollection nodes)
         {
-            if (nodes.Count > 0 && Node.Nodes != nodes)
-                Node = nodes[0].Parent;
+            throw new InvalidOperationException(Name + " holds no static elements.");
         }
 
         /// <summary>
