@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace CommunicationSettings
@@ -11,6 +13,14 @@ namespace CommunicationSettings
         [STAThread]
         static void Main(string[] args)
         {
+            // The tools start this program as StartupPath + "\CommunicationSettings.exe"; from such a
+            // path Mono takes the folder above for the application base, so the Communication
+            // library is looked for beside this program.
+            AppDomain.CurrentDomain.AssemblyResolve += delegate(object sender, ResolveEventArgs e)
+            {
+                string file = Path.Combine(Application.StartupPath, new AssemblyName(e.Name).Name + ".dll");
+                return File.Exists(file) ? Assembly.LoadFrom(file) : null;
+            };
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new MainForm(Application.StartupPath + "\\Communication.cnf"));
