@@ -76,7 +76,9 @@ namespace Communication
         public static void SetInterval(int seconds)
         {
             timeout = seconds * 1000;
-            SerialCom.SetDelay(timeout);
+            // SerialCom keeps the socket of an earlier, closed Ethernet link; BACnet mode does not use it.
+            if (comMode != ComModeType.BACnet)
+                SerialCom.SetDelay(timeout);
         }
 
         /// <summary>Points the BACnet-mode Send and Receive at one device (network and MAC) through its IP or router IP.</summary>
