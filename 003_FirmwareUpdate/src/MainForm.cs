@@ -251,7 +251,7 @@ namespace FirmwareUpdate
             {
                 for (int i = 5; i < 16; i++)
                 {
-                    if (buffResp[i] == 0 || buffResp[i] == 0xFF)
+                    if (buffResp[i + 2] == 0 || buffResp[i + 2] == 0xFF)
                         break;
                     if (buffResp[i + 2] != ver[i])
                     {
@@ -486,7 +486,7 @@ namespace FirmwareUpdate
                             buff[6] = (byte)((maxstep + j) >> 8);
                             Array.Copy(bf, len, buff, 7, 256);
                             int lll = 256;
-                            if (j == intLength - 1)
+                            if (maxstep + j == intLength - 1)
                                 lll = rd - (int)j * 256;
                             Connection.Send(buff, lll + 7, (byte)((maxstep + j) % 256));
                             len += 256;
