@@ -167,6 +167,7 @@ namespace SettingsTool
             this.Name = "MainForm";
             this.ShowIcon = false;
             this.Text = "Settings Tool";
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainForm_FormClosing);
             this.panelManual.ResumeLayout(false);
             this.panelManual.PerformLayout();
             this.panelUpdate.ResumeLayout(false);

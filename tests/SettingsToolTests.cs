@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using NUnit.Framework;
+
+namespace Tests
+{
+    /// <summary>
+    /// 009 SettingsTool: its download and upload workers run against the device stand-in.
+    /// </summary>
+    [TestFixture, NonParallelizable]
+    public class SettingsToolTests
+    {
+        string file;
+        DeviceSimulator.Device device;
+        DeviceSimulator.Links links;
+
+        [SetUp]
+        public void SetUp()
+        {
+            file = Path.GetTempFileName();
+            device = new DeviceSimulator.Device("ELP11-SIM", "MYAPP", 1, "");
+            links = ToolForms.StartDevice(device);
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            links.Close();
+            File.Delete(file);
+        }
+
+        static T Field<T>(object form, string name)
+        {
+            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        string[] Run(string worker)
+        {
+            using (var form = new SettingsTool.MainForm(null))
+            {
+                Field<TextBox>(form, "textBoxPath").Text = file;
+                return ToolForms.Run(form, worker, DialogResult.OK).ToArray();
+            }
+        }
+
+        static byte[] SetFile(string name, string app, byte[] registers)
+        {
+            return Encoding.ASCII.GetBytes(name + "\r\n" + app + "\r\n").Concat(registers).ToArray();
+        }
+
+        [Test]
+        public void DownloadSavesTheRegistersWithTheNames()
+        {
+            new Random(5).NextBytes(device.Memory);
+            CollectionAssert.AreEqual(new[] { "Settings downloading finished." }, Run("download"));
+            CollectionAssert.AreEqual(SetFile("ELP11-SIM", "MYAPP", device.Memory.Take(512).ToArray()), File.ReadAllBytes(file));
+        }
+
+        [Test]
+        public void UploadWritesTheRegisters()
+        {
+            byte[] registers = new byte[512];
+            new Random(6).NextBytes(registers);
+            File.WriteAllBytes(file, SetFile("ELP11-SIM", "MYAPP", registers));
+            CollectionAssert.AreEqual(new[] { "Settings upload finished." }, Run("upload"));
+            CollectionAssert.AreEqual(registers, device.Memory.Take(512).ToArray());
+        }
+
+        [Test]
+        public void UploadForAnotherDeviceOrApplicationIsRefused()
+        {
+            File.WriteAllBytes(file, SetFile("ELP22-XYZ", "MYAPP", new byte[] { 1, 2 }));
+            StringAssert.StartsWith("Connected device is different then settings file!", Run("upload")[0]);
+            File.WriteAllBytes(file, SetFile("ELP11-SIM", "OTHER", new byte[] { 1, 2 }));
+            StringAssert.StartsWith("Connected device have different application then settings file!", Run("upload")[0]);
+            Assert.AreEqual(0, device.Memory[0]);
+        }
+    }
+}
