@@ -183,6 +183,7 @@ namespace WebpageUploader
             this.ShowIcon = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Webpage Uploader";
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainForm_FormClosing);
             this.panelUpdate.ResumeLayout(false);
             this.panelUpdate.PerformLayout();
             this.panelManual.ResumeLayout(false);
