@@ -38,11 +38,13 @@ namespace Tests
 
         /// <summary>
         /// Shows form, runs its worker method on a thread while pumping the form's messages, and
-        /// answers every message box with answer. Returns the message boxes' texts.
+        /// answers every message box with answer; any other dialog is handed once to dialog.
+        /// Returns the message boxes' texts.
         /// </summary>
-        public static List<string> Run(Form form, string method, DialogResult answer)
+        public static List<string> Run(Form form, string method, DialogResult answer, Action<Form> dialog = null)
         {
             List<string> messages = new List<string>();
+            List<Form> dialogs = new List<Form>();
             form.Show();
             MethodInfo worker = form.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance);
             Exception error = null;
@@ -68,6 +70,12 @@ namespace Tests
                     {
                         messages.Add((string)text.GetValue(open));
                         open.DialogResult = answer;
+                        break;
+                    }
+                    if (text == null && open != form && open.Visible && dialog != null && !dialogs.Contains(open))
+                    {
+                        dialogs.Add(open);
+                        dialog(open);
                         break;
                     }
                 }

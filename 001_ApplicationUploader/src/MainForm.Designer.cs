@@ -228,6 +228,7 @@ namespace ApplicationUploader
             this.ShowIcon = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Application Uploader";
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainForm_FormClosing);
             this.panelUpdate.ResumeLayout(false);
             this.panelUpdate.PerformLayout();
             this.panelManual.ResumeLayout(false);
