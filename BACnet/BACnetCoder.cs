@@ -325,6 +325,19 @@ namespace BACnet
         {
             type = 0;
             instance = 0;
+            try
+            {
+                return DecodeResults(pdu, ref type, ref instance);
+            }
+            catch (IndexOutOfRangeException)
+            {
+                // cut short
+                return null;
+            }
+        }
+
+        static ArrayList DecodeResults(byte[] pdu, ref ushort type, ref uint instance)
+        {
             int i = APDUStart(pdu);
             if (i < 0 || (pdu[i] & 0xF8) != 0x30)
                 return null;
@@ -348,8 +361,8 @@ namespace BACnet
             {
                 PropertyResult result = new PropertyResult();
                 result.Id = DecodeContextUnsigned(pdu, ref i);
-                if (pdu[i] == (byte)(((propTag + 1) << 4) | 0x09) || pdu[i] == (byte)(((propTag + 1) << 4) | 0x0A) ||
-                    pdu[i] == (byte)(((propTag + 1) << 4) | 0x0B) || pdu[i] == (byte)(((propTag + 1) << 4) | 0x0C))
+                // The array index is the context tag after the property's, of 1 to 4 octets.
+                if ((pdu[i] & 0xF8) == (((propTag + 1) << 4) | 0x08) && (pdu[i] & 0x07) <= 4)
                     result.Index = (int)DecodeContextUnsigned(pdu, ref i);
                 if (IsOpening(pdu, i, valueTag))
                 {

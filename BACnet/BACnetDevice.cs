@@ -151,15 +151,24 @@ namespace BACnet
         {
             ushort net;
             byte[] mac;
-            int i = BACnetCoder.DecodeNPDU(pdu, out net, out mac);
-            if (i < 0 || pdu[i] != 0x10 || pdu[i + 1] != 0x00)
+            uint id, maxAPDU, segmentation;
+            try
+            {
+                int i = BACnetCoder.DecodeNPDU(pdu, out net, out mac);
+                if (i < 0 || pdu[i] != 0x10 || pdu[i + 1] != 0x00)
+                    return null;
+                i += 2;
+                id = (uint)BACnetCoder.DecodeApplicationValue(pdu, ref i);
+                maxAPDU = (uint)BACnetCoder.DecodeApplicationValue(pdu, ref i);
+                segmentation = (uint)BACnetCoder.DecodeApplicationValue(pdu, ref i);
+            }
+            catch (Exception e) when (e is IndexOutOfRangeException || e is InvalidCastException || e is NullReferenceException)
+            {
+                // not a whole I-Am
                 return null;
-            i += 2;
-            uint id = (uint)BACnetCoder.DecodeApplicationValue(pdu, ref i);
+            }
             if (id >> 22 != OBJECT_DEVICE)
                 return null;
-            uint maxAPDU = (uint)BACnetCoder.DecodeApplicationValue(pdu, ref i);
-            uint segmentation = (uint)BACnetCoder.DecodeApplicationValue(pdu, ref i);
             if (mac == null)
                 mac = srcIP == null ? new byte[0] : System.Net.IPAddress.Parse(srcIP).GetAddressBytes();
 
@@ -183,6 +192,7 @@ namespace BACnet
             }
             else
                 needProperty = device.Name.Length == 0;
+            device.UpdateAllNeeded = true;
             device.data.Max_APDU_Length_Accepted = maxAPDU;
             device.data.Segmentation_Supported = (byte)segmentation;
             return device;
@@ -343,6 +353,7 @@ namespace BACnet
                     found = BACnetObject.Create(this, objType, objInstance);
                     ObjectsList.Add(found);
                 }
+                found.UpdateAllNeeded = true;
                 listed.Add(found);
             }
             foreach (BACnetObject obj in ObjectsList)
@@ -422,8 +433,15 @@ namespace BACnet
             if (name == null || value == null)
                 return;
             DataColumn column = row.Table.Columns[name.Substring(15)];
-            if (column != null)
-                row[column] = Convert.ChangeType(value, column.DataType);
+            try
+            {
+                if (column != null)
+                    row[column] = Convert.ChangeType(value, column.DataType);
+            }
+            catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException)
+            {
+                // another vendor's property of the same number, or a value out of the column's range
+            }
         }
 
         static bool IsError(byte[] pdu)
