@@ -1,4 +1,5 @@
 using System;
+using Timer = MacroNavigator.Timer;
 using System.Windows.Forms;
 using System.Threading;
 using System.Collections;
@@ -38,7 +39,7 @@ namespace BACnetIntegrator
             {
                 byte[] buffer = new byte[1500];
 
-                offset = BACnet.BACnetDevice.EncodeWhoIs(ref buffer, Communication.Configuration.Current.LowLimit, Communication.Configuration.Current.HighLimit);
+                offset = BACnet.BACnetDevice.EncodeWhoIs(ref buffer, Configuration.Current.LowLimit, Configuration.Current.HighLimit);
                 // With no configured broadcast addresses, falls back to the limited broadcast and
                 // stores it back into the configuration.
                 if (Communication.Configuration.Current.BroadcastIPs == null || Communication.Configuration.Current.BroadcastIPs.Length == 0)

@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Threading;
+using Timer = MacroNavigator.Timer;
 
 using BACnet;
 using Communication;

@@ -15,6 +15,8 @@ namespace DeviceSimulator
         const byte ServiceConfirmedPrivateTransfer = 18;
         readonly Device device;
         readonly Socket socket;
+        /// <summary>Holds the frames' state of the device behind the router (see BACnetDevices.cs).</summary>
+        Device routedDevice;
 
         public BACnetLink(Device device, string ip, int port)
         {
@@ -121,7 +123,14 @@ namespace DeviceSimulator
             }
             byte[] frame = new byte[length];
             Array.Copy(npdu, i, frame, 0, length);
-            byte[] answer = device.Handle(frame, length, true);
+            Device target = device;
+            if ((npdu[1] & 0x20) != 0)
+            {
+                if (routedDevice == null)
+                    routedDevice = new Device(device.Name + "-IO", device.AppName, device.Address, device.Password);
+                target = routedDevice;
+            }
+            byte[] answer = target.Handle(frame, length, true);
             if (answer == null)
                 return;
 

@@ -1,0 +1,153 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using BACnet;
+using Communication;
+using NUnit.Framework;
+
+namespace Tests
+{
+    /// <summary>
+    /// 002 BACnet Integrator's scan and setup against the stand-in's BACnet side, started in this
+    /// process on 127.0.0.2.
+    /// </summary>
+    [TestFixture, NonParallelizable]
+    public class BACnetIntegratorTests
+    {
+        const int BACnetPort = 47721;
+        DeviceSimulator.Device device;
+        DeviceSimulator.BACnetLink link;
+        BACnetIntegrator.MainForm form;
+
+        static string StartupFile(string name)
+        {
+            return Path.Combine(Application.StartupPath, name);
+        }
+
+        [SetUp]
+        public void SetUp()
+        {
+            device = new DeviceSimulator.Device("ELP11-INT", "APP", 1, "");
+            link = new DeviceSimulator.BACnetLink(device, "127.0.0.2", BACnetPort);
+            Configuration.Current = new CurrentConfiguration();
+            Configuration.Current.ComMode = ComModeType.BACnet;
+            Configuration.Current.localAddr = "127.0.0.1";
+            Configuration.Current.BACnetPort = BACnetPort;
+            Configuration.Current.BACnetTimeout = 500;
+            Configuration.Current.ComTimeout = 500;
+            Configuration.Current.BroadcastIPs = new[] { "127.0.0.2" };
+            Configuration.writeConfiguration(StartupFile("Communication.cnf"));
+            BACnetIntegrator.Configuration.Current = new BACnetIntegrator.CurrentConfiguration();
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            // The form puts the library's static tables into its data set; the next form needs them free.
+            ((System.Data.DataSet)form.GetType().GetField("bds", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Tables.Clear();
+            form.Dispose();
+            Connection.Close();
+            link.Close();
+            File.Delete(StartupFile("Communication.cnf"));
+            File.Delete(StartupFile("Macrointegrator.cnf"));
+        }
+
+        void OpenForm()
+        {
+            BACnetIntegrator.Configuration.writeConfiguration(StartupFile("Macrointegrator.cnf"));
+            form = new BACnetIntegrator.MainForm();
+            form.Show();
+        }
+
+        void Click(string item)
+        {
+            ((ToolStripItem)form.GetType().GetField(item, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).PerformClick();
+        }
+
+        TreeView Tree
+        {
+            get { return (TreeView)form.GetType().GetField("treeView", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form); }
+        }
+
+        /// <summary>Scans and waits until the objects and overrides of every new device are read.</summary>
+        void Scan()
+        {
+            Click("toolStripDropDownButtonScan");
+            ToolStripItem scan = (ToolStripItem)form.GetType().GetField("toolStripDropDownButtonScan", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            DateTime deadline = DateTime.Now.AddSeconds(30);
+            while (!scan.Enabled && DateTime.Now < deadline)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            Assert.IsTrue(scan.Enabled, "the scan did not end");
+        }
+
+        [Test]
+        public void ScanFindsTheDevicesAndTheirObjects()
+        {
+            OpenForm();
+            Scan();
+            Assert.AreEqual(2, BACnetDevice.DevicesList.Count);
+            Assert.AreEqual(2, Tree.Nodes.Count);
+            Assert.AreEqual(7, Tree.Nodes[0].Nodes[0].Nodes.Count);
+        }
+
+        [Test]
+        public void WhoIsRangeOfTheIntegratorsOwnSettingsLimitsTheScan()
+        {
+            BACnetIntegrator.Configuration.Current.LowLimit = 1;
+            BACnetIntegrator.Configuration.Current.HighLimit = 1000;
+            OpenForm();
+            Scan();
+            Assert.AreEqual(0, Tree.Nodes.Count);
+        }
+
+        [Test]
+        public void SetupWritesAnAddedOverrideThatTheNextScanReadsBack()
+        {
+            OpenForm();
+            Scan();
+            // Add Override on the controller's first object, filled in its dialog.
+            Tree.SelectedNode = Tree.Nodes[0].Nodes[0].Nodes[0];
+            System.Windows.Forms.Timer fill = new System.Windows.Forms.Timer { Interval = 50 };
+            fill.Tick += delegate
+            {
+                foreach (Form open in Application.OpenForms)
+                    if (open is BACnetIntegrator.IntVarEditForm && open.Visible)
+                    {
+                        fill.Stop();
+                        TextBox[] fields = { null, null, null, null, null };
+                        int i = 0;
+                        foreach (Control c in open.Controls[0].Controls)
+                            if (c is TextBox)
+                                fields[i++] = (TextBox)c;
+                        fields[0].Text = "2001";
+                        fields[1].Text = "3";
+                        fields[2].Text = "4";
+                        fields[3].Text = "8";
+                        fields[4].Text = "10";
+                        ((Button)open.AcceptButton).PerformClick();
+                        return;
+                    }
+            };
+            fill.Start();
+            Click("addToolStripMenuItem");
+            BACnetDevice controller = (BACnetDevice)Tree.Nodes[0].Nodes[0].Tag;
+            Assert.AreEqual(1, controller.OverrideList.Count);
+
+            Click("toolStripDropDownButtonSetup");
+            CollectionAssert.AreEqual(new byte[] { 8, 1, 0, 0xC0, 0, 0xD1, 7, 0, 0, 4, 0, 0xC0, 0, 10 }, device.Overrides[0]);
+
+            Click("newNetworkToolStripMenuItem");
+            Scan();
+            controller = (BACnetDevice)Tree.Nodes[0].Nodes[0].Tag;
+            Override read = (Override)controller.OverrideList[0];
+            Assert.AreEqual(2001u, read.Remote_Device_Instance);
+            Assert.AreEqual(3, read.Remote_Object_Type);
+            Assert.AreEqual(4u, read.Remote_Object_Instance);
+        }
+    }
+}
