@@ -1,4 +1,5 @@
 using System;
+using Timer = MacroNavigator.Timer;
 using System.Windows.Forms;
 using System.Threading;
 using System.Collections;
@@ -38,7 +39,7 @@ namespace BACnetIntegrator
             {
                 byte[] buffer = new byte[1500];
 
-                offset = BACnet.BACnetDevice.EncodeWhoIs(ref buffer, Communication.Configuration.Current.LowLimit, Communication.Configuration.Current.HighLimit);
+                offset = BACnet.BACnetDevice.EncodeWhoIs(ref buffer, Configuration.Current.LowLimit, Configuration.Current.HighLimit);
                 // With no configured broadcast addresses, falls back to the limited broadcast and
                 // stores it back into the configuration.
                 if (Communication.Configuration.Current.BroadcastIPs == null || Communication.Configuration.Current.BroadcastIPs.Length == 0)
@@ -119,7 +120,7 @@ namespace BACnetIntegrator
                     {
                         BACnet.BACnetDevice deviceResponse = null;
                         BACnet.BACnetObject objectResponse = null;
-                        if (BACnet.BACnetInvoke.GetObjectByInvoke(buffer, ref deviceResponse, ref objectResponse) == BACnet.BACNET_COMMUNICATE.OK)
+                        if (BACnet.BACnetInvoke.GetObjectByInvoke(buffer, out deviceResponse, out objectResponse) == BACnet.BACNET_COMMUNICATE.READ_DEVICE_ACK)
                             if (deviceResponse != null && objectResponse == null)
                             {
                                 deviceResponse.DecodeReadDeviceAllProperties(buffer);
@@ -151,7 +152,7 @@ namespace BACnetIntegrator
                         {
                             BACnet.BACnetDevice deviceResponse = null;
                             BACnet.BACnetObject objectResponse = null;
-                            if (BACnet.BACnetInvoke.GetObjectByInvoke(buffer, ref deviceResponse, ref objectResponse) == BACnet.BACNET_COMMUNICATE.OK)
+                            if (BACnet.BACnetInvoke.GetObjectByInvoke(buffer, out deviceResponse, out objectResponse) == BACnet.BACNET_COMMUNICATE.READ_DEVICE_ACK)
                                 if (deviceResponse != null && objectResponse == null)
                                 {
                                     deviceResponse.DecodeReadDeviceAllProperties(buffer);
