@@ -1502,7 +1502,7 @@ namespace PrivoMex {
         }
 
         private void menuItemModbus_Click(object sender, EventArgs e) {
-            startTool("ModbusCom.exe", "", false);
+            startTool("ModBusVC.exe", "", false);
         }
 
         private void menuItemMacronavigator_Click(object sender, EventArgs e) {
