@@ -244,6 +244,9 @@ namespace PrivoMex
             this.buttonCancel = place(new Button(), panel6, 94, 6, 80);
             this.buttonCancel.Text = "Cancel";
             this.buttonCancel.Click += buttonCancel_Click;
+            Button buttonSave = place(new Button(), panel6, 180, 6, 80);
+            buttonSave.Text = "Save";
+            buttonSave.Click += delegate { SaveAll(); };
 
             this.Controls.Add(this.panel1);
             this.Controls.Add(this.splitter1);

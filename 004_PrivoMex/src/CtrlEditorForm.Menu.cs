@@ -84,6 +84,37 @@ namespace PrivoMex
                 comboBoxRegister.Items.Add(v.Name);
             CtrlUpdate(true);
             treeViewMenu.SelectedNode = rn;
+            data.AcceptChanges();
+        }
+
+        /// <summary>
+        /// True when the menu, the variables' settings or the open main pages hold unsaved
+        /// changes.
+        /// </summary>
+        public bool Modified
+        {
+            get { return data.HasChanges() || (mpef != null && !mpef.IsDisposed && mpef.Modified); }
+        }
+
+        /// <summary>
+        /// Writes the menu and variables' settings and the open main pages to their files.
+        /// </summary>
+        public void SaveAll()
+        {
+            buttonSave_Click(this, EventArgs.Empty);
+            data.AcceptChanges();
+            if (mpef != null && !mpef.IsDisposed)
+                mpef.Save();
+        }
+
+        /// <summary>
+        /// Closes the editor and its main pages editor without saving.
+        /// </summary>
+        public void CloseAll()
+        {
+            if (mpef != null)
+                mpef.Dispose();
+            Dispose();
         }
 
         private void addNodes(TreeNodeCollection nodes, CtrlConf.MenuItemRow parent)
@@ -310,13 +341,11 @@ namespace PrivoMex
             CtrlConf.MenuItemRow r = selectedItem;
             if (r == null)
                 return;
-            lcd2x16.Line1 = itemText(r);
-            string l2 = "";
-            if (r.Type == "Variable")
-                foreach (Variable v in registersList)
-                    if (v.UID == r.RegUID)
-                        l2 = Common.FormatValue(v.GetValue(), ((VarValue)v.Regs[0]).Format);
-            lcd2x16.Line2 = l2;
+            string[] l = VirtualHMIForm.Lines(data, r, currentLang, registersList);
+            lcd2x16.Line1 = l[0];
+            lcd2x16.Line2 = l[1] == null ? "" : l[1];
+            // the lines are set first: OneLine shows them again
+            lcd2x16.OneLine = l[1] == null;
         }
 
         private void treeViewMenu_AfterSelect(object sender, TreeViewEventArgs e)
@@ -542,6 +571,7 @@ namespace PrivoMex
             selectedReg.Unstable = textBoxUnstable.Text;
             selectedReg.Bits = (int)numericUpDownbitNo.Value;
             listViewRegs.SelectedItems[0].ForeColor = selectedReg.Editable != 0 ? Color.DarkGreen : Color.DarkBlue;
+            showLcd();
         }
 
         /// <summary>
@@ -597,7 +627,16 @@ namespace PrivoMex
                 g.Rows.Add(v);
             }
             f.Controls.Add(g);
-            f.ShowDialog(this);
+            Button ok = new Button();
+            ok.Text = "OK";
+            ok.Dock = DockStyle.Bottom;
+            ok.DialogResult = DialogResult.OK;
+            f.Controls.Add(ok);
+            if (f.ShowDialog(this) != DialogResult.OK)
+            {
+                f.Dispose();
+                return;
+            }
             g.EndEdit();
             foreach (CtrlConf.EnumRow r in selectedReg.GetEnumRows())
                 r.Delete();

@@ -604,7 +604,7 @@ namespace PrivoMex
                     bitmap.Dispose();
                     // The image is stored in the project folder under its base name with a .png
                     // extension.
-                    string fileName = dialog.FileName.Substring(dialog.FileName.LastIndexOf('\\') + 1);
+                    string fileName = Path.GetFileName(dialog.FileName);
                     fileName = fileName.Substring(0, fileName.LastIndexOf('.'));
                     fileName = fileName + ".png";
                     // An existing file of that name is not overwritten; the row just refers to it.
@@ -616,7 +616,7 @@ namespace PrivoMex
                 }
                 // Sets the process current directory, so the next dialog opens in the folder of
                 // the file just chosen.
-                Environment.CurrentDirectory = dialog.FileName.Substring(0, dialog.FileName.LastIndexOf('\\') + 1);
+                Environment.CurrentDirectory = Path.GetDirectoryName(dialog.FileName);
             }
             dialog.Dispose();
         }

@@ -383,7 +383,7 @@ namespace PrivoMex
                 // The file name is taken without its folder and extension, and the image is always
                 // saved as PNG in the project folder. A file there with the same name is replaced.
                 // A name without a dot makes Substring throw.
-                String fileName = dialog.FileName.Substring(dialog.FileName.LastIndexOf('\\') + 1);
+                String fileName = Path.GetFileName(dialog.FileName);
                 fileName = fileName.Substring(0, fileName.LastIndexOf('.'));
                 fileName += ".png";
 
@@ -395,7 +395,7 @@ namespace PrivoMex
                 Parent.UpdateSelectionArea();
 
                 // The next dialog opens in the folder that was last used.
-                Environment.CurrentDirectory = dialog.FileName.Substring(0, dialog.FileName.LastIndexOf('\\') + 1);
+                Environment.CurrentDirectory = Path.GetDirectoryName(dialog.FileName);
             }
             dialog.Dispose();
         }

@@ -179,7 +179,7 @@ namespace PrivoMex
                 bufImage.Dispose();
 
                 //Удаление предыдущего расширения
-                string fName = form.FileName.Substring(form.FileName.LastIndexOf('\\') + 1);
+                string fName = Path.GetFileName(form.FileName);
                 // The extension is swapped for .png because the bitmap is saved in PNG format, for
                 // example photo.jpg becomes photo.png.
                 fName = fName.Substring(0, fName.LastIndexOf('.'));
@@ -203,7 +203,7 @@ namespace PrivoMex
                 Parent.UpdateSelectionArea();
 
                 //Запоминание текущей директории
-                Environment.CurrentDirectory = form.FileName.Substring(0, form.FileName.LastIndexOf('\\') + 1);
+                Environment.CurrentDirectory = Path.GetDirectoryName(form.FileName);
             }
 
             form.Dispose();

@@ -163,11 +163,22 @@ namespace PrivoMex
             }
         }
 
+        /// <summary>
+        /// Takes off the grid the buttons, panels and labels an item placed over its cells; the
+        /// grid's scroll bars and editing control stay.
+        /// </summary>
+        public static void RemoveOverlays(DataGridView dg)
+        {
+            foreach (Control c in new ArrayList(dg.Controls))
+                if (!(c is ScrollBar) && !(c is IDataGridViewEditingControl))
+                    dg.Controls.Remove(c);
+        }
+
         public override void AddProperties(DataGridView dg)
         {
             init = true;
             dataGridView = dg;
-            dataGridView.Controls.Clear();
+            RemoveOverlays(dataGridView);
             dataGridView.Rows.Clear();
             // Rows 0 to 6 are fixed here; items add theirs from row 7.
             dataGridView.Rows.Add(new object[] { "Name", Name });

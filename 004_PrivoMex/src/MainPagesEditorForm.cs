@@ -39,6 +39,7 @@ namespace PrivoMex
         private Point dragStart;
         private Item dragItem;
         private bool filling;
+        private System.ComponentModel.IContainer components;
 
         public MainPagesEditorForm(string fn, CtrlConf.MenuItemDataTable menuTab, CtrlConf.RegisterDataTable regTab,
             ArrayList regList, CtrlConf.LanguagesDataTable ln, int lang)
@@ -66,10 +67,57 @@ namespace PrivoMex
             mainData = new CtrlMain();
             if (File.Exists(filename))
                 mainData.ReadXml(filename);
-            mainData.AcceptChanges();
             useTables(mainData);
             if (mainData.HMI.Count > 0)
                 showHMI(mainData.HMI[0]);
+            mainData.AcceptChanges();
+        }
+
+        /// <summary>
+        /// Each main page of the file as the display shows it. The item tables of a main pages
+        /// editor that is open meanwhile are given back to it.
+        /// </summary>
+        public static Bitmap[] DrawPages(string fn, CtrlConf.MenuItemDataTable menuTab, CtrlConf.RegisterDataTable regTab,
+            ArrayList regList, CtrlConf.LanguagesDataTable ln)
+        {
+            CtrlMain open = MainItem.MainItemTable.DataSet as CtrlMain;
+            MainPagesEditorForm f = new MainPagesEditorForm(fn, menuTab, regTab, regList, ln, 0);
+            ArrayList pages = new ArrayList();
+            if (!f.IsDisposed && f.hmi != null)
+            {
+                CtrlMain.HMIRow hr = f.mainData.HMI[0];
+                for (int i = 0; i < f.hmi.PagesCount; i++)
+                {
+                    f.hmi.CurrentPageIndex = (byte)i;
+                    MainPage page = f.hmi.CurrentPage;
+                    Bitmap b = new Bitmap(hr.Width, hr.Height);
+                    Graphics g = Graphics.FromImage(b);
+                    g.Clear(page.BackColor);
+                    foreach (Item item in page.Items)
+                        item.Paint(g);
+                    g.Dispose();
+                    pages.Add(b);
+                }
+            }
+            f.Dispose();
+            if (open != null)
+                useTables(open);
+            return (Bitmap[])pages.ToArray(typeof(Bitmap));
+        }
+
+        /// <summary>
+        /// True when the main pages hold changes not yet written to the file.
+        /// </summary>
+        public bool Modified
+        {
+            get { return mainData != null && mainData.HasChanges(); }
+        }
+
+        public void Save()
+        {
+            dataGridViewProperties.EndEdit();
+            mainData.WriteXml(filename);
+            mainData.AcceptChanges();
         }
 
         // The item classes work on the tables of the DataSet being edited.
@@ -109,7 +157,13 @@ namespace PrivoMex
             hmi = new HMI_MainPages(hr, menuTable, registersTable, registersList, treeViewElements.Nodes, this, treeViewElements);
             placeHMI();
             hmi.SetupMainPages();
+            comboBoxSize.Items.Clear();
+            comboBoxSize.Items.Add(hr.Width + "x" + hr.Height);
+            comboBoxSize.SelectedIndex = 0;
             comboBoxSize.Enabled = false;
+            treeViewElements.ExpandAll();
+            if (hmi.CurrentPage != null)
+                treeViewElements.SelectedNode = hmi.CurrentPage.Node;
         }
 
         private void placeHMI()
@@ -232,12 +286,15 @@ namespace PrivoMex
         {
             MainPage page = (MainPage)sender;
             page.Focus();
-            dragItem = page.ItemAt(e.X, e.Y);
+            Item hit = page.ItemAt(e.X, e.Y);
+            // A second click on a selected item picks the element of it under the mouse.
+            StaticItem sub = hit is MainItem && hit == page.SelectedItem ? ((MainItem)hit).GetSubSelected(e.X, e.Y) : null;
+            dragItem = hit;
             dragStart = e.Location;
-            page.SelectedItem = dragItem;
-            if (dragItem != null)
-                treeViewElements.SelectedNode = dragItem.Node;
-            showProperties(dragItem);
+            page.SelectedItem = hit;
+            if (hit != null)
+                treeViewElements.SelectedNode = sub != null ? sub.Node : hit.Node;
+            showProperties(sub != null ? sub : hit);
         }
 
         private void page_MouseMove(object sender, MouseEventArgs e)
@@ -253,7 +310,7 @@ namespace PrivoMex
         private void page_MouseUp(object sender, MouseEventArgs e)
         {
             if (dragItem != null)
-                showProperties(dragItem);
+                showProperties(dataGridViewProperties.Tag as Item);
             dragItem = null;
         }
 
@@ -261,7 +318,7 @@ namespace PrivoMex
         {
             filling = true;
             dataGridViewProperties.Rows.Clear();
-            dataGridViewProperties.Controls.Clear();
+            MainItem.RemoveOverlays(dataGridViewProperties);
             dataGridViewProperties.Tag = item;
             if (item != null)
                 item.AddProperties(dataGridViewProperties);
@@ -269,21 +326,28 @@ namespace PrivoMex
         }
 
         // Only the user's edits of a value reach the item: the grid also reports the cells that
-        // the item itself fills in, and an item may refill its rows while handling an edit.
+        // the item itself fills in, and an item may refill its rows while handling an edit, so
+        // it is handed the edit once the grid has finished it.
         private void dataGridViewProperties_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
             Item item = dataGridViewProperties.Tag as Item;
             if (filling || item == null || e.RowIndex < 0 || e.ColumnIndex != 1)
                 return;
-            filling = true;
-            try
+            BeginInvoke(new MethodInvoker(delegate
             {
-                item.DataGridView_CellValueChanged(sender, e);
-            }
-            finally
-            {
-                filling = false;
-            }
+                if (dataGridViewProperties.Tag != item)
+                    return;
+                filling = true;
+                try
+                {
+                    dataGridViewProperties.EndEdit();
+                    item.DataGridView_CellValueChanged(sender, e);
+                }
+                finally
+                {
+                    filling = false;
+                }
+            }));
         }
 
         private void dataGridViewProperties_ColumnWidthChanged(object sender, DataGridViewColumnEventArgs e)
@@ -308,6 +372,29 @@ namespace PrivoMex
                 hmi.CurrentPage.SelectedItem = (Item)tag[0];
                 showProperties((Item)tag[0]);
             }
+            else if (hmi.CurrentPage != null && tag[0] is StaticItem)
+            {
+                // an element of a static group: the group stays selected on the page
+                foreach (Item i in hmi.CurrentPage.Items)
+                    if (i is StaticGroup && ((StaticGroup)i).StaticElements.Contains(tag[0]))
+                        hmi.CurrentPage.SelectedItem = i;
+                showProperties((Item)tag[0]);
+            }
+        }
+
+        // A choice from a list takes effect at once, not when the cell is left.
+        private void dataGridViewProperties_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
+        {
+            ComboBox cb = e.Control as ComboBox;
+            if (cb == null)
+                return;
+            cb.SelectionChangeCommitted -= comboBox_SelectionChangeCommitted;
+            cb.SelectionChangeCommitted += comboBox_SelectionChangeCommitted;
+        }
+
+        private void comboBox_SelectionChangeCommitted(object sender, EventArgs e)
+        {
+            dataGridViewProperties.CommitEdit(DataGridViewDataErrorContexts.Commit);
         }
 
         private void listViewItems_ItemDrag(object sender, ItemDragEventArgs e)
@@ -328,13 +415,19 @@ namespace PrivoMex
 
         private void save_Click(object sender, EventArgs e)
         {
-            mainData.WriteXml(filename);
-            mainData.AcceptChanges();
+            Save();
         }
 
         private void close_Click(object sender, EventArgs e)
         {
             Close();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components != null)
+                components.Dispose();
+            base.Dispose(disposing);
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)
@@ -356,6 +449,7 @@ namespace PrivoMex
 
         private void InitializeComponent()
         {
+            components = new System.ComponentModel.Container();
             MenuStrip menu = new MenuStrip();
             ToolStripMenuItem file = new ToolStripMenuItem("File");
             file.DropDownItems.Add("Save", null, save_Click);
@@ -391,6 +485,7 @@ namespace PrivoMex
             dataGridViewProperties.Columns[1].HeaderText = "Value";
             dataGridViewProperties.Columns[1].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
             dataGridViewProperties.CellValueChanged += dataGridViewProperties_CellValueChanged;
+            dataGridViewProperties.EditingControlShowing += dataGridViewProperties_EditingControlShowing;
             dataGridViewProperties.ColumnWidthChanged += dataGridViewProperties_ColumnWidthChanged;
             right.Controls.Add(dataGridViewProperties);
             right.Controls.Add(listViewItems);
@@ -403,6 +498,11 @@ namespace PrivoMex
             Controls.Add(treeViewElements);
             Controls.Add(menu);
             MainMenuStrip = menu;
+            // animations move on when the page is drawn again
+            Timer timer = new Timer(components);
+            timer.Interval = 100;
+            timer.Tick += delegate { if (hmi != null && hmi.CurrentPage != null) hmi.CurrentPage.Invalidate(); };
+            timer.Start();
             ClientSize = new Size(1100, 620);
             Text = "Main Pages Editor";
             StartPosition = FormStartPosition.CenterParent;
