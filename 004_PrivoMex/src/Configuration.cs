@@ -278,6 +278,7 @@ namespace PrivoMex
             CollisionDetection = sc.CollisionDetection;
             ZoomOnScroll = sc.ZoomOnScroll;
             ShowVirtualConnection = sc.ShowVirtualConnection;
+            SnapRegisters = sc.SnapRegisters;
             CopyDescriptions = sc.CopyDescriptions;
             EmulateIO = sc.EmulateIO;
             OpenTestLog = sc.OpenTestLog;
@@ -344,6 +345,7 @@ namespace PrivoMex
             sc.CollisionDetection = CollisionDetection;
             sc.ZoomOnScroll = ZoomOnScroll;
             sc.ShowVirtualConnection = ShowVirtualConnection;
+            sc.SnapRegisters = SnapRegisters;
             sc.CopyDescriptions = CopyDescriptions;
             sc.EmulateIO = EmulateIO;
             sc.OpenTestLog = OpenTestLog;

@@ -161,6 +161,7 @@ namespace PrivoMex
         public bool CollisionDetection;
         public bool ZoomOnScroll;
         public bool ShowVirtualConnection;
+        public bool SnapRegisters;
         public bool CopyDescriptions;
         public bool EmulateIO;
         public bool OpenTestLog;

@@ -1,0 +1,78 @@
+using System;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace PrivoMex
+{
+    /// <summary>
+    /// View > Settings: the editor's switches (Configuration), saved in Privomex.cnf.
+    /// </summary>
+    public class SettingsForm : Form
+    {
+        private static string[] switches = { "ShowConnectionPriority", "ShowVirtualConnection", "SnapRegisters", "CopyDescriptions",
+            "CollisionDetection", "ZoomOnScroll", "OpenTestLog", "EmulateIO", "Restore", "CMDcompilation", "CodeOptimalization" };
+        private static string[] texts = { "Show connections priority", "Show virtual connections", "Snap variables to blocks",
+            "Copy descriptions", "Collision detection", "Zoom on scroll (else on Ctrl+scroll)", "Open the test log with the in-target test",
+            "Emulate IO in Test Mode", "Restore variables after Do It All", "CMD compilation (Win8 troubleshooting)", "Code optimalization" };
+
+        private CheckBox[] boxes = new CheckBox[switches.Length];
+
+        public SettingsForm()
+        {
+            Text = "Settings";
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            StartPosition = FormStartPosition.CenterParent;
+            for (int i = 0; i < switches.Length; i++)
+            {
+                boxes[i] = new CheckBox();
+                boxes[i].Text = texts[i];
+                boxes[i].Checked = (bool)field(i).GetValue(null);
+                boxes[i].AutoSize = true;
+                boxes[i].Location = new Point(12, 12 + i * 24);
+                Controls.Add(boxes[i]);
+            }
+            Button ok = new Button();
+            ok.Text = "OK";
+            ok.Location = new Point(120, 20 + switches.Length * 24);
+            ok.Click += ok_Click;
+            Button cancel = new Button();
+            cancel.Text = "Cancel";
+            cancel.DialogResult = DialogResult.Cancel;
+            cancel.Location = new Point(205, 20 + switches.Length * 24);
+            Controls.Add(ok);
+            Controls.Add(cancel);
+            AcceptButton = ok;
+            CancelButton = cancel;
+            ClientSize = new Size(300, 55 + switches.Length * 24);
+        }
+
+        private static FieldInfo field(int i)
+        {
+            return typeof(Configuration).GetField(switches[i], BindingFlags.Public | BindingFlags.Static);
+        }
+
+        /// <summary>
+        /// Sets the switches as checked and writes Privomex.cnf.
+        /// </summary>
+        public void Apply()
+        {
+            for (int i = 0; i < switches.Length; i++)
+                field(i).SetValue(null, boxes[i].Checked);
+            Configuration.WriteConfiguration();
+        }
+
+        private void ok_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                Apply();
+                DialogResult = DialogResult.OK;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+    }
+}
