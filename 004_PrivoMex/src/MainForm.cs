@@ -6,6 +6,7 @@ namespace PrivoMex {
     using System.Drawing;
     using System.Drawing.Drawing2D;
     using System.IO;
+    using System.Net;
     using System.Runtime.Serialization.Formatters.Binary;
     using System.Windows.Forms;
     using PrivoMex.XML;
@@ -229,7 +230,7 @@ namespace PrivoMex {
             clipboard = new MCclipboard(this);
             DShowMessageBox = new ShowMessageBoxHandler(showMessageBox);
             DUpdateTestLogGraphForm = new UpdateTestLogHandler(updateTestLog);
-            menuItemLang.Text = Configuration.Language == 1 ? "PL" : "EN";
+            showLanguage();
             panelMain.BackColor = Configuration.PanelColor;
             SetMode(Mode.Edit);
         }
@@ -306,7 +307,7 @@ namespace PrivoMex {
         public void MainForm_Closing(object sender, CancelEventArgs e) {
             if (Configuration.InTest)
                 Test.Exit();
-            if (modified && project != null) {
+            if ((modified || ctrlEditor != null && !ctrlEditor.IsDisposed && ctrlEditor.Modified) && project != null) {
                 DialogResult r = MessageBox.Show(this, "Save changes to " + project.Name + "?", "Privomex",
                     MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
                 if (r == DialogResult.Cancel) {
@@ -488,9 +489,14 @@ namespace PrivoMex {
         /// Writes the project to its file, or to a file chosen now when saveAs or not saved yet.
         /// </summary>
         public bool SaveProject(string fileName) {
+            string old = Project.ProjectFolder;
+            if (ctrlEditor != null && !ctrlEditor.IsDisposed)
+                ctrlEditor.SaveAll();
             projectFile = fileName;
             Project.ProjectFolder = folderOf(fileName);
             Directory.CreateDirectory(Project.ProjectFolder);
+            if (!string.IsNullOrEmpty(old) && Path.GetFullPath(old) != Path.GetFullPath(Project.ProjectFolder))
+                moveProjectFiles(old);
             project.Serialize();
             using (FileStream fs = new FileStream(fileName, FileMode.Create))
                 new BinaryFormatter().Serialize(fs, project.sproj);
@@ -517,9 +523,21 @@ namespace PrivoMex {
             }
         }
 
+        // The files kept beside the project file (HMI, BACnet objects, images) go with it to a
+        // new folder; an open HMI editor, which writes to the old one, is closed.
+        private void moveProjectFiles(string oldFolder) {
+            if (ctrlEditor != null && !ctrlEditor.IsDisposed)
+                ctrlEditor.CloseAll();
+            foreach (string f in Directory.GetFiles(oldFolder))
+                if (!f.EndsWith(".pmx", StringComparison.OrdinalIgnoreCase))
+                    File.Copy(f, Path.Combine(Project.ProjectFolder, Path.GetFileName(f)), true);
+        }
+
         private void closeProject() {
             if (Configuration.InTest)
                 Test.Stop();
+            if (ctrlEditor != null && !ctrlEditor.IsDisposed)
+                ctrlEditor.CloseAll();
             while (tabControl.TabPages.Count > 1)
                 tabControl.TabPages.RemoveAt(1);
             if (project != null)
@@ -1141,45 +1159,9 @@ namespace PrivoMex {
         /// The editor's switches, saved in Privomex.cnf.
         /// </summary>
         private void menuItemSettings_Click(object sender, EventArgs e) {
-            Form f = new Form();
-            f.Text = "Settings";
-            f.FormBorderStyle = FormBorderStyle.FixedDialog;
-            f.StartPosition = FormStartPosition.CenterParent;
-            string[] names = { "Show virtual connections", "Copy descriptions", "Open test log with the test", "Restore last project",
-                "Snap registers", "Show connections priority", "Collision detection" };
-            bool[] values = { Configuration.ShowVirtualConnection, Configuration.CopyDescriptions, Configuration.OpenTestLog,
-                Configuration.Restore, Configuration.SnapRegisters, Configuration.ShowConnectionPriority, Configuration.CollisionDetection };
-            CheckBox[] boxes = new CheckBox[names.Length];
-            for (int i = 0; i < names.Length; i++) {
-                boxes[i] = new CheckBox();
-                boxes[i].Text = names[i];
-                boxes[i].Checked = values[i];
-                boxes[i].AutoSize = true;
-                boxes[i].Location = new Point(12, 12 + i * 24);
-                f.Controls.Add(boxes[i]);
-            }
-            Button ok = new Button();
-            ok.Text = "OK";
-            ok.DialogResult = DialogResult.OK;
-            ok.Location = new Point(120, 20 + names.Length * 24);
-            f.Controls.Add(ok);
-            f.AcceptButton = ok;
-            f.ClientSize = new Size(240, 55 + names.Length * 24);
-            if (f.ShowDialog(this) == DialogResult.OK) {
-                Configuration.ShowVirtualConnection = boxes[0].Checked;
-                Configuration.CopyDescriptions = boxes[1].Checked;
-                Configuration.OpenTestLog = boxes[2].Checked;
-                Configuration.Restore = boxes[3].Checked;
-                Configuration.SnapRegisters = boxes[4].Checked;
-                Configuration.ShowConnectionPriority = boxes[5].Checked;
-                Configuration.CollisionDetection = boxes[6].Checked;
-                try {
-                    Configuration.WriteConfiguration();
-                } catch (Exception ex) {
-                    MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                }
+            SettingsForm f = new SettingsForm();
+            if (f.ShowDialog(this) == DialogResult.OK)
                 panelMain.Invalidate();
-            }
             f.Dispose();
         }
 
@@ -1343,17 +1325,19 @@ namespace PrivoMex {
         }
 
         private void startTool(string exe, string args, bool wait) {
-            string path = Configuration.Path + exe;
+            string folder = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
+            string path = Path.Combine(folder, exe);
             if (!File.Exists(path)) {
-                MessageBox.Show(this, exe + " is not in " + Configuration.Path, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(this, exe + " is not in " + folder, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            ProcessStartInfo psi = Type.GetType("Mono.Runtime") != null
-                ? new ProcessStartInfo("mono", "\"" + path + "\" " + args) : new ProcessStartInfo(path, args);
-            psi.UseShellExecute = false;
-            Process p = Process.Start(psi);
-            if (wait)
-                p.WaitForExit();
+            try {
+                Process p = Process.Start(path, args);
+                if (wait)
+                    p.WaitForExit();
+            } catch (Exception ex) {
+                MessageBox.Show(this, ex.Message + "\r\nCan't start " + path, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         // 001 takes the project folder, then "1" for variables and HMI only, then "1" to restore
@@ -1428,28 +1412,13 @@ namespace PrivoMex {
         }
 
         /// <summary>
-        /// The project's BACnet objects (BACnetConf.xml) in a table; closing writes them and
-        /// their binary form.
+        /// The project's BACnet objects (BACnetConf.xml); OK writes them and their binary form.
         /// </summary>
         private void menuItemVarsEditor_Click(object sender, EventArgs e) {
             if (project == null)
                 return;
-            string fn = Project.ProjectFolder + "BACnetConf.xml";
-            BACnetConf conf = new BACnetConf();
-            if (File.Exists(fn))
-                conf.ReadXml(fn);
-            Form f = new Form();
-            f.Text = "BACnet Objects Editor";
-            f.ClientSize = new Size(800, 400);
-            f.StartPosition = FormStartPosition.CenterParent;
-            DataGridView g = new DataGridView();
-            g.Dock = DockStyle.Fill;
-            g.DataSource = conf.Variable;
-            f.Controls.Add(g);
+            BACnetObjectsForm f = new BACnetObjectsForm(Project.ProjectFolder, GetRegistersList());
             f.ShowDialog(this);
-            g.EndEdit();
-            conf.WriteXml(fn);
-            BACnetVars.WriteVariables(fn, Project.ProjectFolder + "bacnetconf.bin");
             f.Dispose();
         }
 
@@ -1458,45 +1427,20 @@ namespace PrivoMex {
         }
 
         /// <summary>
-        /// The HMI menu of the project as the device's two-line display shows it.
+        /// The project's HMI as the device shows it: the menu on its two-line display and the
+        /// main pages.
         /// </summary>
         private void menuItemVirtualCtrl_Click(object sender, EventArgs e) {
             if (project == null)
                 return;
+            string fn = Project.ProjectFolder + "CtrlConf.xml";
             CtrlConf conf = new CtrlConf();
-            try {
-                conf.ReadXml(Project.ProjectFolder + "CtrlConf.xml");
-            } catch (Exception) {
-                conf.ReadXml(Configuration.Path + "CtrlConf.xml");
-            }
-            ArrayList names = new ArrayList();
-            foreach (CtrlConf.MenuItemRow r in conf.MenuItem)
-                if (r.Type != "ROOT")
-                    names.Add(r.IsName1Null() ? "" : r.Name1);
-            Form f = new Form();
-            f.Text = "Virtual HMI";
-            f.FormBorderStyle = FormBorderStyle.FixedDialog;
-            f.StartPosition = FormStartPosition.CenterParent;
-            LCD2x16 lcd = new LCD2x16();
-            lcd.Location = new Point(10, 10);
-            f.Controls.Add(lcd);
-            int line = 0;
-            Action show = delegate {
-                lcd.Line1 = names.Count > line ? (string)names[line] : project.Name;
-                lcd.Line2 = names.Count > line + 1 ? (string)names[line + 1] : "";
-            };
-            Button down = new Button();
-            down.Text = "v";
-            down.Location = new Point(10, lcd.Bottom + 8);
-            down.Click += delegate { if (line + 1 < names.Count) line++; show(); };
-            Button up = new Button();
-            up.Text = "^";
-            up.Location = new Point(95, lcd.Bottom + 8);
-            up.Click += delegate { if (line > 0) line--; show(); };
-            f.Controls.Add(down);
-            f.Controls.Add(up);
-            f.ClientSize = new Size(lcd.Width + 20, lcd.Bottom + 40);
-            show();
+            conf.ReadXml(File.Exists(fn) ? fn : Configuration.Path + "CtrlConf.xml");
+            ArrayList regs = GetRegistersList();
+            Bitmap[] pages = null;
+            if (File.Exists(Project.ProjectFolder + "MainPages.xml"))
+                pages = MainPagesEditorForm.DrawPages(Project.ProjectFolder + "MainPages.xml", conf.MenuItem, conf.Register, regs, conf.Languages);
+            VirtualHMIForm f = new VirtualHMIForm(conf, regs, project.Hmi == 2 ? 8 : 16, pages);
             f.ShowDialog(this);
             f.Dispose();
         }
@@ -1551,9 +1495,10 @@ namespace PrivoMex {
         #region Help and language menus
 
         private void openDocument(string name) {
-            string path = Configuration.Path + name;
+            string folder = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
+            string path = Path.Combine(folder, name);
             if (!File.Exists(path)) {
-                MessageBox.Show(this, name + " is missing from " + Configuration.Path, "Help", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(this, name + " is missing from " + folder, "Help", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
             try {
@@ -1579,11 +1524,74 @@ namespace PrivoMex {
             openDocument("Ethernet_in_ELP_controllers.pdf");
         }
 
+        /// <summary>
+        /// Reads the newest version from the update address (UpdateUrl in PrivoMex.exe.config):
+        /// its first line that is not a # comment, then a line telling where to get it. Null
+        /// when it can't be read; error then says why.
+        /// </summary>
+        public static string[] ReadNewestVersion(out string error) {
+            error = null;
+            string url = System.Configuration.ConfigurationManager.AppSettings["UpdateUrl"];
+            try {
+                WebRequest rq = WebRequest.Create(url);
+                rq.Timeout = 5000;
+                ArrayList lines = new ArrayList();
+                using (WebResponse rs = rq.GetResponse())
+                using (StreamReader sr = new StreamReader(rs.GetResponseStream())) {
+                    string l;
+                    while ((l = sr.ReadLine()) != null)
+                        if (l.Trim() != "" && !l.StartsWith("#"))
+                            lines.Add(l.Trim());
+                }
+                new Version((string)lines[0]);
+                return new string[] { (string)lines[0], lines.Count > 1 ? (string)lines[1] : url };
+            } catch (Exception ex) {
+                error = "Can't read the newest version from " + url + ":\r\n" + ex.Message;
+                return null;
+            }
+        }
+
+        // Tells of a newer version; quiet leaves out the other answers. A check that got an
+        // answer is the last version check.
+        private void showNewestVersion(string[] newest, string error, bool quiet) {
+            Version mine = typeof(MainForm).Assembly.GetName().Version;
+            string text = error;
+            if (newest != null) {
+                Configuration.lastVersionCheck = DateTime.Now;
+                try { Configuration.WriteConfiguration(); } catch (Exception) { }
+                if (new Version(newest[0]) > mine)
+                    text = "Privomex " + newest[0] + " is out (this is " + mine + ").\r\n" + newest[1];
+                else if (!quiet)
+                    text = "Privomex " + mine + " is the newest version.";
+                else
+                    return;
+            } else if (quiet)
+                return;
+            MessageBox.Show(this, text, "Check for update", MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
+
         private void menuItemCheckNewVersion_Click(object sender, EventArgs e) {
-            Configuration.lastVersionCheck = DateTime.Now;
-            try { Configuration.WriteConfiguration(); } catch (Exception) { }
-            MessageBox.Show(this, "Privomex " + Application.ProductVersion + "\r\nNo update source is set up.", "Check for update",
-                MessageBoxButtons.OK, MessageBoxIcon.Information);
+            string error;
+            Cursor = Cursors.WaitCursor;
+            string[] newest = ReadNewestVersion(out error);
+            Cursor = Cursors.Default;
+            showNewestVersion(newest, error, false);
+        }
+
+        // Once a day the newest version is looked up on the way in.
+        protected override void OnShown(EventArgs e) {
+            base.OnShown(e);
+            if (Configuration.lastVersionCheck.Date >= DateTime.Now.Date)
+                return;
+            new System.Threading.Thread(delegate () {
+                string error;
+                string[] newest = ReadNewestVersion(out error);
+                try {
+                    BeginInvoke(new MethodInvoker(delegate { showNewestVersion(newest, error, true); }));
+                } catch (InvalidOperationException) {
+                    // closed meanwhile
+                }
+            }) { IsBackground = true }.Start();
         }
 
         private void menuItemAbout_Click(object sender, EventArgs e) {
@@ -1593,8 +1601,14 @@ namespace PrivoMex {
 
         private void setLanguage(byte l) {
             Configuration.Language = l;
-            menuItemLang.Text = l == 1 ? "PL" : "EN";
+            showLanguage();
             try { Configuration.WriteConfiguration(); } catch (Exception) { }
+        }
+
+        private void showLanguage() {
+            menuItemLang.Text = Configuration.Language == 1 ? "PL" : "EN";
+            menuItemEN.Checked = Configuration.Language != 1;
+            menuItemPL.Checked = Configuration.Language == 1;
         }
 
         private void menuItemEN_Click(object sender, EventArgs e) {
