@@ -108,7 +108,7 @@ namespace MacroNavigator
 			// kill previous thread
 			Kill();
 			// start new thread
-			return StartCommThread(mainForm,addDeviceDelegate,addObjectDelegate,removeObjectDelegate,showMessageBox,updateStatus,removeFromTasksList,addToTasksList);
+			return StartCommThread(mainForm,addDeviceDelegate,addObjectDelegate,removeObjectDelegate,showMessageBox,updateStatus,addToTasksList,removeFromTasksList);
 			} // RestartThread
 
 			// kill thread
@@ -184,7 +184,7 @@ namespace MacroNavigator
 			} // IsRegisteredObject
 
 			// write device / object properties           val[0]=value - refresh property value in priority array (checked after writing)
-		public static void SetProperties(bool device_obj, object obj, BACNET_PROPERTY_ID prop_id, object[] val)
+		public static void SetProperties(bool device_obj, object obj, BACNET_PROPERTY_ID prop_id, params object[] val)
 			{
 			// A job row holds the device/object flag, the target, the property ID, the values and
 			// a retry counter as a byte that starts at 0. setProperies relies on this order of
