@@ -1,0 +1,19 @@
+using System;
+using System.Windows.Forms;
+
+namespace MacroNavigator
+{
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main(string[] args)
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new MainForm(Application.StartupPath + "\\Communication.cnf"));
+        }
+    }
+}
