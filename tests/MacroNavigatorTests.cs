@@ -1,0 +1,127 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using BACnet;
+using Communication;
+using MacroNavigator;
+using NUnit.Framework;
+
+namespace Tests
+{
+    /// <summary>
+    /// MacroNavigator's window with its CommThread against the device stand-in's BACnet side on
+    /// loopback, read from a Communication.cnf as the program reads its own.
+    /// </summary>
+    [TestFixture, NonParallelizable]
+    public class MacroNavigatorTests
+    {
+        const int BACnetPort = 47793;
+        Process simulator;
+        string file;
+        MainForm form;
+        TreeView tree;
+
+        [SetUp]
+        public void SetUp()
+        {
+            simulator = Process.Start(new ProcessStartInfo("mono", "DeviceSimulator.exe --ip 127.0.0.2 --port 47794 --bacnet-port " + BACnetPort)
+            {
+                WorkingDirectory = TestContext.CurrentContext.TestDirectory,
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
+            simulator.StandardOutput.ReadLine();
+            file = Path.GetTempFileName();
+            Configuration.Current = new CurrentConfiguration();
+            Configuration.Current.ComMode = ComModeType.BACnet;
+            Configuration.Current.localAddr = "127.0.0.1";
+            Configuration.Current.BACnetPort = BACnetPort;
+            Configuration.Current.BACnetTimeout = 300;
+            Configuration.Current.BroadcastIPs = new string[] { "127.0.0.2" };
+            Configuration.writeConfiguration(file);
+            Configuration.Current = new CurrentConfiguration();
+            BACnetDevice.Clear();
+
+            form = new MainForm(file);
+            tree = Field<TreeView>(form, "treeView");
+            form.Show();
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            form.Close();
+            simulator.Kill();
+            simulator.WaitForExit();
+            File.Delete(file);
+        }
+
+        static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        /// <summary>Lets the form take CommThread's calls until done holds, for 20 s at most.</summary>
+        static bool Until(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(20);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return done();
+        }
+
+        TreeNode Node(TreeNodeCollection nodes, string text)
+        {
+            foreach (TreeNode n in nodes)
+                if (n.Text == text)
+                    return n;
+            return null;
+        }
+
+        /// <summary>The controller's node, selected once the scan has listed both devices.</summary>
+        TreeNode SelectController()
+        {
+            Assert.IsTrue(Until(() => Node(tree.Nodes, "Net 0") != null && Node(tree.Nodes, "Net 2") != null &&
+                Node(tree.Nodes["net0"].Nodes, "ELP11-SIM [1001]") != null && Node(tree.Nodes["net2"].Nodes, "ELP11-SIM-IO [2001]") != null));
+            tree.SelectedNode = Node(tree.Nodes["net0"].Nodes, "ELP11-SIM [1001]");
+            return tree.SelectedNode;
+        }
+
+        [Test]
+        public void ScanListsTheDevicesByNetAndTheSelectedDevicesObjects()
+        {
+            TreeNode controller = SelectController();
+            Assert.IsTrue(Until(() => controller.Nodes.Count == 7 && controller.Nodes[6].Text == "program 1: Application"));
+            Assert.AreEqual("binary-input 1: Input 1 = False", controller.Nodes[0].Text);
+            Assert.AreEqual("analog-input 1: Temperature = 21.5", controller.Nodes[3].Text);
+        }
+
+        [Test]
+        public void APresentValueAppliedInTheBinaryInputsPropertiesIsWrittenAndReadBack()
+        {
+            TreeNode controller = SelectController();
+            Assert.IsTrue(Until(() => Node(controller.Nodes, "binary-input 1: Input 1 = False") != null));
+            tree.SelectedNode = Node(controller.Nodes, "binary-input 1: Input 1 = False");
+            BACnetBI bi = (BACnetBI)tree.SelectedNode.Tag;
+            typeof(MainForm).GetMethod("treeView_DoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, null });
+            Assert.IsTrue(CommThread.IsRegisteredObject(bi));
+            BIpropertiesForm properties = (BIpropertiesForm)form.OwnedForms[0];
+
+            Field<ComboBox>(properties, "comboBoxPresentValue").SelectedIndex = 1;
+            Field<Button>(properties, "buttonApply").PerformClick();
+            ListView tasks = Field<ListView>(form, "listViewTasks");
+            Assert.AreEqual(1, tasks.Items.Count);
+            Assert.IsTrue(Until(() => tasks.Items.Count == 0 && bi.data.Present_Value));
+            Assert.IsTrue(Until(() => Field<ComboBox>(properties, "comboBoxPresentValue").Text == "ON"));
+
+            // Closed, the window is taken off CommThread's refresh list.
+            properties.Close();
+            Assert.IsTrue(Until(() => !CommThread.IsRegisteredObject(bi)));
+        }
+    }
+}
