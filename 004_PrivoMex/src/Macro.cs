@@ -98,18 +98,21 @@ namespace PrivoMex
             Hashtable inputs = new Hashtable();
             Hashtable outputs = new Hashtable();
             ArrayList outerLinks = new ArrayList();
+            // The links inside the selection move first, so that the new links to the device's
+            // pins take priorities above theirs.
             foreach (Link l in new ArrayList(parent.ConnectionsList))
-            {
-                bool fromIn = sel.Contains(l.from.ParentObject);
-                bool toIn = sel.Contains(l.to.ParentObject);
-                if (fromIn && toIn)
+                if (sel.Contains(l.from.ParentObject) && sel.Contains(l.to.ParentObject))
                 {
                     parent.ConnectionsList.Remove(l);
                     l.ParentMacro = this;
                     l.Translate(off.X, off.Y);
                     ConnectionsList.Add(l);
                 }
-                else if (fromIn || toIn)
+            foreach (Link l in new ArrayList(parent.ConnectionsList))
+            {
+                bool fromIn = sel.Contains(l.from.ParentObject);
+                bool toIn = sel.Contains(l.to.ParentObject);
+                if (fromIn || toIn)
                 {
                     IOPin outer = fromIn ? l.to : l.from;
                     IOPin inner = fromIn ? l.from : l.to;
@@ -565,9 +568,8 @@ namespace PrivoMex
                         (ConnectionsList.Contains(l) ? inner : outer).Add(l);
                     ArrayList sources = side == I_list ? outer : inner;
                     ArrayList targets = side == I_list ? inner : outer;
-                    foreach (Link t in targets)
-                        foreach (Link s in sources)
-                            parent.ConnectionsList.Add(new Link(s.from, t.to, parent, t.Priority));
+                    // The old links go first: deleting a link clears its target's name, which
+                    // the joined link has to pass on again.
                     foreach (Link l in inner)
                     {
                         l.Delete();
@@ -578,6 +580,9 @@ namespace PrivoMex
                         l.Delete();
                         parent.ConnectionsList.Remove(l);
                     }
+                    foreach (Link t in targets)
+                        foreach (Link s in sources)
+                            parent.ConnectionsList.Add(new Link(s.from, t.to, parent, t.Priority));
                 }
             parent.Objects.Remove(this);
             Common.RemoveName(Name);

@@ -237,6 +237,7 @@ namespace PrivoMex
                         }
                         Macro newdev = new Macro(dev.Name, dev.Description, (Macro)op.Parent, ((Macro)op.Parent).mainForm);                        
                         newdev.RealWidth = dev.RealWidth;
+                        newdev.ObjType = dev.ObjType;
                         // The device is recreated as a new instance, so every entry in the history
                         // that refers to the old one is redirected. Without this, later undo or
                         // redo steps would act on a dropped object.
@@ -396,6 +397,7 @@ namespace PrivoMex
                         }
                         Macro newdev = new Macro(dev.Name, dev.Description, (Macro)op.Parent, ((Macro)op.Parent).mainForm);                        
                         newdev.RealWidth = dev.RealWidth;
+                        newdev.ObjType = dev.ObjType;
                         foreach (Operation o10 in operationList)
                         {
                             if (o10.Obj == (object)dev)
