@@ -214,6 +214,8 @@ namespace PrivoMex {
         private bool moved;
         private CtrlEditorForm ctrlEditor;
         private VariableLogGraphForm testLog;
+        private MenuItem menuItemAddToLib;
+        private MenuItem cmenuItemAddToLib;
 
         public MainForm() {
             InitializeComponent();
@@ -231,6 +233,12 @@ namespace PrivoMex {
             DUpdateTestLogGraphForm = new UpdateTestLogHandler(updateTestLog);
             menuItemLang.Text = Configuration.Language == 1 ? "PL" : "EN";
             panelMain.BackColor = Configuration.PanelColor;
+            // Project.AddToLibrary has no item in the designer's menus: it joins the device
+            // commands in both.
+            menuItemAddToLib = new MenuItem("Add device to library", new EventHandler(menuItemAddToLib_Click));
+            menuItemCommands.MenuItems.Add(5, menuItemAddToLib);
+            cmenuItemAddToLib = new MenuItem(menuItemAddToLib.Text, new EventHandler(menuItemAddToLib_Click));
+            panelContextMenu.MenuItems.Add(10, cmenuItemAddToLib);
             SetMode(Mode.Edit);
         }
 
@@ -782,7 +790,7 @@ namespace PrivoMex {
             switch (drag) {
                 case DragMode.Objects:
                     int dx = p.X - dragStart.X, dy = p.Y - dragStart.Y;
-                    if (dx == 0 && dy == 0)
+                    if (dx == 0 && dy == 0 || Configuration.CollisionDetection && collides(dx, dy))
                         return;
                     foreach (Object o in currentMacro.SelectedList)
                         o.RealLocation = new Point(o.RealLocation.X + dx, o.RealLocation.Y + dy);
@@ -804,6 +812,18 @@ namespace PrivoMex {
                     return;
             }
             panelMain.Invalidate();
+        }
+
+        // whether moving the selection by dx, dy puts an object onto one it is not on already
+        private bool collides(int dx, int dy) {
+            foreach (Object o in currentMacro.SelectedList) {
+                Rectangle r = o.ClientRectangle;
+                r.Offset(dx, dy);
+                foreach (Object q in currentMacro.Objects)
+                    if (!q.isSelected && r.IntersectsWith(q.ClientRectangle) && !o.ClientRectangle.IntersectsWith(q.ClientRectangle))
+                        return true;
+            }
+            return false;
         }
 
         private bool movedWith(IOPin pin) {
@@ -1027,10 +1047,9 @@ namespace PrivoMex {
             if (currentMacro == null)
                 return;
             currentMacro.UnselectAll();
-            foreach (Object o in clipboard.Paste(currentMacro)) {
-                undo.Insert(currentMacro, o);
+            // Paste records each object and connection for undo itself.
+            foreach (Object o in clipboard.Paste(currentMacro))
                 select(o);
-            }
             afterEdit();
         }
 
@@ -1095,9 +1114,11 @@ namespace PrivoMex {
                 return;
             Basic b = (Basic)currentMacro.SelectedList[0];
             string src;
+            // the source made from a macro's own diagram can only be read
+            bool made = (b.ObjType == ObjectType.Macro || b.ObjType == ObjectType.Device) && ((Macro)b).Objects.Count > 0;
             if (b.ObjType == ObjectType.Alarm)
                 src = Alarm.GetSourceCode();
-            else if ((b.ObjType == ObjectType.Macro || b.ObjType == ObjectType.Device) && ((Macro)b).Objects.Count > 0)
+            else if (made)
                 src = Compiler.ParseProject(b.Name.Replace(' ', '_'), null, (Macro)b);
             else
                 src = project.GetSourceCode(b.Id);
@@ -1111,7 +1132,7 @@ namespace PrivoMex {
             t.Dock = DockStyle.Fill;
             t.Font = new Font(FontFamily.GenericMonospace, 9);
             t.Text = src;
-            t.ReadOnly = !Configuration.CodeEditEnable || b.ObjType != ObjectType.Basic && b.ObjType != ObjectType.Macro;
+            t.ReadOnly = !Configuration.CodeEditEnable || made || b.ObjType != ObjectType.Basic && b.ObjType != ObjectType.Macro;
             new SyntaxHighlighter().highlight(ref t);
             f.Controls.Add(t);
             f.ShowDialog(this);
@@ -1199,7 +1220,8 @@ namespace PrivoMex {
             menuItemCreate.Enabled = cmenuItemCreate.Enabled = p;
             menuItemConvert.Enabled = cmenuItemConvert.Enabled = menuItemConvertToMacro.Enabled = cmenuItemConvertToMacro.Enabled =
                 p && currentMacro.SelectedList.Count > 0;
-            menuItemUnconvert.Enabled = cmenuItemUnconvert.Enabled = selectedOne(ObjectType.Device) != null;
+            menuItemUnconvert.Enabled = cmenuItemUnconvert.Enabled = menuItemAddToLib.Enabled = cmenuItemAddToLib.Enabled =
+                selectedOne(ObjectType.Device) != null;
             menuItemBreakMacro.Enabled = cmenuItemBreakMacro.Enabled = selectedOne(ObjectType.Macro) != null
                 && ((Macro)selectedOne(ObjectType.Macro)).Objects.Count > 0;
             menuItemCopyDescr.Enabled = menuItemOptimalizeConnPrior.Enabled = p;
@@ -1249,6 +1271,36 @@ namespace PrivoMex {
                 d.BreakDevice();
                 afterEdit();
             }
+        }
+
+        /// <summary>
+        /// Writes the selected device as a macro into the project's library chosen in the blocks
+        /// tree, or into a new one, and shows it there.
+        /// </summary>
+        private void menuItemAddToLib_Click(object sender, EventArgs e) {
+            Macro d = (Macro)selectedOne(ObjectType.Device);
+            if (d == null)
+                return;
+            TreeNode n = blocks_tree.SelectedNode;
+            if (n != null && n.Parent != null)
+                n = n.Parent;
+            if (!isUserLibrary(n)) {
+                int c = blocks_tree.Nodes.Count;
+                menuItemNewLib_Click(sender, e);
+                if (blocks_tree.Nodes.Count == c)
+                    return;
+                n = blocks_tree.Nodes[c];
+            }
+            ObjectsLibrary.MacroRow mr;
+            try {
+                mr = (ObjectsLibrary.MacroRow)project.AddToLibrary(d, libraryIndex(n) - project.Libraries.Count + project.LibrariesPaths.Count);
+            } catch (Exception ex) {
+                MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+            n.Nodes.Add(new TreeNodeCtrl(mr, ObjectType.Macro));
+            n.Expand();
+            ProjectModify();
         }
 
         /// <summary>
@@ -1646,6 +1698,12 @@ namespace PrivoMex {
 
         private void menuItemRemoveLib_Click(object sender, EventArgs e) {
             TreeNode n = blocks_tree.SelectedNode;
+            if (project != null && n is TreeNodeCtrl && isUserLibrary(n.Parent)) {
+                // a block or macro of the project's own library
+                project.DeleteLibraryItem(((TreeNodeCtrl)n).GetData(), libraryIndex(n.Parent), ((TreeNodeCtrl)n).GetObjectType());
+                n.Remove();
+                return;
+            }
             if (project == null || !isUserLibrary(n))
                 return;
             project.DeleteLibrary(libraryIndex(n));
@@ -1701,7 +1759,7 @@ namespace PrivoMex {
             TreeNode n = blocks_tree.GetNodeAt(e.X, e.Y);
             if (n != null)
                 blocks_tree.SelectedNode = n;
-            menuItemDeleteLib.Enabled = isUserLibrary(n);
+            menuItemDeleteLib.Enabled = isUserLibrary(n) || n is TreeNodeCtrl && isUserLibrary(n.Parent);
             menuItemNewLib.Enabled = menuItemImportLib.Enabled = project != null;
         }
 
