@@ -1133,7 +1133,8 @@ namespace PrivoMex {
             t.Font = new Font(FontFamily.GenericMonospace, 9);
             t.Text = src;
             t.ReadOnly = !Configuration.CodeEditEnable || made || b.ObjType != ObjectType.Basic && b.ObjType != ObjectType.Macro;
-            new SyntaxHighlighter().highlight(ref t);
+            // colours set before the box has its window are lost under Mono
+            f.Shown += delegate { new SyntaxHighlighter().highlight(ref t); };
             f.Controls.Add(t);
             f.ShowDialog(this);
             if (!t.ReadOnly && t.Text != src)
