@@ -1306,15 +1306,17 @@ namespace PrivoMex {
         private void menuItemProject_Popup(object sender, EventArgs e) {
             bool p = project != null && !Configuration.InTest;
             foreach (MenuItem mi in menuItemProject.MenuItems)
-                mi.Enabled = p || mi == menuItemComSet || mi == menuItemCMDCompilation || mi == menuItemCodeOpt;
+                mi.Enabled = p || mi == menuItemComSet || mi == menuItemCMDCompilation || mi == menuItemCodeOpt || mi == menuItemRestore;
             menuItemCMDCompilation.Checked = Configuration.CMDcompilation;
             menuItemCodeOpt.Checked = Configuration.CodeOptimalization;
+            menuItemRestore.Checked = Configuration.Restore;
         }
 
         /// <summary>
-        /// Writes into the project folder what the existing writers make from the project: the
-        /// C source of its diagram, the alarm names, the BACnet objects, the HMI menu's
-        /// variables and the project information.
+        /// Writes into the project folder the files the uploader sends: the program (its C
+        /// source, project.c, made into project.bin by the controller's compiler), the variables'
+        /// default values, the alarm names, the HMI's variable descriptions and menu, the BACnet
+        /// objects and the project information.
         /// </summary>
         private bool compile() {
             if (project == null)
@@ -1322,17 +1324,19 @@ namespace PrivoMex {
             SetMode(Mode.Compile);
             try {
                 string f = Project.ProjectFolder;
-                ArrayList vars = project.GetRegisters();
-                File.WriteAllText(f + "project.c", Compiler.ParseProject(project.Name.Replace(' ', '_'), vars, project));
                 Common.AlarmsNames.Clear();
-                foreach (Object o in project.Objects)
-                    if (o.ObjType == ObjectType.Alarm)
-                        Common.AlarmsNames.Add(o.Name);
+                Compiler.CollectAlarms(project);
+                File.WriteAllText(f + "project.c", Compiler.ProjectSource(project));
                 Alarm.WriteAlarms(f + "alarms.bin");
+                Compiler.WriteDefaultValues(project.GetRegisters(), f + "regsdefvals.bin");
+                if (!File.Exists(f + "CtrlConf.xml"))
+                    File.Copy(Configuration.Path + "CtrlConf.xml", f + "CtrlConf.xml");
+                CtrlUpdate(true);
+                Compiler.WriteHMI(f + "CtrlConf.xml", f + "regsdescr.bin", f + "menuctrl.bin");
                 if (File.Exists(f + "BACnetConf.xml"))
                     BACnetVars.WriteVariables(f + "BACnetConf.xml", f + "bacnetconf.bin");
-                CtrlUpdate(true);
                 project.WriteInfo(f + "project.inf");
+                buildImage(f);
                 return true;
             } catch (Exception ex) {
                 MessageBox.Show(this, ex.Message, "Compile", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1342,31 +1346,62 @@ namespace PrivoMex {
             }
         }
 
+        // the program's folder (Configuration.Path without its closing backslash)
+        private static string programFolder {
+            get { return Path.GetDirectoryName(typeof(MainForm).Assembly.Location); }
+        }
+
+        /// <summary>
+        /// Runs the controller's C compiler on project.c, giving project.bin, with optimization
+        /// when Code optimalization is on; with CMD compilation it is run through the command
+        /// interpreter. Its messages are shown when it fails.
+        /// </summary>
+        private void buildImage(string f) {
+            File.Delete(f + "project.bin");
+            File.Delete(f + "project.hex");
+            string exe = Path.Combine(programFolder, "CtrlCompiler.exe");
+            string args = (Configuration.CodeOptimalization ? "-O2" : "-O0") + " -o \"" + f + "project.bin\" \"" + f + "project.c\"";
+            ProcessStartInfo psi;
+            if (!Configuration.CMDcompilation)
+                psi = new ProcessStartInfo(exe, args);
+            else if (Environment.OSVersion.Platform == PlatformID.Unix)
+                psi = new ProcessStartInfo("/bin/sh", "-c 'mono \"" + exe + "\" " + args + "'");
+            else
+                psi = new ProcessStartInfo("cmd.exe", "/c \"\"" + exe + "\" " + args + "\"");
+            psi.UseShellExecute = false;
+            psi.CreateNoWindow = true;
+            psi.RedirectStandardOutput = true;
+            psi.RedirectStandardError = true;
+            using (Process p = Process.Start(psi)) {
+                string output = p.StandardError.ReadToEnd() + p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                if (p.ExitCode != 0 || !File.Exists(f + "project.bin"))
+                    throw new Exception("Compilation failed.\n" + output);
+            }
+        }
+
         private void startTool(string exe, string args, bool wait) {
-            string path = Configuration.Path + exe;
+            string path = Path.Combine(programFolder, exe);
             if (!File.Exists(path)) {
-                MessageBox.Show(this, exe + " is not in " + Configuration.Path, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(this, exe + " is not in " + programFolder, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            ProcessStartInfo psi = Type.GetType("Mono.Runtime") != null
-                ? new ProcessStartInfo("mono", "\"" + path + "\" " + args) : new ProcessStartInfo(path, args);
-            psi.UseShellExecute = false;
-            Process p = Process.Start(psi);
+            Process p = Process.Start(path, args);
             if (wait)
                 p.WaitForExit();
         }
 
         // 001 takes the project folder, then "1" for variables and HMI only, then "1" to restore
         // the variables after the upload.
-        private void upload(bool hmiOnly, bool restore) {
+        private void upload(bool hmiOnly) {
             if (project == null)
                 return;
-            startTool("ApplicationUploader.exe", "\"" + Project.ProjectFolder + "\" " + (hmiOnly ? "1" : "0") + " " + (restore ? "1" : "0"), false);
+            startTool("ApplicationUploader.exe", "\"" + Project.ProjectFolder + "\" " + (hmiOnly ? "1" : "0") + " " + (Configuration.Restore ? "1" : "0"), false);
         }
 
         private void menuItemDoItAll_Click(object sender, EventArgs e) {
             if (compile())
-                upload(false, Configuration.Restore);
+                upload(false);
         }
 
         private void menuItemCompile_Click(object sender, EventArgs e) {
@@ -1382,15 +1417,17 @@ namespace PrivoMex {
         }
 
         private void menuItemDeploy_Click(object sender, EventArgs e) {
-            upload(false, false);
+            upload(false);
         }
 
         private void menuItemDeploySettings_Click(object sender, EventArgs e) {
-            upload(true, false);
+            upload(true);
         }
 
+        // Whether the uploads keep the variables' values: 001 reads them before and writes them
+        // back after the upload.
         private void menuItemRestore_Click(object sender, EventArgs e) {
-            upload(false, true);
+            Configuration.Restore = !Configuration.Restore;
         }
 
         private void menuItemSoftInfo_Click(object sender, EventArgs e) {

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using NUnit.Framework;
+using PrivoMex;
+using PrivoMex.XML;
+
+namespace Tests
+{
+    /// <summary>
+    /// PrivoMex's Project > Compile on a small project, and 001 uploading what it wrote.
+    /// </summary>
+    [TestFixture, NonParallelizable]
+    public class PrivoMexCompileTests
+    {
+        string dir;
+        MainForm form;
+
+        [SetUp]
+        public void SetUp()
+        {
+            dir = Path.Combine(Path.GetTempPath(), "pmcompile" + Path.GetRandomFileName()) + "/";
+            form = new MainForm();
+            Devices dv = new Devices();
+            dv.ReadXml(PrivoMex.Configuration.Path + "devices\\Devices.xml");
+            form.NewProject("Plant", "Test plant", dir, dv.device[0]);
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            form.Dispose();
+            Directory.Delete(dir, true);
+        }
+
+        TreeNode block(string name)
+        {
+            TreeView tree = (TreeView)typeof(MainForm).GetField("blocks_tree", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            foreach (TreeNode lib in tree.Nodes)
+                foreach (TreeNode n in lib.Nodes)
+                    if (n is TreeNodeCtrl && ((TreeNodeCtrl)n).GetName() == name)
+                        return n;
+            foreach (TreeNode n in tree.Nodes)
+                if (n.Text == name)
+                    return n;
+            return null;
+        }
+
+        /// <summary>Calls the form's method, closing any message box it shows; returns their texts.</summary>
+        List<string> call(string method)
+        {
+            List<string> messages = new List<string>();
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (Form open in Application.OpenForms)
+                {
+                    FieldInfo text = open.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                    if (text != null && open.Visible)
+                    {
+                        messages.Add((string)text.GetValue(open));
+                        open.DialogResult = DialogResult.OK;
+                        break;
+                    }
+                }
+            };
+            timer.Start();
+            typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+            timer.Stop();
+            return messages;
+        }
+
+        [Test]
+        public void CompiledProjectIsUploadedByTheUploader()
+        {
+            Basic add = (Basic)form.PlaceBlock(block("ADD"), new Point(200, 100));
+            Variable v = (Variable)form.PlaceBlock(block("Analog Variable"), new Point(20, 100));
+            form.PlaceBlock(block("Alarm"), new Point(200, 300));
+            ((VarValue)v.Regs[0]).DefVal = 0x12345678;
+            Macro p = MainForm.project;
+            Link l = new Link((IOPin)((VarValue)v.Regs[0]).O_list[0], (IOPin)add.I_list[0], p, 1);
+            l.Update();
+            p.ConnectionsList.Add(l);
+
+            CollectionAssert.IsEmpty(call("compile"));
+
+            string c = File.ReadAllText(dir + "project.c");
+            StringAssert.Contains("void ADD(API_Analog in1", c);
+            StringAssert.Contains("void Plant(", c);
+            StringAssert.Contains("\tALARM(", c);
+            CollectionAssert.AreEqual(File.ReadAllBytes(dir + "project.c"), File.ReadAllBytes(dir + "project.bin"));
+            // one variable: count, pointer, then its default as the registers hold it
+            byte[] defs = File.ReadAllBytes(dir + "regsdefvals.bin");
+            CollectionAssert.AreEqual(new byte[] { 1, 0, 0, 0, 0x56, 0x78, 0x12, 0x34 }, new ArraySegment<byte>(defs, 0, 8));
+            // one variable, its address 0, its name after the numbers
+            byte[] descr = File.ReadAllBytes(dir + "regsdescr.bin");
+            CollectionAssert.AreEqual(new byte[] { 1, 0, 0, 0, 0, 0 }, new ArraySegment<byte>(descr, 0, 6));
+            Assert.AreEqual(v.Name, System.Text.Encoding.ASCII.GetString(descr, 4 + 19, v.Name.Length));
+            Assert.AreEqual("ELP11R32", File.ReadAllLines(dir + "project.inf")[0]);
+
+            DeviceSimulator.Device device = new DeviceSimulator.Device("ELP11R32", "Plant", 1, "");
+            DeviceSimulator.Links links = ToolForms.StartDevice(device);
+            try
+            {
+                using (var uploader = new ApplicationUploader.MainForm(null))
+                {
+                    ((TextBox)typeof(ApplicationUploader.MainForm).GetField("textBoxPath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(uploader)).Text = dir;
+                    CollectionAssert.AreEqual(new[] { "Software upload finished." }, ToolForms.Run(uploader, "download", DialogResult.OK));
+                }
+            }
+            finally
+            {
+                links.Close();
+            }
+            CollectionAssert.AreEqual(File.ReadAllBytes(dir + "project.bin"), device.Files[0].ToArray());
+            CollectionAssert.AreEqual(defs, device.Files[2].ToArray());
+            CollectionAssert.AreEqual(File.ReadAllBytes(dir + "menuctrl.bin"), device.Files[7].ToArray());
+        }
+    }
+}
