@@ -49,8 +49,10 @@ namespace PrivoMex
                             pre.Append("\t" + o.Name + " = " + val + ";\r\n");
                         if (o.ConnectionList.Count == 0)
                         {
-                            pars.Add(cType(o.IOType) + " *" + n);
-                            post.Append("\t*" + n + " = " + val + ";\r\n");
+                            // named apart from the input parameter of the same register
+                            string on = val == n ? n + "_out" : n;
+                            pars.Add(cType(o.IOType) + " *" + on);
+                            post.Append("\t*" + on + " = " + val + ";\r\n");
                         }
                     }
             }

@@ -1386,17 +1386,22 @@ namespace PrivoMex {
                 MessageBox.Show(this, exe + " is not in " + programFolder, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            Process p = Process.Start(path, args);
-            if (wait)
-                p.WaitForExit();
+            try {
+                Process p = Process.Start(path, args);
+                if (wait)
+                    p.WaitForExit();
+            } catch (Exception ex) {
+                MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         // 001 takes the project folder, then "1" for variables and HMI only, then "1" to restore
-        // the variables after the upload.
+        // the variables after the upload. The folder goes without its closing backslash, which
+        // would escape the quote after it; 001 adds it again.
         private void upload(bool hmiOnly) {
             if (project == null)
                 return;
-            startTool("ApplicationUploader.exe", "\"" + Project.ProjectFolder + "\" " + (hmiOnly ? "1" : "0") + " " + (Configuration.Restore ? "1" : "0"), false);
+            startTool("ApplicationUploader.exe", "\"" + Project.ProjectFolder.TrimEnd('\\', '/') + "\" " + (hmiOnly ? "1" : "0") + " " + (Configuration.Restore ? "1" : "0"), false);
         }
 
         private void menuItemDoItAll_Click(object sender, EventArgs e) {
