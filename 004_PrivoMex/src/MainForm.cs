@@ -423,6 +423,8 @@ namespace PrivoMex {
             menuItemEdit.Enabled = menuItemCommands.Enabled = menuItemFile.Enabled = edit;
             menuItemStartInTargetTest.Enabled = edit && project != null;
             menuItemStopInTargetTest.Enabled = mode == Mode.Test || mode == Mode.Offline;
+            // the selection's values and emulated inputs follow the mode
+            SetProperties(PropertiesObject, false);
             panelMain.Invalidate();
         }
 
@@ -1554,6 +1556,12 @@ namespace PrivoMex {
         private void menuItemStartInTargetTest_Click(object sender, EventArgs e) {
             if (project == null || Configuration.InTest)
                 return;
+            try {
+                global::Communication.Configuration.readConfiguration(Path.Combine(programFolder, "Communication.cnf"));
+            } catch (Exception ex) {
+                MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             if (Configuration.OpenTestLog)
                 menuItemOpenTestLog_Click(sender, e);
             Test.Start(project, new Test.UpdateMode(SetMode), testLog);
@@ -1759,8 +1767,13 @@ namespace PrivoMex {
 
         #region Properties panel
 
+        // a project input whose value the in-target test sends to the device (Emulate IO)
+        private bool emulated(IOPin p) {
+            return Configuration.InTest && Configuration.EmulateIO && p.ParentObject == project && (p.IOType == IOType.DI || p.IOType == IOType.AI);
+        }
+
         private string pinText(IOPin p) {
-            if (p.Name != "")
+            if (p.Name != "" && !emulated(p))
                 return p.Name;
             return p.IOType == IOType.DI || p.IOType == IOType.DO ? p.GetValue().ToString() : Common.FormatValue(p.GetValue(), p.Format);
         }
@@ -1925,14 +1938,14 @@ namespace PrivoMex {
             if (p == null)
                 return;
             string text = textBoxIOName.Text.Trim();
-            if (p.ParentObject == project && text != p.Name) {
+            if (p.ParentObject == project && text != p.Name && !emulated(p)) {
                 if (text == "" || Common.CheckName(text)) {
                     MessageBox.Show(this, "The name \"" + text + "\" is empty or used already.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
                 undo.Rename(project, p, p.Name);
                 project.ChangeIOPinName(p, p.Name, text);
-            } else if (p.Name == "") {
+            } else if (p.Name == "" || emulated(p)) {
                 try {
                     p.SetValue(Common.DeformatValue(text, p.IOType == IOType.DI || p.IOType == IOType.DO ? ValFormat.Digital : p.Format));
                 } catch (Exception ex) {
