@@ -1318,7 +1318,7 @@ namespace PrivoMex {
         /// Writes into the project folder the files the uploader sends: the program (its C
         /// source, project.c, made into project.bin by the controller's compiler), the variables'
         /// default values, the alarm names, the HMI's variable descriptions and menu, the BACnet
-        /// objects and the project information.
+        /// objects, the project information and the application's version name.
         /// </summary>
         private bool compile() {
             if (project == null)
@@ -1338,6 +1338,9 @@ namespace PrivoMex {
                 if (File.Exists(f + "BACnetConf.xml"))
                     BACnetVars.WriteVariables(f + "BACnetConf.xml", f + "bacnetconf.bin");
                 project.WriteInfo(f + "project.inf");
+                // Without Set Application Info the application is named after the project.
+                if (!File.Exists(f + "version.hex"))
+                    VersionForm.Write(f + "version.hex", project.Name);
                 buildImage(f);
                 return true;
             } catch (Exception ex) {

@@ -40,10 +40,15 @@ namespace PrivoMex
         private void buttonOK_Click(object sender, EventArgs e)
         {
             VersionName = textBoxName.Text;
-            byte[] b = new byte[16];
-            Encoding.ASCII.GetBytes(VersionName, 0, VersionName.Length, b, 0);
-            File.WriteAllBytes(filename, b);
+            Write(filename, VersionName);
             DialogResult = DialogResult.OK;
+        }
+
+        public static void Write(string filename, string name)
+        {
+            byte[] b = new byte[16];
+            Encoding.ASCII.GetBytes(name, 0, Math.Min(16, name.Length), b, 0);
+            File.WriteAllBytes(filename, b);
         }
 
         private void InitializeComponent()

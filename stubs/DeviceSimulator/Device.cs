@@ -122,6 +122,8 @@ namespace DeviceSimulator
                         return Upload(f, n);
                     case 0x7D:
                         Array.Copy(f, 2, Version, 0, Math.Min(16, n - 2));
+                        // The version name uploaded is the application name the device reports (0x7C).
+                        AppName = System.Text.Encoding.ASCII.GetString(Version).Split('\0')[0];
                         Log("version set");
                         return Reply(Address, 0x7D);
                     case 0x4E:
