@@ -39,6 +39,9 @@ namespace Tests
         public void TearDown()
         {
             Test.Stop();
+            // the polling thread closes the link on its way out: let it end before the next test
+            System.Threading.Thread t = (System.Threading.Thread)typeof(Test).GetField("thread", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            waitFor(() => !t.IsAlive);
             PrivoMex.Configuration.EmulateIO = false;
             if (links != null)
                 links.Close();
