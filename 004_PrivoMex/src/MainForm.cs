@@ -431,6 +431,8 @@ namespace PrivoMex {
             menuItemEdit.Enabled = menuItemCommands.Enabled = menuItemFile.Enabled = edit;
             menuItemStartInTargetTest.Enabled = edit && project != null;
             menuItemStopInTargetTest.Enabled = mode == Mode.Test || mode == Mode.Offline;
+            // the selection's values and emulated inputs follow the mode
+            SetProperties(PropertiesObject, false);
             panelMain.Invalidate();
         }
 
@@ -1359,15 +1361,17 @@ namespace PrivoMex {
         private void menuItemProject_Popup(object sender, EventArgs e) {
             bool p = project != null && !Configuration.InTest;
             foreach (MenuItem mi in menuItemProject.MenuItems)
-                mi.Enabled = p || mi == menuItemComSet || mi == menuItemCMDCompilation || mi == menuItemCodeOpt;
+                mi.Enabled = p || mi == menuItemComSet || mi == menuItemCMDCompilation || mi == menuItemCodeOpt || mi == menuItemRestore;
             menuItemCMDCompilation.Checked = Configuration.CMDcompilation;
             menuItemCodeOpt.Checked = Configuration.CodeOptimalization;
+            menuItemRestore.Checked = Configuration.Restore;
         }
 
         /// <summary>
-        /// Writes into the project folder what the existing writers make from the project: the
-        /// C source of its diagram, the alarm names, the BACnet objects, the HMI menu's
-        /// variables and the project information.
+        /// Writes into the project folder the files the uploader sends: the program (its C
+        /// source, project.c, made into project.bin by the controller's compiler), the variables'
+        /// default values, the alarm names, the HMI's variable descriptions and menu, the BACnet
+        /// objects, the project information and the application's version name.
         /// </summary>
         private bool compile() {
             if (project == null)
@@ -1375,17 +1379,22 @@ namespace PrivoMex {
             SetMode(Mode.Compile);
             try {
                 string f = Project.ProjectFolder;
-                ArrayList vars = project.GetRegisters();
-                File.WriteAllText(f + "project.c", Compiler.ParseProject(project.Name.Replace(' ', '_'), vars, project));
                 Common.AlarmsNames.Clear();
-                foreach (Object o in project.Objects)
-                    if (o.ObjType == ObjectType.Alarm)
-                        Common.AlarmsNames.Add(o.Name);
+                Compiler.CollectAlarms(project);
+                File.WriteAllText(f + "project.c", Compiler.ProjectSource(project));
                 Alarm.WriteAlarms(f + "alarms.bin");
+                Compiler.WriteDefaultValues(project.GetRegisters(), f + "regsdefvals.bin");
+                if (!File.Exists(f + "CtrlConf.xml"))
+                    File.Copy(Configuration.Path + "CtrlConf.xml", f + "CtrlConf.xml");
+                CtrlUpdate(true);
+                Compiler.WriteHMI(f + "CtrlConf.xml", f + "regsdescr.bin", f + "menuctrl.bin");
                 if (File.Exists(f + "BACnetConf.xml"))
                     BACnetVars.WriteVariables(f + "BACnetConf.xml", f + "bacnetconf.bin");
-                CtrlUpdate(true);
                 project.WriteInfo(f + "project.inf");
+                // Without Set Application Info the application is named after the project.
+                if (!File.Exists(f + "version.hex"))
+                    VersionForm.Write(f + "version.hex", project.Name);
+                buildImage(f);
                 return true;
             } catch (Exception ex) {
                 MessageBox.Show(this, ex.Message, "Compile", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1395,31 +1404,67 @@ namespace PrivoMex {
             }
         }
 
+        // the program's folder (Configuration.Path without its closing backslash)
+        private static string programFolder {
+            get { return Path.GetDirectoryName(typeof(MainForm).Assembly.Location); }
+        }
+
+        /// <summary>
+        /// Runs the controller's C compiler on project.c, giving project.bin, with optimization
+        /// when Code optimalization is on; with CMD compilation it is run through the command
+        /// interpreter. Its messages are shown when it fails.
+        /// </summary>
+        private void buildImage(string f) {
+            File.Delete(f + "project.bin");
+            File.Delete(f + "project.hex");
+            string exe = Path.Combine(programFolder, "CtrlCompiler.exe");
+            string args = (Configuration.CodeOptimalization ? "-O2" : "-O0") + " -o \"" + f + "project.bin\" \"" + f + "project.c\"";
+            ProcessStartInfo psi;
+            if (!Configuration.CMDcompilation)
+                psi = new ProcessStartInfo(exe, args);
+            else if (Environment.OSVersion.Platform == PlatformID.Unix)
+                psi = new ProcessStartInfo("/bin/sh", "-c 'mono \"" + exe + "\" " + args + "'");
+            else
+                psi = new ProcessStartInfo("cmd.exe", "/c \"\"" + exe + "\" " + args + "\"");
+            psi.UseShellExecute = false;
+            psi.CreateNoWindow = true;
+            psi.RedirectStandardOutput = true;
+            psi.RedirectStandardError = true;
+            using (Process p = Process.Start(psi)) {
+                string output = p.StandardError.ReadToEnd() + p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                if (p.ExitCode != 0 || !File.Exists(f + "project.bin"))
+                    throw new Exception("Compilation failed.\n" + output);
+            }
+        }
+
         private void startTool(string exe, string args, bool wait) {
-            string path = Configuration.Path + exe;
+            string path = Path.Combine(programFolder, exe);
             if (!File.Exists(path)) {
-                MessageBox.Show(this, exe + " is not in " + Configuration.Path, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(this, exe + " is not in " + programFolder, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            ProcessStartInfo psi = Type.GetType("Mono.Runtime") != null
-                ? new ProcessStartInfo("mono", "\"" + path + "\" " + args) : new ProcessStartInfo(path, args);
-            psi.UseShellExecute = false;
-            Process p = Process.Start(psi);
-            if (wait)
-                p.WaitForExit();
+            try {
+                Process p = Process.Start(path, args);
+                if (wait)
+                    p.WaitForExit();
+            } catch (Exception ex) {
+                MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         // 001 takes the project folder, then "1" for variables and HMI only, then "1" to restore
-        // the variables after the upload.
-        private void upload(bool hmiOnly, bool restore) {
+        // the variables after the upload. The folder goes without its closing backslash, which
+        // would escape the quote after it; 001 adds it again.
+        private void upload(bool hmiOnly) {
             if (project == null)
                 return;
-            startTool("ApplicationUploader.exe", "\"" + Project.ProjectFolder + "\" " + (hmiOnly ? "1" : "0") + " " + (restore ? "1" : "0"), false);
+            startTool("ApplicationUploader.exe", "\"" + Project.ProjectFolder.TrimEnd('\\', '/') + "\" " + (hmiOnly ? "1" : "0") + " " + (Configuration.Restore ? "1" : "0"), false);
         }
 
         private void menuItemDoItAll_Click(object sender, EventArgs e) {
             if (compile())
-                upload(false, Configuration.Restore);
+                upload(false);
         }
 
         private void menuItemCompile_Click(object sender, EventArgs e) {
@@ -1435,15 +1480,17 @@ namespace PrivoMex {
         }
 
         private void menuItemDeploy_Click(object sender, EventArgs e) {
-            upload(false, false);
+            upload(false);
         }
 
         private void menuItemDeploySettings_Click(object sender, EventArgs e) {
-            upload(true, false);
+            upload(true);
         }
 
+        // Whether the uploads keep the variables' values: 001 reads them before and writes them
+        // back after the upload.
         private void menuItemRestore_Click(object sender, EventArgs e) {
-            upload(false, true);
+            Configuration.Restore = !Configuration.Restore;
         }
 
         private void menuItemSoftInfo_Click(object sender, EventArgs e) {
@@ -1565,6 +1612,12 @@ namespace PrivoMex {
         private void menuItemStartInTargetTest_Click(object sender, EventArgs e) {
             if (project == null || Configuration.InTest)
                 return;
+            try {
+                global::Communication.Configuration.readConfiguration(Path.Combine(programFolder, "Communication.cnf"));
+            } catch (Exception ex) {
+                MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             if (Configuration.OpenTestLog)
                 menuItemOpenTestLog_Click(sender, e);
             Test.Start(project, new Test.UpdateMode(SetMode), testLog);
@@ -1776,8 +1829,13 @@ namespace PrivoMex {
 
         #region Properties panel
 
+        // a project input whose value the in-target test sends to the device (Emulate IO)
+        private bool emulated(IOPin p) {
+            return Configuration.InTest && Configuration.EmulateIO && p.ParentObject == project && (p.IOType == IOType.DI || p.IOType == IOType.AI);
+        }
+
         private string pinText(IOPin p) {
-            if (p.Name != "")
+            if (p.Name != "" && !emulated(p))
                 return p.Name;
             return p.IOType == IOType.DI || p.IOType == IOType.DO ? p.GetValue().ToString() : Common.FormatValue(p.GetValue(), p.Format);
         }
@@ -1942,14 +2000,14 @@ namespace PrivoMex {
             if (p == null)
                 return;
             string text = textBoxIOName.Text.Trim();
-            if (p.ParentObject == project && text != p.Name) {
+            if (p.ParentObject == project && text != p.Name && !emulated(p)) {
                 if (text == "" || Common.CheckName(text)) {
                     MessageBox.Show(this, "The name \"" + text + "\" is empty or used already.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
                 undo.Rename(project, p, p.Name);
                 project.ChangeIOPinName(p, p.Name, text);
-            } else if (p.Name == "") {
+            } else if (p.Name == "" || emulated(p)) {
                 try {
                     p.SetValue(Common.DeformatValue(text, p.IOType == IOType.DI || p.IOType == IOType.DO ? ValFormat.Digital : p.Format));
                 } catch (Exception ex) {
