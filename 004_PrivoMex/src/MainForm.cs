@@ -215,6 +215,8 @@ namespace PrivoMex {
         private bool moved;
         private CtrlEditorForm ctrlEditor;
         private VariableLogGraphForm testLog;
+        private MenuItem menuItemAddToLib;
+        private MenuItem cmenuItemAddToLib;
 
         public MainForm() {
             InitializeComponent();
@@ -232,6 +234,12 @@ namespace PrivoMex {
             DUpdateTestLogGraphForm = new UpdateTestLogHandler(updateTestLog);
             showLanguage();
             panelMain.BackColor = Configuration.PanelColor;
+            // Project.AddToLibrary has no item in the designer's menus: it joins the device
+            // commands in both.
+            menuItemAddToLib = new MenuItem("Add device to library", new EventHandler(menuItemAddToLib_Click));
+            menuItemCommands.MenuItems.Add(5, menuItemAddToLib);
+            cmenuItemAddToLib = new MenuItem(menuItemAddToLib.Text, new EventHandler(menuItemAddToLib_Click));
+            panelContextMenu.MenuItems.Add(10, cmenuItemAddToLib);
             SetMode(Mode.Edit);
         }
 
@@ -424,6 +432,8 @@ namespace PrivoMex {
             menuItemEdit.Enabled = menuItemCommands.Enabled = menuItemFile.Enabled = edit;
             menuItemStartInTargetTest.Enabled = edit && project != null;
             menuItemStopInTargetTest.Enabled = mode == Mode.Test || mode == Mode.Offline;
+            // the selection's values and emulated inputs follow the mode
+            SetProperties(PropertiesObject, false);
             panelMain.Invalidate();
         }
 
@@ -800,7 +810,7 @@ namespace PrivoMex {
             switch (drag) {
                 case DragMode.Objects:
                     int dx = p.X - dragStart.X, dy = p.Y - dragStart.Y;
-                    if (dx == 0 && dy == 0)
+                    if (dx == 0 && dy == 0 || Configuration.CollisionDetection && collides(dx, dy))
                         return;
                     foreach (Object o in currentMacro.SelectedList)
                         o.RealLocation = new Point(o.RealLocation.X + dx, o.RealLocation.Y + dy);
@@ -822,6 +832,18 @@ namespace PrivoMex {
                     return;
             }
             panelMain.Invalidate();
+        }
+
+        // whether moving the selection by dx, dy puts an object onto one it is not on already
+        private bool collides(int dx, int dy) {
+            foreach (Object o in currentMacro.SelectedList) {
+                Rectangle r = o.ClientRectangle;
+                r.Offset(dx, dy);
+                foreach (Object q in currentMacro.Objects)
+                    if (!q.isSelected && r.IntersectsWith(q.ClientRectangle) && !o.ClientRectangle.IntersectsWith(q.ClientRectangle))
+                        return true;
+            }
+            return false;
         }
 
         private bool movedWith(IOPin pin) {
@@ -1045,10 +1067,9 @@ namespace PrivoMex {
             if (currentMacro == null)
                 return;
             currentMacro.UnselectAll();
-            foreach (Object o in clipboard.Paste(currentMacro)) {
-                undo.Insert(currentMacro, o);
+            // Paste records each object and connection for undo itself.
+            foreach (Object o in clipboard.Paste(currentMacro))
                 select(o);
-            }
             afterEdit();
         }
 
@@ -1113,9 +1134,11 @@ namespace PrivoMex {
                 return;
             Basic b = (Basic)currentMacro.SelectedList[0];
             string src;
+            // the source made from a macro's own diagram can only be read
+            bool made = (b.ObjType == ObjectType.Macro || b.ObjType == ObjectType.Device) && ((Macro)b).Objects.Count > 0;
             if (b.ObjType == ObjectType.Alarm)
                 src = Alarm.GetSourceCode();
-            else if ((b.ObjType == ObjectType.Macro || b.ObjType == ObjectType.Device) && ((Macro)b).Objects.Count > 0)
+            else if (made)
                 src = Compiler.ParseProject(b.Name.Replace(' ', '_'), null, (Macro)b);
             else
                 src = project.GetSourceCode(b.Id);
@@ -1129,8 +1152,9 @@ namespace PrivoMex {
             t.Dock = DockStyle.Fill;
             t.Font = new Font(FontFamily.GenericMonospace, 9);
             t.Text = src;
-            t.ReadOnly = !Configuration.CodeEditEnable || b.ObjType != ObjectType.Basic && b.ObjType != ObjectType.Macro;
-            new SyntaxHighlighter().highlight(ref t);
+            t.ReadOnly = !Configuration.CodeEditEnable || made || b.ObjType != ObjectType.Basic && b.ObjType != ObjectType.Macro;
+            // colours set before the box has its window are lost under Mono
+            f.Shown += delegate { new SyntaxHighlighter().highlight(ref t); };
             f.Controls.Add(t);
             f.ShowDialog(this);
             if (!t.ReadOnly && t.Text != src)
@@ -1181,7 +1205,8 @@ namespace PrivoMex {
             menuItemCreate.Enabled = cmenuItemCreate.Enabled = p;
             menuItemConvert.Enabled = cmenuItemConvert.Enabled = menuItemConvertToMacro.Enabled = cmenuItemConvertToMacro.Enabled =
                 p && currentMacro.SelectedList.Count > 0;
-            menuItemUnconvert.Enabled = cmenuItemUnconvert.Enabled = selectedOne(ObjectType.Device) != null;
+            menuItemUnconvert.Enabled = cmenuItemUnconvert.Enabled = menuItemAddToLib.Enabled = cmenuItemAddToLib.Enabled =
+                selectedOne(ObjectType.Device) != null;
             menuItemBreakMacro.Enabled = cmenuItemBreakMacro.Enabled = selectedOne(ObjectType.Macro) != null
                 && ((Macro)selectedOne(ObjectType.Macro)).Objects.Count > 0;
             menuItemCopyDescr.Enabled = menuItemOptimalizeConnPrior.Enabled = p;
@@ -1231,6 +1256,36 @@ namespace PrivoMex {
                 d.BreakDevice();
                 afterEdit();
             }
+        }
+
+        /// <summary>
+        /// Writes the selected device as a macro into the project's library chosen in the blocks
+        /// tree, or into a new one, and shows it there.
+        /// </summary>
+        private void menuItemAddToLib_Click(object sender, EventArgs e) {
+            Macro d = (Macro)selectedOne(ObjectType.Device);
+            if (d == null)
+                return;
+            TreeNode n = blocks_tree.SelectedNode;
+            if (n != null && n.Parent != null)
+                n = n.Parent;
+            if (!isUserLibrary(n)) {
+                int c = blocks_tree.Nodes.Count;
+                menuItemNewLib_Click(sender, e);
+                if (blocks_tree.Nodes.Count == c)
+                    return;
+                n = blocks_tree.Nodes[c];
+            }
+            ObjectsLibrary.MacroRow mr;
+            try {
+                mr = (ObjectsLibrary.MacroRow)project.AddToLibrary(d, libraryIndex(n) - project.Libraries.Count + project.LibrariesPaths.Count);
+            } catch (Exception ex) {
+                MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+            n.Nodes.Add(new TreeNodeCtrl(mr, ObjectType.Macro));
+            n.Expand();
+            ProjectModify();
         }
 
         /// <summary>
@@ -1288,15 +1343,17 @@ namespace PrivoMex {
         private void menuItemProject_Popup(object sender, EventArgs e) {
             bool p = project != null && !Configuration.InTest;
             foreach (MenuItem mi in menuItemProject.MenuItems)
-                mi.Enabled = p || mi == menuItemComSet || mi == menuItemCMDCompilation || mi == menuItemCodeOpt;
+                mi.Enabled = p || mi == menuItemComSet || mi == menuItemCMDCompilation || mi == menuItemCodeOpt || mi == menuItemRestore;
             menuItemCMDCompilation.Checked = Configuration.CMDcompilation;
             menuItemCodeOpt.Checked = Configuration.CodeOptimalization;
+            menuItemRestore.Checked = Configuration.Restore;
         }
 
         /// <summary>
-        /// Writes into the project folder what the existing writers make from the project: the
-        /// C source of its diagram, the alarm names, the BACnet objects, the HMI menu's
-        /// variables and the project information.
+        /// Writes into the project folder the files the uploader sends: the program (its C
+        /// source, project.c, made into project.bin by the controller's compiler), the variables'
+        /// default values, the alarm names, the HMI's variable descriptions and menu, the BACnet
+        /// objects, the project information and the application's version name.
         /// </summary>
         private bool compile() {
             if (project == null)
@@ -1304,17 +1361,22 @@ namespace PrivoMex {
             SetMode(Mode.Compile);
             try {
                 string f = Project.ProjectFolder;
-                ArrayList vars = project.GetRegisters();
-                File.WriteAllText(f + "project.c", Compiler.ParseProject(project.Name.Replace(' ', '_'), vars, project));
                 Common.AlarmsNames.Clear();
-                foreach (Object o in project.Objects)
-                    if (o.ObjType == ObjectType.Alarm)
-                        Common.AlarmsNames.Add(o.Name);
+                Compiler.CollectAlarms(project);
+                File.WriteAllText(f + "project.c", Compiler.ProjectSource(project));
                 Alarm.WriteAlarms(f + "alarms.bin");
+                Compiler.WriteDefaultValues(project.GetRegisters(), f + "regsdefvals.bin");
+                if (!File.Exists(f + "CtrlConf.xml"))
+                    File.Copy(Configuration.Path + "CtrlConf.xml", f + "CtrlConf.xml");
+                CtrlUpdate(true);
+                Compiler.WriteHMI(f + "CtrlConf.xml", f + "regsdescr.bin", f + "menuctrl.bin");
                 if (File.Exists(f + "BACnetConf.xml"))
                     BACnetVars.WriteVariables(f + "BACnetConf.xml", f + "bacnetconf.bin");
-                CtrlUpdate(true);
                 project.WriteInfo(f + "project.inf");
+                // Without Set Application Info the application is named after the project.
+                if (!File.Exists(f + "version.hex"))
+                    VersionForm.Write(f + "version.hex", project.Name);
+                buildImage(f);
                 return true;
             } catch (Exception ex) {
                 MessageBox.Show(this, ex.Message, "Compile", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1324,11 +1386,44 @@ namespace PrivoMex {
             }
         }
 
+        // the program's folder (Configuration.Path without its closing backslash)
+        private static string programFolder {
+            get { return Path.GetDirectoryName(typeof(MainForm).Assembly.Location); }
+        }
+
+        /// <summary>
+        /// Runs the controller's C compiler on project.c, giving project.bin, with optimization
+        /// when Code optimalization is on; with CMD compilation it is run through the command
+        /// interpreter. Its messages are shown when it fails.
+        /// </summary>
+        private void buildImage(string f) {
+            File.Delete(f + "project.bin");
+            File.Delete(f + "project.hex");
+            string exe = Path.Combine(programFolder, "CtrlCompiler.exe");
+            string args = (Configuration.CodeOptimalization ? "-O2" : "-O0") + " -o \"" + f + "project.bin\" \"" + f + "project.c\"";
+            ProcessStartInfo psi;
+            if (!Configuration.CMDcompilation)
+                psi = new ProcessStartInfo(exe, args);
+            else if (Environment.OSVersion.Platform == PlatformID.Unix)
+                psi = new ProcessStartInfo("/bin/sh", "-c 'mono \"" + exe + "\" " + args + "'");
+            else
+                psi = new ProcessStartInfo("cmd.exe", "/c \"\"" + exe + "\" " + args + "\"");
+            psi.UseShellExecute = false;
+            psi.CreateNoWindow = true;
+            psi.RedirectStandardOutput = true;
+            psi.RedirectStandardError = true;
+            using (Process p = Process.Start(psi)) {
+                string output = p.StandardError.ReadToEnd() + p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                if (p.ExitCode != 0 || !File.Exists(f + "project.bin"))
+                    throw new Exception("Compilation failed.\n" + output);
+            }
+        }
+
         private void startTool(string exe, string args, bool wait) {
-            string folder = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
-            string path = Path.Combine(folder, exe);
+            string path = Path.Combine(programFolder, exe);
             if (!File.Exists(path)) {
-                MessageBox.Show(this, exe + " is not in " + folder, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(this, exe + " is not in " + programFolder, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
             try {
@@ -1336,21 +1431,22 @@ namespace PrivoMex {
                 if (wait)
                     p.WaitForExit();
             } catch (Exception ex) {
-                MessageBox.Show(this, ex.Message + "\r\nCan't start " + path, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
         // 001 takes the project folder, then "1" for variables and HMI only, then "1" to restore
-        // the variables after the upload.
-        private void upload(bool hmiOnly, bool restore) {
+        // the variables after the upload. The folder goes without its closing backslash, which
+        // would escape the quote after it; 001 adds it again.
+        private void upload(bool hmiOnly) {
             if (project == null)
                 return;
-            startTool("ApplicationUploader.exe", "\"" + Project.ProjectFolder + "\" " + (hmiOnly ? "1" : "0") + " " + (restore ? "1" : "0"), false);
+            startTool("ApplicationUploader.exe", "\"" + Project.ProjectFolder.TrimEnd('\\', '/') + "\" " + (hmiOnly ? "1" : "0") + " " + (Configuration.Restore ? "1" : "0"), false);
         }
 
         private void menuItemDoItAll_Click(object sender, EventArgs e) {
             if (compile())
-                upload(false, Configuration.Restore);
+                upload(false);
         }
 
         private void menuItemCompile_Click(object sender, EventArgs e) {
@@ -1366,15 +1462,17 @@ namespace PrivoMex {
         }
 
         private void menuItemDeploy_Click(object sender, EventArgs e) {
-            upload(false, false);
+            upload(false);
         }
 
         private void menuItemDeploySettings_Click(object sender, EventArgs e) {
-            upload(true, false);
+            upload(true);
         }
 
+        // Whether the uploads keep the variables' values: 001 reads them before and writes them
+        // back after the upload.
         private void menuItemRestore_Click(object sender, EventArgs e) {
-            upload(false, true);
+            Configuration.Restore = !Configuration.Restore;
         }
 
         private void menuItemSoftInfo_Click(object sender, EventArgs e) {
@@ -1456,6 +1554,12 @@ namespace PrivoMex {
         private void menuItemStartInTargetTest_Click(object sender, EventArgs e) {
             if (project == null || Configuration.InTest)
                 return;
+            try {
+                global::Communication.Configuration.readConfiguration(Path.Combine(programFolder, "Communication.cnf"));
+            } catch (Exception ex) {
+                MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             if (Configuration.OpenTestLog)
                 menuItemOpenTestLog_Click(sender, e);
             Test.Start(project, new Test.UpdateMode(SetMode), testLog);
@@ -1495,10 +1599,9 @@ namespace PrivoMex {
         #region Help and language menus
 
         private void openDocument(string name) {
-            string folder = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
-            string path = Path.Combine(folder, name);
+            string path = Path.Combine(programFolder, name);
             if (!File.Exists(path)) {
-                MessageBox.Show(this, name + " is missing from " + folder, "Help", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(this, name + " is missing from " + programFolder, "Help", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
             try {
@@ -1660,6 +1763,12 @@ namespace PrivoMex {
 
         private void menuItemRemoveLib_Click(object sender, EventArgs e) {
             TreeNode n = blocks_tree.SelectedNode;
+            if (project != null && n is TreeNodeCtrl && isUserLibrary(n.Parent)) {
+                // a block or macro of the project's own library
+                project.DeleteLibraryItem(((TreeNodeCtrl)n).GetData(), libraryIndex(n.Parent), ((TreeNodeCtrl)n).GetObjectType());
+                n.Remove();
+                return;
+            }
             if (project == null || !isUserLibrary(n))
                 return;
             project.DeleteLibrary(libraryIndex(n));
@@ -1715,7 +1824,7 @@ namespace PrivoMex {
             TreeNode n = blocks_tree.GetNodeAt(e.X, e.Y);
             if (n != null)
                 blocks_tree.SelectedNode = n;
-            menuItemDeleteLib.Enabled = isUserLibrary(n);
+            menuItemDeleteLib.Enabled = isUserLibrary(n) || n is TreeNodeCtrl && isUserLibrary(n.Parent);
             menuItemNewLib.Enabled = menuItemImportLib.Enabled = project != null;
         }
 
@@ -1731,8 +1840,13 @@ namespace PrivoMex {
 
         #region Properties panel
 
+        // a project input whose value the in-target test sends to the device (Emulate IO)
+        private bool emulated(IOPin p) {
+            return Configuration.InTest && Configuration.EmulateIO && p.ParentObject == project && (p.IOType == IOType.DI || p.IOType == IOType.AI);
+        }
+
         private string pinText(IOPin p) {
-            if (p.Name != "")
+            if (p.Name != "" && !emulated(p))
                 return p.Name;
             return p.IOType == IOType.DI || p.IOType == IOType.DO ? p.GetValue().ToString() : Common.FormatValue(p.GetValue(), p.Format);
         }
@@ -1897,14 +2011,14 @@ namespace PrivoMex {
             if (p == null)
                 return;
             string text = textBoxIOName.Text.Trim();
-            if (p.ParentObject == project && text != p.Name) {
+            if (p.ParentObject == project && text != p.Name && !emulated(p)) {
                 if (text == "" || Common.CheckName(text)) {
                     MessageBox.Show(this, "The name \"" + text + "\" is empty or used already.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
                 undo.Rename(project, p, p.Name);
                 project.ChangeIOPinName(p, p.Name, text);
-            } else if (p.Name == "") {
+            } else if (p.Name == "" || emulated(p)) {
                 try {
                     p.SetValue(Common.DeformatValue(text, p.IOType == IOType.DI || p.IOType == IOType.DO ? ValFormat.Digital : p.Format));
                 } catch (Exception ex) {
