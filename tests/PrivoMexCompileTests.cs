@@ -26,7 +26,7 @@ namespace Tests
             form = new MainForm();
             Devices dv = new Devices();
             dv.ReadXml(PrivoMex.Configuration.Path + "devices\\Devices.xml");
-            form.NewProject("Plant", "Test plant", dir, dv.device[0]);
+            form.NewProject("BoilerControl1", "Test plant", dir, dv.device[0]);
         }
 
         [TearDown]
@@ -85,12 +85,18 @@ namespace Tests
             Link l = new Link((IOPin)((VarValue)v.Regs[0]).O_list[0], (IOPin)add.I_list[0], p, 1);
             l.Update();
             p.ConnectionsList.Add(l);
+            // ADD drives the device's analog output 1 (after DO1-DO4)
+            Link o = new Link((IOPin)add.O_list[0], (IOPin)p.O_list[4], p, 2);
+            o.Update();
+            p.ConnectionsList.Add(o);
 
             CollectionAssert.IsEmpty(call("compile"));
 
             string c = File.ReadAllText(dir + "project.c");
             StringAssert.Contains("void ADD(API_Analog in1", c);
-            StringAssert.Contains("void Plant(", c);
+            StringAssert.Contains("void BoilerControl1(", c);
+            StringAssert.Contains("\tAO1 = " + ((IOPin)add.O_list[0]).Name + ";\r\n}", c);
+            StringAssert.DoesNotContain(" AO1;", c);
             StringAssert.Contains("\tALARM(", c);
             CollectionAssert.AreEqual(File.ReadAllBytes(dir + "project.c"), File.ReadAllBytes(dir + "project.bin"));
             // one variable: count, pointer, then its default as the registers hold it
@@ -103,6 +109,7 @@ namespace Tests
             Assert.AreEqual("ELP11R32", File.ReadAllLines(dir + "project.inf")[0]);
 
             DeviceSimulator.Device device = new DeviceSimulator.Device("ELP11R32", "Plant", 1, "");
+            List<string> shown = new List<string>();
             DeviceSimulator.Links links = ToolForms.StartDevice(device);
             try
             {
@@ -111,11 +118,24 @@ namespace Tests
                     ((TextBox)typeof(ApplicationUploader.MainForm).GetField("textBoxPath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(uploader)).Text = dir;
                     CollectionAssert.AreEqual(new[] { "Software upload finished." }, ToolForms.Run(uploader, "download", DialogResult.OK));
                 }
+                // the in-target test finds the application uploaded (the device keeps 11 characters
+                // of its name) and polls
+                form.DShowMessageBox = new MainForm.ShowMessageBoxHandler(shown.Add);
+                form.Show();
+                Test.Start(MainForm.project, new Test.UpdateMode(form.SetMode), null);
+                DateTime deadline = DateTime.Now.AddSeconds(10);
+                while (shown.Count == 0 && File.ReadAllLines(dir + "Variables.log").Length < 3 && DateTime.Now < deadline)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Test.Stop();
             }
             finally
             {
                 links.Close();
             }
+            CollectionAssert.IsEmpty(shown);
             CollectionAssert.AreEqual(File.ReadAllBytes(dir + "project.bin"), device.Files[0].ToArray());
             CollectionAssert.AreEqual(defs, device.Files[2].ToArray());
             CollectionAssert.AreEqual(File.ReadAllBytes(dir + "menuctrl.bin"), device.Files[7].ToArray());

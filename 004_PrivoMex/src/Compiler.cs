@@ -23,8 +23,10 @@ namespace PrivoMex
         /// variable register with no wire becomes a parameter, named as in the macro's pins:
         /// variable name, plus the register number for digital variables), else of the macro's
         /// own pins. The body declares one variable per wire and calls the blocks in order.
+        /// With outputs (the device's names of the project's output pins), each wired output
+        /// is set at the end from the wire that drives it.
         /// </summary>
-        public static string ParseProject(string name, ArrayList vars, Macro m)
+        public static string ParseProject(string name, ArrayList vars, Macro m, ArrayList outputs = null)
         {
             ArrayList pars = new ArrayList();
             Hashtable names = new Hashtable();
@@ -54,6 +56,13 @@ namespace PrivoMex
                             pars.Add(cType(o.IOType) + " *" + on);
                             post.Append("\t*" + on + " = " + val + ";\r\n");
                         }
+                    }
+                if (outputs != null)
+                    for (int k = 0; k < m.O_list.Count; k++)
+                    {
+                        IOPin o = (IOPin)m.O_list[k];
+                        if (o.ConnectionList.Count > 0)
+                            post.Append("\t" + outputs[k] + " = " + o.Name + ";\r\n");
                     }
             }
             else
@@ -149,8 +158,24 @@ namespace PrivoMex
         {
             StringBuilder sb = new StringBuilder();
             addSources(p, p, sb, new Hashtable());
-            sb.Append(ParseProject(p.Name.Replace(' ', '_'), p.GetRegisters(), p));
+            sb.Append(ParseProject(p.Name.Replace(' ', '_'), p.GetRegisters(), p, outputNames(p)));
             return sb.ToString();
+        }
+
+        // The names Devices.xml gives the project device's outputs, in the order of the
+        // project's output pins; the program knows the device's pins by these names, as it
+        // knows the inputs (a wired output pin takes its wire's name).
+        static ArrayList outputNames(Project p)
+        {
+            ArrayList names = new ArrayList();
+            Devices dv = new Devices();
+            dv.ReadXml(Configuration.Path + "devices\\Devices.xml");
+            foreach (Devices.deviceRow dr in dv.device)
+                if (dr.name == p.DeviceName)
+                    foreach (Devices.IORow io in dr.GetIORows())
+                        if (Array.IndexOf(IOConst.IOTypes, io.type) > (int)IOType.AI)
+                            names.Add(io.name);
+            return names;
         }
 
         static void addSources(Project p, Macro m, StringBuilder sb, Hashtable done)

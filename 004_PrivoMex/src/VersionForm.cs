@@ -7,9 +7,9 @@ using System.Windows.Forms;
 namespace PrivoMex
 {
     /// <summary>
-    /// The application's version name, which the uploader sends to the controller: 16 bytes of
-    /// ASCII in version.hex, padded with zeros. A project without the file is named after the
-    /// project.
+    /// The application's version name, which the uploader sends to the controller: up to 11
+    /// characters of ASCII in the 16 bytes of version.hex, padded with zeros. A project without
+    /// the file is named after the project.
     /// </summary>
     public class VersionForm : Form
     {
@@ -47,7 +47,8 @@ namespace PrivoMex
         public static void Write(string filename, string name)
         {
             byte[] b = new byte[16];
-            Encoding.ASCII.GetBytes(name, 0, Math.Min(16, name.Length), b, 0);
+            // no more than the device keeps and reports, as Set Application Info allows
+            Encoding.ASCII.GetBytes(name, 0, Math.Min(11, name.Length), b, 0);
             File.WriteAllBytes(filename, b);
         }
 
