@@ -80,9 +80,10 @@ namespace Tests
             MainPagesEditorForm mp = (MainPagesEditorForm)get(ed, "mpef");
             ((ComboBox)get(mp, "comboBoxSize")).SelectedItem = "480x272";
             HMI_MainPages hmi = (HMI_MainPages)get(mp, "hmi");
-            call(hmi, "buttonAddPage_Click", hmi, EventArgs.Empty);
+            // two pages: a text on the first, a variable on the second
             foreach (string kind in new string[] { "Text", "Variable" })
             {
+                call(hmi, "buttonAddPage_Click", hmi, EventArgs.Empty);
                 Point p = hmi.CurrentPage.PointToScreen(new Point(20, kind == "Text" ? 20 : 60));
                 mp.MainPage_DragDrop(hmi.CurrentPage, new DragEventArgs(new DataObject(kind), 0, p.X, p.Y, DragDropEffects.Copy, DragDropEffects.Copy));
             }
@@ -101,13 +102,16 @@ namespace Tests
             StringAssert.Contains("Setpoint (AR1)  (Fixed ", export("ExportHMI", conf, 0, form.GetRegistersList()));
             call(ed, "mainPagesEditorToolStripMenuItem_Click", ed, EventArgs.Empty);
             hmi = (HMI_MainPages)get(get(ed, "mpef"), "hmi");
-            Assert.AreEqual(1, hmi.PagesCount);
+            Assert.AreEqual(2, hmi.PagesCount);
             ArrayList items = hmi.CurrentPage.Items;
-            Assert.AreEqual(2, items.Count);
+            Assert.AreEqual(1, items.Count);
             Assert.IsInstanceOf<StaticGroup>(items[0]);
             Assert.IsInstanceOf<StaticText>(((StaticGroup)items[0]).StaticElements[0]);
-            Assert.IsInstanceOf<VariableG>(items[1]);
-            Assert.AreEqual(new Point(20, 60), new Point(((Item)items[1]).X, ((Item)items[1]).Y));
+            hmi.CurrentPageIndex = 1;
+            items = hmi.CurrentPage.Items;
+            Assert.AreEqual(1, items.Count);
+            Assert.IsInstanceOf<VariableG>(items[0]);
+            Assert.AreEqual(new Point(20, 60), new Point(((Item)items[0]).X, ((Item)items[0]).Y));
         }
 
         [Test]

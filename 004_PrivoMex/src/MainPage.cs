@@ -85,7 +85,8 @@ namespace PrivoMex
         {
             registersTable = regTab;
             data = MainPageTable.NewMainPageRow();
-            data.Index = 0;
+            // after the display's main pages, which the table holds (the icon menu apart)
+            data.Index = MainPageTable.Count;
             data.ForeColor = ForeColor.ToArgb();
             data.BackgroundColor = BackColor.ToArgb();
             MainPageTable.AddMainPageRow(data);
