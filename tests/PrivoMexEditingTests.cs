@@ -290,6 +290,22 @@ namespace Tests
         }
 
         [Test]
+        public void ShortcutWorksThoughItsMenuWasLastOpenedBeforeTheSelection()
+        {
+            Basic add = place("ADD", 100, 100);
+            project.UnselectAll();
+            click("menuItemCommands_Popup");
+            mouse("panelMain_MouseDown", new Point(add.RealLocation.X + 20, add.RealLocation.Y + 10));
+            mouse("panelMain_MouseUp", new Point(add.RealLocation.X + 20, add.RealLocation.Y + 10));
+            Assert.AreEqual(1, project.SelectedList.Count);
+
+            object[] key = { new Message(), Keys.F1 };
+            Assert.IsTrue((bool)typeof(MainForm).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, key));
+
+            Assert.AreEqual(ObjectType.Device, ((PrivoMex.Object)project.Objects[0]).ObjType);
+        }
+
+        [Test]
         public void DeviceAddedToALibraryIsInTheBlocksTreeAndPlacesAsAMacro()
         {
             string lib = dir + "\\Mine.xml";

@@ -249,6 +249,19 @@ namespace PrivoMex {
             base.Dispose(disposing);
         }
 
+        // Mono raises no Popup before a menu's shortcut: the items the Popups enable are
+        // brought up to date first, so that a shortcut works without its menu opened.
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData) {
+            if (Enum.IsDefined(typeof(Shortcut), (Shortcut)keyData)) {
+                menuItemFile_Popup(this, EventArgs.Empty);
+                menuItemEdit_Popup(this, EventArgs.Empty);
+                menuItemCommands_Popup(this, EventArgs.Empty);
+                menuItemProject_Popup(this, EventArgs.Empty);
+                menuItemTools_Popup(this, EventArgs.Empty);
+            }
+            return base.ProcessCmdKey(ref msg, keyData);
+        }
+
         #region Used by the other classes
 
         public ArrayList GetRegistersList() {
