@@ -55,15 +55,15 @@ namespace BACnet
         /// <summary>
         /// Sets the slot anew from the fields of the edit form, which keeps them in the places of
         /// the slot record: value [5..8] is the remote device instance, refresh | period &lt;&lt; 22
-        /// [9..12] the remote object id, generalPriority [0] the priority and priority [13] the
-        /// refresh time.
+        /// [9..12] the remote object id, generalPriority [0] the priority (a disabled slot stays
+        /// disabled) and priority [13] the refresh time.
         /// </summary>
         public void ReplaceOverride(uint value, ushort period, uint refresh, byte generalPriority, byte priority)
         {
             data.Remote_Device_Instance = value;
             data.Remote_Object_Type = (ushort)(period & 0x3FF);
             data.Remote_Object_Instance = refresh & 0x3FFFFF;
-            data.Priority = generalPriority;
+            data.Priority = (byte)(generalPriority | (data.Priority & 0x80));
             data.Refresh_Time = priority;
         }
 

@@ -85,6 +85,27 @@ namespace Tests
             Assert.IsTrue(scan.Enabled, "the scan did not end");
         }
 
+        /// <summary>Fills the override dialog, once it is shown, with the fields' values and accepts it.</summary>
+        static void FillOverrideDialog(params string[] values)
+        {
+            System.Windows.Forms.Timer fill = new System.Windows.Forms.Timer { Interval = 50 };
+            fill.Tick += delegate
+            {
+                foreach (Form open in Application.OpenForms)
+                    if (open is BACnetIntegrator.IntVarEditForm && open.Visible)
+                    {
+                        fill.Stop();
+                        int i = 0;
+                        foreach (Control c in open.Controls[0].Controls)
+                            if (c is TextBox)
+                                c.Text = values[i++];
+                        ((Button)open.AcceptButton).PerformClick();
+                        return;
+                    }
+            };
+            fill.Start();
+        }
+
         [Test]
         public void ScanFindsTheDevicesAndTheirObjects()
         {
@@ -112,28 +133,7 @@ namespace Tests
             Scan();
             // Add Override on the controller's first object, filled in its dialog.
             Tree.SelectedNode = Tree.Nodes[0].Nodes[0].Nodes[0];
-            System.Windows.Forms.Timer fill = new System.Windows.Forms.Timer { Interval = 50 };
-            fill.Tick += delegate
-            {
-                foreach (Form open in Application.OpenForms)
-                    if (open is BACnetIntegrator.IntVarEditForm && open.Visible)
-                    {
-                        fill.Stop();
-                        TextBox[] fields = { null, null, null, null, null };
-                        int i = 0;
-                        foreach (Control c in open.Controls[0].Controls)
-                            if (c is TextBox)
-                                fields[i++] = (TextBox)c;
-                        fields[0].Text = "2001";
-                        fields[1].Text = "3";
-                        fields[2].Text = "4";
-                        fields[3].Text = "8";
-                        fields[4].Text = "10";
-                        ((Button)open.AcceptButton).PerformClick();
-                        return;
-                    }
-            };
-            fill.Start();
+            FillOverrideDialog("2001", "3", "4", "8", "10");
             Click("addToolStripMenuItem");
             BACnetDevice controller = (BACnetDevice)Tree.Nodes[0].Nodes[0].Tag;
             Assert.AreEqual(1, controller.OverrideList.Count);
@@ -148,6 +148,23 @@ namespace Tests
             Assert.AreEqual(2001u, read.Remote_Device_Instance);
             Assert.AreEqual(3, read.Remote_Object_Type);
             Assert.AreEqual(4u, read.Remote_Object_Instance);
+        }
+
+        [Test]
+        public void ModifyOfADisabledOverrideKeepsItDisabled()
+        {
+            OpenForm();
+            Scan();
+            Tree.SelectedNode = Tree.Nodes[0].Nodes[0].Nodes[0];
+            FillOverrideDialog("2001", "3", "4", "8", "10");
+            Click("addToolStripMenuItem");
+            Tree.SelectedNode = Tree.Nodes[0].Nodes[0].Nodes[0].Nodes[0];
+            Click("disableToolStripMenuItem");
+            FillOverrideDialog("2001", "3", "5", "6", "10");
+            Click("modifyToolStripMenuItem");
+            Click("toolStripDropDownButtonSetup");
+            Assert.AreEqual(0x86, device.Overrides[0][0]);
+            Assert.AreEqual(5, device.Overrides[0][9]);
         }
     }
 }
