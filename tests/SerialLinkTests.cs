@@ -133,9 +133,31 @@ namespace Tests
                     Assert.AreEqual(2, device.Memory[4]);
                     Assert.AreEqual(1, device.Memory[5]);
                     Field<Button>(form, "buttonStart").PerformClick();
+                    WaitFor(() => Field<Label>(form, "labelStatus").Text == "Stop");
                 }
                 ModbusCom.Configuration.readConfiguration(file);
                 Assert.AreEqual(10u, ModbusCom.Configuration.Current.RegistersNo);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Test]
+        public void ModbusToolWithoutADeviceStaysOnStart()
+        {
+            Environment.SetEnvironmentVariable("FTD2XX_DEVICE", null);
+            string file = Path.GetTempFileName();
+            try
+            {
+                using (var form = new ModBusVC.MainForm(file))
+                {
+                    form.Show();
+                    Field<Button>(form, "buttonStart").PerformClick();
+                    WaitFor(() => Field<Label>(form, "labelStatus").Text.StartsWith("Can't connected"));
+                    Assert.AreEqual("Start", Field<Button>(form, "buttonStart").Text);
+                }
             }
             finally
             {

@@ -265,6 +265,7 @@ namespace ModBusVC
             if (!Open())
             {
                 Log = "Can't connected to device!\nPlease check connection.";
+                Abort = true;
                 update();
                 return;
             }

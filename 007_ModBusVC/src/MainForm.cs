@@ -81,10 +81,9 @@ namespace ModBusVC
 
         private void buttonStart_Click(object sender, EventArgs e)
         {
-            if (com != null)
+            if (com != null && !com.Abort)
             {
                 com.Abort = true;
-                com = null;
                 buttonStart.Text = "Start";
                 return;
             }
@@ -140,6 +139,8 @@ namespace ModBusVC
             BeginInvoke(new MethodInvoker(() =>
             {
                 labelStatus.Text = log;
+                if (c.Abort)
+                    buttonStart.Text = "Start";
                 if (values == null)
                     return;
                 listViewValues.BeginUpdate();
