@@ -74,6 +74,7 @@ namespace DeviceSimulator
                     // TimeSynchronization: the date and time become Local_Date and Local_Time.
                     d.Objects[0].Props[56] = Sub(npdu, apdu + 2, 5);
                     d.Objects[0].Props[57] = Sub(npdu, apdu + 7, 5);
+                    device.Log("BACnet device " + d.Objects[0].Instance + ": time synchronized");
                     handled = true;
                     return;
                 }
@@ -94,6 +95,7 @@ namespace DeviceSimulator
             uint errClass = 0, errCode = 0;
             uint tag, len;
             bool ctx;
+            string log = "BACnet device " + d.Objects[0].Instance + ": ";
             switch (service)
             {
                 case 12: // ReadProperty
@@ -101,6 +103,7 @@ namespace DeviceSimulator
                         uint id = ReadContext(q, ref i);
                         uint prop = ReadContext(q, ref i);
                         int index = i < length && q[i] >> 4 == 2 ? (int)ReadContext(q, ref i) : -1;
+                        device.Log(log + "read object " + (id >> 22) + ":" + (id & 0x3FFFFF) + " property " + prop + (index >= 0 ? "[" + index + "]" : ""));
                         SimObject o = Find(d, id);
                         byte[] value = o == null ? null : Read(d, o, prop, index, out errClass, out errCode);
                         if (o == null)
@@ -121,6 +124,7 @@ namespace DeviceSimulator
                         return;
                     }
                 case 14: // ReadPropertyMultiple
+                    device.Log(log + "read property multiple");
                     while (i < length)
                     {
                         uint id = ReadContext(q, ref i);
@@ -169,6 +173,7 @@ namespace DeviceSimulator
                         uint id = ReadContext(q, ref i);
                         uint prop = ReadContext(q, ref i);
                         int index = q[i] >> 4 == 2 && (q[i] & 0x0F) != 0x0E ? (int)ReadContext(q, ref i) : -1;
+                        device.Log(log + "write object " + (id >> 22) + ":" + (id & 0x3FFFFF) + " property " + prop + (index >= 0 ? "[" + index + "]" : ""));
                         int start = ++i, depth = 0;
                         while (depth > 0 || q[i] != 0x3F)
                         {
@@ -208,6 +213,7 @@ namespace DeviceSimulator
                                 password = Encoding.UTF8.GetString(q, i + 1, (int)len - 1);
                             i += (int)len;
                         }
+                        device.Log(log + (service == 17 ? "communication control " : "reinitialize ") + state);
                         if (device.Password != "" && password != device.Password)
                         {
                             errClass = 4;
@@ -227,6 +233,7 @@ namespace DeviceSimulator
                         foreach (SimObject x in d.Objects)
                             if (x.Type == type && x.Instance >= instance)
                                 instance = x.Instance + 1;
+                        device.Log(log + "create object " + type + ":" + instance);
                         SimObject o = NewObject(d, type, instance, "Object " + type + "-" + instance);
                         ack.AddRange(ObjectId(o.Type, o.Instance));
                         SendAck(d, q, apdu, service, ack, from);
@@ -235,7 +242,9 @@ namespace DeviceSimulator
                 case 11: // DeleteObject
                     {
                         ReadTag(q, ref i, out tag, out ctx, out len);
-                        SimObject o = Find(d, ReadUnsigned(q, i, len));
+                        uint id = ReadUnsigned(q, i, len);
+                        device.Log(log + "delete object " + (id >> 22) + ":" + (id & 0x3FFFFF));
+                        SimObject o = Find(d, id);
                         if (o != null && o != d.Objects[0])
                         {
                             d.Objects.Remove(o);
@@ -249,6 +258,7 @@ namespace DeviceSimulator
                 default:
                     {
                         // Reject: unrecognized service.
+                        device.Log(log + "service " + service + " rejected");
                         byte[] r = new byte[64];
                         int n = ReplyHeader(q, r);
                         r[n++] = 0x60;
@@ -353,6 +363,7 @@ namespace DeviceSimulator
                 low = ReadContext(q, ref i);
                 high = ReadContext(q, ref i);
             }
+            device.Log("BACnet Who-Is " + low + ".." + high);
             foreach (SimDevice d in devices)
             {
                 uint instance = d.Objects[0].Instance;

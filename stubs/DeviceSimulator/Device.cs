@@ -51,7 +51,7 @@ namespace DeviceSimulator
             get { return Password != "" && DateTime.Now > unlockedUntil; }
         }
 
-        void Log(string text)
+        internal void Log(string text)
         {
             Console.WriteLine(DateTime.Now.ToString("HH:mm:ss ") + text);
         }
@@ -134,6 +134,9 @@ namespace DeviceSimulator
                         if (n < 6)
                             return Error(f[1], 3);
                         WebPage.Position = BitConverter.ToUInt32(f, 2);
+                        // An upload that starts again at offset 0 is a new page.
+                        if (WebPage.Position == 0)
+                            WebPage.SetLength(0);
                         WebPage.Write(f, 6, n - 6);
                         Dump("webpage.mcw", WebPage.ToArray());
                         return Reply(f[0], f[1], f[2], f[3], f[4], f[5]);
