@@ -33,6 +33,9 @@ namespace Tests
                 RedirectStandardOutput = true
             });
             simulator.StandardOutput.ReadLine();
+            // the stand-in prints a line for each request it answers: its output is read on, or
+            // it would stop once the pipe is full
+            simulator.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
             file = Path.GetTempFileName();
             Configuration.Current = new CurrentConfiguration();
             Configuration.Current.ComMode = ComModeType.BACnet;
