@@ -123,12 +123,7 @@ namespace Tests
                 form.DShowMessageBox = new MainForm.ShowMessageBoxHandler(shown.Add);
                 form.Show();
                 Test.Start(MainForm.project, new Test.UpdateMode(form.SetMode), null);
-                DateTime deadline = DateTime.Now.AddSeconds(10);
-                while (shown.Count == 0 && File.ReadAllLines(dir + "Variables.log").Length < 3 && DateTime.Now < deadline)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(20);
-                }
+                PrivoMexTestModeTests.waitFor(() => shown.Count > 0 || File.ReadAllLines(dir + "Variables.log").Length >= 3);
                 Test.Stop();
             }
             finally

@@ -59,7 +59,7 @@ namespace Tests
         }
 
         // Lets the test thread run, with the form's messages pumped, until done or 10 s.
-        static void waitFor(Func<bool> done)
+        internal static void waitFor(Func<bool> done)
         {
             DateTime deadline = DateTime.Now.AddSeconds(10);
             while (!done() && DateTime.Now < deadline)
