@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Communication;
 using NUnit.Framework;
@@ -46,19 +45,14 @@ namespace Tests
             Directory.Delete(folder, true);
         }
 
-        static T Field<T>(object form, string name)
-        {
-            return (T)typeof(ApplicationUploader.MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
         /// <summary>Uploads the folder; a password dialog gets password typed and OK.</summary>
         string[] Upload(bool hmiOnly, string password)
         {
             using (var form = new ApplicationUploader.MainForm(null))
             {
                 // As Browse leaves it: the folder with a backslash after it.
-                Field<TextBox>(form, "textBoxPath").Text = folder + "\\";
-                Field<CheckBox>(form, "checkBoxHMIOnly").Checked = hmiOnly;
+                ToolForms.Field<TextBox>(form, "textBoxPath").Text = folder + "\\";
+                ToolForms.Field<CheckBox>(form, "checkBoxHMIOnly").Checked = hmiOnly;
                 return ToolForms.Run(form, "download", DialogResult.OK, dialog => dialog.BeginInvoke((MethodInvoker)delegate
                 {
                     Assert.IsInstanceOf<ApplicationUploader.SoftPass>(dialog);

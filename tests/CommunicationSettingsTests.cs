@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using Communication;
 using NUnit.Framework;
@@ -9,11 +8,6 @@ namespace Tests
     [TestFixture, NonParallelizable]
     public class CommunicationSettingsTests
     {
-        static T Field<T>(object form, string name)
-        {
-            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
         [Test]
         public void ShowsTheSavedFileAndSavesTheEdits()
         {
@@ -28,13 +22,13 @@ namespace Tests
                 using (var form = new CommunicationSettings.MainForm(file))
                 {
                     form.Show();
-                    Assert.AreEqual("127.0.0.2", Field<TextBox>(form, "textBoxRemoteAddr").Text);
-                    Assert.AreEqual(1, Field<ComboBox>(form, "comboBoxMode").SelectedIndex);
+                    Assert.AreEqual("127.0.0.2", ToolForms.Field<TextBox>(form, "textBoxRemoteAddr").Text);
+                    Assert.AreEqual(1, ToolForms.Field<ComboBox>(form, "comboBoxMode").SelectedIndex);
 
-                    Field<TextBox>(form, "textBoxRemoteAddr").Text = "127.0.0.3";
-                    Field<TextBox>(form, "textBoxBroadcastIPs").Text = "127.0.0.2\r\n127.0.0.4";
-                    Field<DataGridView>(form, "gridDevices").Rows.Add(true, "12", "127.0.0.2", "0A-01", "5");
-                    Field<Button>(form, "buttonSave").PerformClick();
+                    ToolForms.Field<TextBox>(form, "textBoxRemoteAddr").Text = "127.0.0.3";
+                    ToolForms.Field<TextBox>(form, "textBoxBroadcastIPs").Text = "127.0.0.2\r\n127.0.0.4";
+                    ToolForms.Field<DataGridView>(form, "gridDevices").Rows.Add(true, "12", "127.0.0.2", "0A-01", "5");
+                    ToolForms.Field<Button>(form, "buttonSave").PerformClick();
                 }
 
                 Configuration.Current = null;

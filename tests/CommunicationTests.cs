@@ -37,18 +37,6 @@ namespace Tests
                 device.Close();
         }
 
-        static ushort Crc(byte[] b, int n)
-        {
-            ushort crc = 0xFFFF;
-            for (int i = 0; i < n; i++)
-            {
-                crc ^= b[i];
-                for (int j = 0; j < 8; j++)
-                    crc = (ushort)((crc & 1) != 0 ? (crc >> 1) ^ 0xA001 : crc >> 1);
-            }
-            return crc;
-        }
-
         void OpenEthernet()
         {
             device = new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.2"), EthernetPort));
@@ -71,7 +59,7 @@ namespace Tests
             CollectionAssert.AreEqual(new byte[] { 5, 0x11, 0xC2, 0xEC }, got);
 
             byte[] reply = { 5, 0x11, 1, 2, 3, 0, 0 };
-            ushort crc = Crc(reply, 5);
+            ushort crc = DeviceSimulator.Links.Crc(reply, 5);
             reply[5] = (byte)crc;
             reply[6] = (byte)(crc >> 8);
             device.Send(reply, reply.Length, from);

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Security.Cryptography;
 using System.Windows.Forms;
 using Communication;
@@ -49,10 +48,10 @@ namespace Tests
         {
             using (var form = new FirmwareUpdate.MainForm(null))
             {
-                Control path = (Control)typeof(FirmwareUpdate.MainForm).GetField("textBoxPath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                Control path = ToolForms.Field<Control>(form, "textBoxPath");
                 path.Text = bin;
                 messages = ToolForms.Run(form, "download", DialogResult.OK).ToArray();
-                return ((Control)typeof(FirmwareUpdate.MainForm).GetField("textBoxLog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Text;
+                return ToolForms.Field<Control>(form, "textBoxLog").Text;
             }
         }
 

@@ -48,7 +48,7 @@ namespace Tests
             BACnetDevice.Clear();
 
             form = new MainForm(file);
-            tree = Field<TreeView>(form, "treeView");
+            tree = ToolForms.Field<TreeView>(form, "treeView");
             form.Show();
         }
 
@@ -59,23 +59,6 @@ namespace Tests
             simulator.Kill();
             simulator.WaitForExit();
             File.Delete(file);
-        }
-
-        static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
-        /// <summary>Lets the form take CommThread's calls until done holds, for 20 s at most.</summary>
-        static bool Until(Func<bool> done)
-        {
-            DateTime end = DateTime.Now.AddSeconds(20);
-            while (!done() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-            return done();
         }
 
         TreeNode Node(TreeNodeCollection nodes, string text)
@@ -89,7 +72,7 @@ namespace Tests
         /// <summary>The controller's node, selected once the scan has listed both devices.</summary>
         TreeNode SelectController()
         {
-            Assert.IsTrue(Until(() => Node(tree.Nodes, "Net 0") != null && Node(tree.Nodes, "Net 2") != null &&
+            Assert.IsTrue(ToolForms.Until(() => Node(tree.Nodes, "Net 0") != null && Node(tree.Nodes, "Net 2") != null &&
                 Node(tree.Nodes["net0"].Nodes, "ELP11-SIM [1001]") != null && Node(tree.Nodes["net2"].Nodes, "ELP11-SIM-IO [2001]") != null));
             tree.SelectedNode = Node(tree.Nodes["net0"].Nodes, "ELP11-SIM [1001]");
             return tree.SelectedNode;
@@ -99,7 +82,7 @@ namespace Tests
         public void ScanListsTheDevicesByNetAndTheSelectedDevicesObjects()
         {
             TreeNode controller = SelectController();
-            Assert.IsTrue(Until(() => controller.Nodes.Count == 7 && controller.Nodes[6].Text == "program 1: Application"));
+            Assert.IsTrue(ToolForms.Until(() => controller.Nodes.Count == 7 && controller.Nodes[6].Text == "program 1: Application"));
             Assert.AreEqual("binary-input 1: Input 1 = False", controller.Nodes[0].Text);
             Assert.AreEqual("analog-input 1: Temperature = 21.5", controller.Nodes[3].Text);
         }
@@ -108,23 +91,23 @@ namespace Tests
         public void APresentValueAppliedInTheBinaryInputsPropertiesIsWrittenAndReadBack()
         {
             TreeNode controller = SelectController();
-            Assert.IsTrue(Until(() => Node(controller.Nodes, "binary-input 1: Input 1 = False") != null));
+            Assert.IsTrue(ToolForms.Until(() => Node(controller.Nodes, "binary-input 1: Input 1 = False") != null));
             tree.SelectedNode = Node(controller.Nodes, "binary-input 1: Input 1 = False");
             BACnetBI bi = (BACnetBI)tree.SelectedNode.Tag;
             typeof(MainForm).GetMethod("treeView_DoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, null });
             Assert.IsTrue(CommThread.IsRegisteredObject(bi));
             BIpropertiesForm properties = (BIpropertiesForm)form.OwnedForms[0];
 
-            Field<ComboBox>(properties, "comboBoxPresentValue").SelectedIndex = 1;
-            Field<Button>(properties, "buttonApply").PerformClick();
-            ListView tasks = Field<ListView>(form, "listViewTasks");
+            ToolForms.Field<ComboBox>(properties, "comboBoxPresentValue").SelectedIndex = 1;
+            ToolForms.Field<Button>(properties, "buttonApply").PerformClick();
+            ListView tasks = ToolForms.Field<ListView>(form, "listViewTasks");
             Assert.AreEqual(1, tasks.Items.Count);
-            Assert.IsTrue(Until(() => tasks.Items.Count == 0 && bi.data.Present_Value));
-            Assert.IsTrue(Until(() => Field<ComboBox>(properties, "comboBoxPresentValue").Text == "ON"));
+            Assert.IsTrue(ToolForms.Until(() => tasks.Items.Count == 0 && bi.data.Present_Value));
+            Assert.IsTrue(ToolForms.Until(() => ToolForms.Field<ComboBox>(properties, "comboBoxPresentValue").Text == "ON"));
 
             // Closed, the window is taken off CommThread's refresh list.
             properties.Close();
-            Assert.IsTrue(Until(() => !CommThread.IsRegisteredObject(bi)));
+            Assert.IsTrue(ToolForms.Until(() => !CommThread.IsRegisteredObject(bi)));
         }
     }
 }

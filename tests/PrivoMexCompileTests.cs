@@ -38,7 +38,7 @@ namespace Tests
 
         TreeNode block(string name)
         {
-            TreeView tree = (TreeView)typeof(MainForm).GetField("blocks_tree", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            TreeView tree = ToolForms.Field<TreeView>(form, "blocks_tree");
             foreach (TreeNode lib in tree.Nodes)
                 foreach (TreeNode n in lib.Nodes)
                     if (n is TreeNodeCtrl && ((TreeNodeCtrl)n).GetName() == name)
@@ -53,22 +53,7 @@ namespace Tests
         List<string> call(string method)
         {
             List<string> messages = new List<string>();
-            Timer timer = new Timer();
-            timer.Interval = 50;
-            timer.Tick += delegate
-            {
-                foreach (Form open in Application.OpenForms)
-                {
-                    FieldInfo text = open.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                    if (text != null && open.Visible)
-                    {
-                        messages.Add((string)text.GetValue(open));
-                        open.DialogResult = DialogResult.OK;
-                        break;
-                    }
-                }
-            };
-            timer.Start();
+            Timer timer = ToolForms.Answer(form, messages, DialogResult.OK);
             typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
             timer.Stop();
             return messages;
@@ -115,7 +100,7 @@ namespace Tests
             {
                 using (var uploader = new ApplicationUploader.MainForm(null))
                 {
-                    ((TextBox)typeof(ApplicationUploader.MainForm).GetField("textBoxPath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(uploader)).Text = dir;
+                    ToolForms.Field<TextBox>(uploader, "textBoxPath").Text = dir;
                     CollectionAssert.AreEqual(new[] { "Software upload finished." }, ToolForms.Run(uploader, "download", DialogResult.OK));
                 }
                 // the in-target test finds the application uploaded (the device keeps 11 characters
@@ -123,7 +108,7 @@ namespace Tests
                 form.DShowMessageBox = new MainForm.ShowMessageBoxHandler(shown.Add);
                 form.Show();
                 Test.Start(MainForm.project, new Test.UpdateMode(form.SetMode), null);
-                PrivoMexTestModeTests.waitFor(() => shown.Count > 0 || File.ReadAllLines(dir + "Variables.log").Length >= 3);
+                ToolForms.Until(() => shown.Count > 0 || File.ReadAllLines(dir + "Variables.log").Length >= 3);
                 Test.Stop();
             }
             finally

@@ -41,11 +41,6 @@ namespace Tests
             Directory.Delete(dir, true);
         }
 
-        object field(string name)
-        {
-            return typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
         void click(string handler)
         {
             typeof(MainForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
@@ -79,7 +74,7 @@ namespace Tests
 
         Basic place(string name, int x, int y)
         {
-            TreeView tree = (TreeView)field("blocks_tree");
+            TreeView tree = ToolForms.Field<TreeView>(form, "blocks_tree");
             foreach (TreeNode lib in tree.Nodes)
                 foreach (TreeNode n in lib.Nodes)
                     if (n is TreeNodeCtrl && ((TreeNodeCtrl)n).GetName() == name)
@@ -263,7 +258,7 @@ namespace Tests
             }
 
             mouse("panelMain_MouseDoubleClick", new Point(m.RealLocation.X + 60, m.RealLocation.Y + 5), 2);
-            TabControl tabs = (TabControl)field("tabControl");
+            TabControl tabs = ToolForms.Field<TabControl>(form, "tabControl");
             Assert.AreEqual(2, tabs.TabCount);
             Assert.IsTrue(m.isExpanded);
             // the PROJECT tab clicked (without a window the control does not raise the event)
@@ -311,7 +306,7 @@ namespace Tests
             string lib = dir + "\\Mine.xml";
             new ObjectsLibrary().WriteXml(lib);
             form.AddToBlocksTree(lib, false);
-            TreeView tree = (TreeView)field("blocks_tree");
+            TreeView tree = ToolForms.Field<TreeView>(form, "blocks_tree");
             TreeNode node = tree.Nodes[tree.Nodes.Count - 1];
             tree.SelectedNode = node;
             chain();

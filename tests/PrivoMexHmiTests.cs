@@ -29,7 +29,7 @@ namespace Tests
             Devices dv = new Devices();
             dv.ReadXml(PrivoMex.Configuration.Path + "devices\\Devices.xml");
             form.NewProject("Plant", "Test plant", dir, dv.device[0]);
-            TreeView tree = (TreeView)get(form, "blocks_tree");
+            TreeView tree = ToolForms.Field<TreeView>(form, "blocks_tree");
             foreach (TreeNode n in tree.Nodes)
                 if (n.Text == "Analog Variable")
                 {
@@ -45,11 +45,6 @@ namespace Tests
             Directory.Delete(dir, true);
         }
 
-        static object get(object o, string field)
-        {
-            return o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
         static void call(object o, string method, params object[] args)
         {
             o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
@@ -58,28 +53,28 @@ namespace Tests
         CtrlEditorForm openHmiEditor()
         {
             call(form, "menuItemCtrlEditor_Click", form, EventArgs.Empty);
-            return (CtrlEditorForm)get(form, "ctrlEditor");
+            return ToolForms.Field<CtrlEditorForm>(form, "ctrlEditor");
         }
 
         [Test]
         public void MenuAndMainPageAreSavedWithTheProjectAndReopened()
         {
             CtrlEditorForm ed = openHmiEditor();
-            TreeView menu = (TreeView)get(ed, "treeViewMenu");
+            TreeView menu = ToolForms.Field<TreeView>(ed, "treeViewMenu");
             TreeNode root = menu.Nodes[0];
             string[] names = { "Temperature", "Setpoint" };
             for (int i = 0; i < 2; i++)
             {
                 menu.SelectedNode = root;
                 call(ed, "menuItemAdd_Click", ed, EventArgs.Empty);
-                ((TextBox)get(ed, "textBoxName1")).Text = names[i];
-                ((ComboBox)get(ed, "comboBoxType")).SelectedItem = "Variable";
-                ((ComboBox)get(ed, "comboBoxRegister")).SelectedIndex = i + 1;
+                ToolForms.Field<TextBox>(ed, "textBoxName1").Text = names[i];
+                ToolForms.Field<ComboBox>(ed, "comboBoxType").SelectedItem = "Variable";
+                ToolForms.Field<ComboBox>(ed, "comboBoxRegister").SelectedIndex = i + 1;
             }
             call(ed, "mainPagesEditorToolStripMenuItem_Click", ed, EventArgs.Empty);
-            MainPagesEditorForm mp = (MainPagesEditorForm)get(ed, "mpef");
-            ((ComboBox)get(mp, "comboBoxSize")).SelectedItem = "480x272";
-            HMI_MainPages hmi = (HMI_MainPages)get(mp, "hmi");
+            MainPagesEditorForm mp = ToolForms.Field<MainPagesEditorForm>(ed, "mpef");
+            ToolForms.Field<ComboBox>(mp, "comboBoxSize").SelectedItem = "480x272";
+            HMI_MainPages hmi = ToolForms.Field<HMI_MainPages>(mp, "hmi");
             // two pages: a text on the first, a variable on the second
             foreach (string kind in new string[] { "Text", "Variable" })
             {
@@ -95,13 +90,13 @@ namespace Tests
 
             Assert.IsTrue(ed.IsDisposed);
             ed = openHmiEditor();
-            root = ((TreeView)get(ed, "treeViewMenu")).Nodes[0];
+            root = ToolForms.Field<TreeView>(ed, "treeViewMenu").Nodes[0];
             Assert.AreEqual(new string[] { "Temperature (AR0)", "Setpoint (AR1)" }, new string[] { root.Nodes[0].Text, root.Nodes[1].Text });
             CtrlConf conf = new CtrlConf();
             conf.ReadXml(dir + "CtrlConf.xml");
             StringAssert.Contains("Setpoint (AR1)  (Fixed ", export("ExportHMI", conf, 0, form.GetRegistersList()));
             call(ed, "mainPagesEditorToolStripMenuItem_Click", ed, EventArgs.Empty);
-            hmi = (HMI_MainPages)get(get(ed, "mpef"), "hmi");
+            hmi = ToolForms.Field<HMI_MainPages>(ToolForms.Field<Form>(ed, "mpef"), "hmi");
             Assert.AreEqual(2, hmi.PagesCount);
             ArrayList items = hmi.CurrentPage.Items;
             Assert.AreEqual(1, items.Count);
@@ -121,7 +116,7 @@ namespace Tests
             BACnetObjectsForm f = new BACnetObjectsForm(dir, regs);
             f.AddObject((Variable)regs[1]);
             f.AddObject((Variable)regs[0]);
-            DataGridView grid = (DataGridView)get(f, "grid");
+            DataGridView grid = ToolForms.Field<DataGridView>(f, "grid");
             grid.Rows[1].Cells[1].Value = "multi-state-value";
             grid.Rows[1].Cells[9].Value = "1=Off, 2=On";
             f.WriteFiles();

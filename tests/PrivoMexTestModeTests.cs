@@ -41,7 +41,7 @@ namespace Tests
             Test.Stop();
             // the polling thread closes the link on its way out: let it end before the next test
             System.Threading.Thread t = (System.Threading.Thread)typeof(Test).GetField("thread", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            waitFor(() => !t.IsAlive);
+            ToolForms.Until(() => !t.IsAlive);
             PrivoMex.Configuration.EmulateIO = false;
             if (links != null)
                 links.Close();
@@ -51,22 +51,11 @@ namespace Tests
 
         TreeNode variableNode(string name)
         {
-            TreeView tree = (TreeView)typeof(MainForm).GetField("blocks_tree", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            TreeView tree = ToolForms.Field<TreeView>(form, "blocks_tree");
             foreach (TreeNode n in tree.Nodes)
                 if (n.Text == name)
                     return n;
             return null;
-        }
-
-        // Lets the test thread run, with the form's messages pumped, until done or 10 s.
-        internal static void waitFor(Func<bool> done)
-        {
-            DateTime deadline = DateTime.Now.AddSeconds(10);
-            while (!done() && DateTime.Now < deadline)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
         }
 
         [Test]
@@ -86,9 +75,9 @@ namespace Tests
             IOPin di1 = (IOPin)p.I_list[0], do1 = (IOPin)p.O_list[0];
 
             Test.Start(p, new Test.UpdateMode(form.SetMode), null);
-            waitFor(() => v.CurVal != 0 && do1.GetValue() != 0);
+            ToolForms.Until(() => v.CurVal != 0 && do1.GetValue() != 0);
             di1.SetValue(1);
-            waitFor(() => device.Memory[0x8000 * 2 + 1] == 1);
+            ToolForms.Until(() => device.Memory[0x8000 * 2 + 1] == 1);
 
             CollectionAssert.IsEmpty(messages);
             Assert.AreEqual(0x12345, v.CurVal);
@@ -104,7 +93,7 @@ namespace Tests
             links = ToolForms.StartDevice(new DeviceSimulator.Device("ELP11R16", "Plant", 1, ""));
 
             Test.Start(MainForm.project, new Test.UpdateMode(form.SetMode), null);
-            waitFor(() => !PrivoMex.Configuration.InTest);
+            ToolForms.Until(() => !PrivoMex.Configuration.InTest);
 
             Assert.IsFalse(PrivoMex.Configuration.InTest);
             Assert.AreEqual(1, messages.Count);

@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using NUnit.Framework;
 using PrivoMex;
@@ -36,7 +35,7 @@ namespace Tests
 
         TreeNode block(string name)
         {
-            TreeView tree = (TreeView)typeof(MainForm).GetField("blocks_tree", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            TreeView tree = ToolForms.Field<TreeView>(form, "blocks_tree");
             foreach (TreeNode lib in tree.Nodes)
                 foreach (TreeNode n in lib.Nodes)
                     if (n is TreeNodeCtrl && ((TreeNodeCtrl)n).GetObjectType() == ObjectType.Basic && ((TreeNodeCtrl)n).GetName() == name)

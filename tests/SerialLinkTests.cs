@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using NUnit.Framework;
@@ -92,21 +91,6 @@ namespace Tests
             StringAssert.StartsWith("use: RS485set.exe com_port cur_speed speed_to_set dev_addr", RunSpeedSetter("USB 9k6", null, null));
         }
 
-        static T Field<T>(object form, string name)
-        {
-            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
-        static void WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 100 && !condition(); i++)
-            {
-                Application.DoEvents();
-                Thread.Sleep(50);
-            }
-            Assert.IsTrue(condition());
-        }
-
         [Test]
         public void ModbusToolShowsRegistersAndWritesOne()
         {
@@ -120,20 +104,20 @@ namespace Tests
                 using (var form = new ModBusVC.MainForm(file))
                 {
                     form.Show();
-                    Field<TextBox>(form, "textBoxRegistersNo").Text = "10";
-                    Field<Button>(form, "buttonStart").PerformClick();
-                    ListView list = Field<ListView>(form, "listViewValues");
-                    WaitFor(() => list.Items.Count == 10);
+                    ToolForms.Field<TextBox>(form, "textBoxRegistersNo").Text = "10";
+                    ToolForms.Field<Button>(form, "buttonStart").PerformClick();
+                    ListView list = ToolForms.Field<ListView>(form, "listViewValues");
+                    Assert.IsTrue(ToolForms.Until(() => list.Items.Count == 10));
                     Assert.AreEqual("77", list.Items[4].SubItems[1].Text);
 
-                    Field<TextBox>(form, "textBoxSetAddr").Text = "2";
-                    Field<TextBox>(form, "textBoxSetValue").Text = "513";
-                    Field<Button>(form, "buttonSet").PerformClick();
-                    WaitFor(() => list.Items[2].SubItems[1].Text == "513");
+                    ToolForms.Field<TextBox>(form, "textBoxSetAddr").Text = "2";
+                    ToolForms.Field<TextBox>(form, "textBoxSetValue").Text = "513";
+                    ToolForms.Field<Button>(form, "buttonSet").PerformClick();
+                    Assert.IsTrue(ToolForms.Until(() => list.Items[2].SubItems[1].Text == "513"));
                     Assert.AreEqual(2, device.Memory[4]);
                     Assert.AreEqual(1, device.Memory[5]);
-                    Field<Button>(form, "buttonStart").PerformClick();
-                    WaitFor(() => Field<Label>(form, "labelStatus").Text == "Stop");
+                    ToolForms.Field<Button>(form, "buttonStart").PerformClick();
+                    Assert.IsTrue(ToolForms.Until(() => ToolForms.Field<Label>(form, "labelStatus").Text == "Stop"));
                 }
                 ModbusCom.Configuration.readConfiguration(file);
                 Assert.AreEqual(10u, ModbusCom.Configuration.Current.RegistersNo);
@@ -154,9 +138,9 @@ namespace Tests
                 using (var form = new ModBusVC.MainForm(file))
                 {
                     form.Show();
-                    Field<Button>(form, "buttonStart").PerformClick();
-                    WaitFor(() => Field<Label>(form, "labelStatus").Text.StartsWith("Can't connected"));
-                    Assert.AreEqual("Start", Field<Button>(form, "buttonStart").Text);
+                    ToolForms.Field<Button>(form, "buttonStart").PerformClick();
+                    Assert.IsTrue(ToolForms.Until(() => ToolForms.Field<Label>(form, "labelStatus").Text.StartsWith("Can't connected")));
+                    Assert.AreEqual("Start", ToolForms.Field<Button>(form, "buttonStart").Text);
                 }
             }
             finally

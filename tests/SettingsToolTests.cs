@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using NUnit.Framework;
@@ -33,16 +32,11 @@ namespace Tests
             File.Delete(file);
         }
 
-        static T Field<T>(object form, string name)
-        {
-            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
         string[] Run(string worker)
         {
             using (var form = new SettingsTool.MainForm(null))
             {
-                Field<TextBox>(form, "textBoxPath").Text = file;
+                ToolForms.Field<TextBox>(form, "textBoxPath").Text = file;
                 return ToolForms.Run(form, worker, DialogResult.OK).ToArray();
             }
         }

@@ -44,7 +44,6 @@ namespace Tests
         public static List<string> Run(Form form, string method, DialogResult answer, Action<Form> dialog = null)
         {
             List<string> messages = new List<string>();
-            List<Form> dialogs = new List<Form>();
             form.Show();
             MethodInfo worker = form.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance);
             Exception error = null;
@@ -59,6 +58,33 @@ namespace Tests
                     error = ex.InnerException;
                 }
             });
+            System.Windows.Forms.Timer timer = Answer(form, messages, answer, dialog);
+            thread.Start();
+            DateTime deadline = DateTime.Now.AddSeconds(30);
+            while (thread.IsAlive && DateTime.Now < deadline)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            timer.Stop();
+            if (thread.IsAlive)
+            {
+                thread.Abort();
+                Assert.Fail(method + " did not end; messages: " + string.Join(" | ", messages));
+            }
+            Connection.Close();
+            if (error != null && !(error is ThreadAbortException))
+                Assert.Fail(method + " threw " + error);
+            return messages;
+        }
+
+        /// <summary>
+        /// Starts a timer that answers every message box with answer, keeping its text in
+        /// messages, and hands any other dialog than form once to dialog.
+        /// </summary>
+        public static System.Windows.Forms.Timer Answer(Form form, List<string> messages, DialogResult answer, Action<Form> dialog = null)
+        {
+            List<Form> dialogs = new List<Form>();
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
             timer.Interval = 50;
             timer.Tick += delegate
@@ -81,23 +107,25 @@ namespace Tests
                 }
             };
             timer.Start();
-            thread.Start();
-            DateTime deadline = DateTime.Now.AddSeconds(30);
-            while (thread.IsAlive && DateTime.Now < deadline)
+            return timer;
+        }
+
+        /// <summary>The private field name of o.</summary>
+        public static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        /// <summary>Pumps the forms' messages until done holds, for 20 s at most; returns done().</summary>
+        public static bool Until(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(20);
+            while (!done() && DateTime.Now < end)
             {
                 Application.DoEvents();
-                Thread.Sleep(10);
+                Thread.Sleep(20);
             }
-            timer.Stop();
-            if (thread.IsAlive)
-            {
-                thread.Abort();
-                Assert.Fail(method + " did not end; messages: " + string.Join(" | ", messages));
-            }
-            Connection.Close();
-            if (error != null && !(error is ThreadAbortException))
-                Assert.Fail(method + " threw " + error);
-            return messages;
+            return done();
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Security.Cryptography;
 using System.Windows.Forms;
 using NUnit.Framework;
@@ -39,7 +38,7 @@ namespace Tests
             using (var form = new WebpageUploader.MainForm(null))
             {
                 // As Browse leaves it: the folder with a backslash after it.
-                ((Control)typeof(WebpageUploader.MainForm).GetField("textBoxPath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Text = folder + "\\";
+                ToolForms.Field<Control>(form, "textBoxPath").Text = folder + "\\";
                 return ToolForms.Run(form, "download", DialogResult.OK).ToArray();
             }
         }
