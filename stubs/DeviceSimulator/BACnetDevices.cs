@@ -105,12 +105,13 @@ namespace DeviceSimulator
                         int index = i < length && q[i] >> 4 == 2 ? (int)ReadContext(q, ref i) : -1;
                         device.Log(log + "read object " + (id >> 22) + ":" + (id & 0x3FFFFF) + " property " + prop + (index >= 0 ? "[" + index + "]" : ""));
                         SimObject o = Find(d, id);
-                        byte[] value = o == null ? null : Read(d, o, prop, index, out errClass, out errCode);
                         if (o == null)
                         {
                             errClass = 1;
                             errCode = 31;
+                            break;
                         }
+                        byte[] value = Read(d, o, prop, index, out errClass, out errCode);
                         if (value == null)
                             break;
                         Context(ack, 0, id, 4);
@@ -259,12 +260,7 @@ namespace DeviceSimulator
                     {
                         // Reject: unrecognized service.
                         device.Log(log + "service " + service + " rejected");
-                        byte[] r = new byte[64];
-                        int n = ReplyHeader(q, r);
-                        r[n++] = 0x60;
-                        r[n++] = q[apdu + 2];
-                        r[n++] = 9;
-                        Send(r, n, from);
+                        SendApdu(q, new List<byte> { 0x60, q[apdu + 2], 9 }, from);
                         return;
                     }
             }
@@ -425,9 +421,11 @@ namespace DeviceSimulator
         /// <summary>A SegmentACK for the reply being sent asks for the segment after the one it acknowledges.</summary>
         void SegmentAck(byte[] q, int apdu)
         {
-            if (segData != null && q[apdu + 1] == segInvoke && q[apdu + 2] + 1 < segCount)
+            if (segData == null || q[apdu + 1] != segInvoke)
+                return;
+            if (q[apdu + 2] + 1 < segCount)
                 SendSegment(q[apdu + 2] + 1);
-            else if (segData != null && q[apdu + 1] == segInvoke)
+            else
                 segData = null;
         }
 
@@ -540,12 +538,9 @@ namespace DeviceSimulator
 
         static byte[] Unsigned(byte tag, uint value)
         {
-            int len = value < 0x100 ? 1 : value < 0x10000 ? 2 : value < 0x1000000 ? 3 : 4;
-            byte[] b = new byte[len + 1];
-            b[0] = (byte)((tag << 4) | len);
-            for (int k = 0; k < len; k++)
-                b[len - k] = (byte)(value >> (8 * k));
-            return b;
+            List<byte> b = new List<byte>();
+            Tag(b, tag << 4, value, 0);
+            return b.ToArray();
         }
 
         static byte[] ObjectId(ushort type, uint instance)
@@ -570,9 +565,15 @@ namespace DeviceSimulator
         /// <summary>A context tag with an unsigned value (or an object id, when len is 4).</summary>
         static void Context(List<byte> b, int tag, uint value, int len)
         {
+            Tag(b, (tag << 4) | 0x08, value, len);
+        }
+
+        /// <summary>A tag (its first byte but the length) with value in len bytes, or the fewest when len is 0.</summary>
+        static void Tag(List<byte> b, int first, uint value, int len)
+        {
             if (len == 0)
                 len = value < 0x100 ? 1 : value < 0x10000 ? 2 : value < 0x1000000 ? 3 : 4;
-            b.Add((byte)((tag << 4) | 0x08 | len));
+            b.Add((byte)(first | len));
             for (int k = len - 1; k >= 0; k--)
                 b.Add((byte)(value >> (8 * k)));
         }

@@ -1,5 +1,6 @@
 // STAND-IN: the BACnet/IP side of the controller stand-in (stubs/DeviceSimulator).
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 
@@ -111,16 +112,10 @@ namespace DeviceSimulator
                 return;
             int tags = i - (apdu + 4);
             i++;
-            int length = npdu[i++] & 0x07;
-            if (length == 5)
-            {
-                length = npdu[i++];
-                if (length == 254)
-                {
-                    length = (npdu[i] << 8) | npdu[i + 1];
-                    i += 2;
-                }
-            }
+            uint tag, octets;
+            bool ctx;
+            ReadTag(npdu, ref i, out tag, out ctx, out octets);
+            int length = (int)octets;
             byte[] frame = new byte[length];
             Array.Copy(npdu, i, frame, 0, length);
             Device target = device;
@@ -134,32 +129,18 @@ namespace DeviceSimulator
             if (answer == null)
                 return;
 
-            byte[] reply = new byte[answer.Length + 40];
-            int r = ReplyHeader(npdu, reply);
-            reply[r++] = 0x30;
-            reply[r++] = invoke;
-            reply[r++] = ServiceConfirmedPrivateTransfer;
-            Array.Copy(npdu, apdu + 4, reply, r, tags);
-            r += tags;
-            reply[r++] = 0x2E;
+            List<byte> reply = new List<byte> { 0x30, invoke, ServiceConfirmedPrivateTransfer };
+            reply.AddRange(new ArraySegment<byte>(npdu, apdu + 4, tags));
+            reply.Add(0x2E);
             if (answer.Length < 5)
-                reply[r++] = (byte)(0x60 | answer.Length);
+                reply.Add((byte)(0x60 | answer.Length));
             else if (answer.Length < 254)
-            {
-                reply[r++] = 0x65;
-                reply[r++] = (byte)answer.Length;
-            }
+                reply.AddRange(new byte[] { 0x65, (byte)answer.Length });
             else
-            {
-                reply[r++] = 0x65;
-                reply[r++] = 254;
-                reply[r++] = (byte)(answer.Length >> 8);
-                reply[r++] = (byte)answer.Length;
-            }
-            Array.Copy(answer, 0, reply, r, answer.Length);
-            r += answer.Length;
-            reply[r++] = 0x2F;
-            Send(reply, r, from);
+                reply.AddRange(new byte[] { 0x65, 254, (byte)(answer.Length >> 8), (byte)answer.Length });
+            reply.AddRange(answer);
+            reply.Add(0x2F);
+            SendApdu(npdu, reply, from);
         }
     }
 }
