@@ -164,11 +164,11 @@ namespace BACnet
             i += text.Length;
         }
 
-        public static void EncodeOctetString(byte[] buf, ref int i, byte[] data, int count)
+        public static void EncodeOctetString(byte[] buf, ref int i, byte[] data)
         {
-            EncodeTag(buf, ref i, TAG_OCTET_STRING, false, (uint)count);
-            Array.Copy(data, 0, buf, i, count);
-            i += count;
+            EncodeTag(buf, ref i, TAG_OCTET_STRING, false, (uint)data.Length);
+            Array.Copy(data, 0, buf, i, data.Length);
+            i += data.Length;
         }
 
         public static void EncodeBoolean(byte[] buf, ref int i, bool value)

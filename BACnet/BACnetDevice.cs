@@ -210,9 +210,10 @@ namespace BACnet
             return i;
         }
 
-        int EncodeReadProperty(byte[] pdu, BACnetObject obj, BACNET_COMMUNICATE kind, BACNET_PROPERTY_ID property, int index)
+        /// <summary>A request of service for property (array index unless -1) of obj, or of the device for null.</summary>
+        int BeginPropertyRequest(byte[] pdu, BACnetObject obj, BACNET_COMMUNICATE kind, byte service, BACNET_PROPERTY_ID property, int index)
         {
-            int i = BeginRequest(pdu, obj, kind, BACnetCoder.SERVICE_READ_PROPERTY);
+            int i = BeginRequest(pdu, obj, kind, service);
             BACnetCoder.EncodeObjectId(pdu, ref i, 0, true, obj == null ? OBJECT_DEVICE : obj.Type, obj == null ? ID : obj.Instance);
             BACnetCoder.EncodeUnsigned(pdu, ref i, 1, true, (uint)property);
             if (index >= 0)
@@ -287,7 +288,7 @@ namespace BACnet
         /// <summary>Reads the whole Object_List.</summary>
         public int EncodeReadObjectsList(ref byte[] pdu)
         {
-            return EncodeReadProperty(pdu, null, BACNET_COMMUNICATE.READ_OBJECT_LIST_ACK, BACNET_PROPERTY_ID.BACNET_PROP_ID_OBJECT_LIST, -1);
+            return BeginPropertyRequest(pdu, null, BACNET_COMMUNICATE.READ_OBJECT_LIST_ACK, BACnetCoder.SERVICE_READ_PROPERTY, BACNET_PROPERTY_ID.BACNET_PROP_ID_OBJECT_LIST, -1);
         }
 
         /// <summary>Reads count entries of Object_List from array index first (1 = the first entry).</summary>
@@ -407,7 +408,7 @@ namespace BACnet
         /// <summary>Reads part line (from 1) of a program's source.</summary>
         public int EncodeReadProgramSource(ref byte[] pdu, BACnetProgram program, ushort line)
         {
-            return EncodeReadProperty(pdu, program, BACNET_COMMUNICATE.READ_PROGRAM_SOURCE_ACK, BACNET_PROPERTY_ID.BACNET_PROP_ID_PROGRAM_SOURCE, line);
+            return BeginPropertyRequest(pdu, program, BACNET_COMMUNICATE.READ_PROGRAM_SOURCE_ACK, BACnetCoder.SERVICE_READ_PROPERTY, BACNET_PROPERTY_ID.BACNET_PROP_ID_PROGRAM_SOURCE, line);
         }
 
         /// <summary>Appends the source part of the reply to the program's Source.</summary>
@@ -455,14 +456,9 @@ namespace BACnet
 
         int EncodeWriteProperty(byte[] pdu, BACnetObject obj, BACNET_COMMUNICATE kind, BACNET_PROPERTY_ID property, int index, object value, byte priority)
         {
-            ushort type = obj == null ? OBJECT_DEVICE : obj.Type;
-            int i = BeginRequest(pdu, obj, kind, BACnetCoder.SERVICE_WRITE_PROPERTY);
-            BACnetCoder.EncodeObjectId(pdu, ref i, 0, true, type, obj == null ? ID : obj.Instance);
-            BACnetCoder.EncodeUnsigned(pdu, ref i, 1, true, (uint)property);
-            if (index >= 0)
-                BACnetCoder.EncodeUnsigned(pdu, ref i, 2, true, (uint)index);
+            int i = BeginPropertyRequest(pdu, obj, kind, BACnetCoder.SERVICE_WRITE_PROPERTY, property, index);
             BACnetCoder.EncodeOpening(pdu, ref i, 3);
-            EncodeValue(pdu, ref i, type, property, value);
+            EncodeValue(pdu, ref i, obj == null ? OBJECT_DEVICE : obj.Type, property, value);
             BACnetCoder.EncodeClosing(pdu, ref i, 3);
             if (priority >= 1 && priority <= 16)
                 BACnetCoder.EncodeUnsigned(pdu, ref i, 4, true, priority);
@@ -523,7 +519,7 @@ namespace BACnet
             else if (value is int)
                 BACnetCoder.EncodeSigned(pdu, ref i, (int)value);
             else if (value is byte[])
-                BACnetCoder.EncodeOctetString(pdu, ref i, (byte[])value, ((byte[])value).Length);
+                BACnetCoder.EncodeOctetString(pdu, ref i, (byte[])value);
             else
                 BACnetCoder.EncodeUnsigned(pdu, ref i, BACnetCoder.TAG_UNSIGNED, false, Convert.ToUInt32(value));
         }

@@ -30,10 +30,10 @@ namespace BACnet
         }
 
         /// <summary>The row of the object type's own table, null for types without one.</summary>
-        internal virtual DataRow Row
+        public virtual DataRow Row
         {
             get { return null; }
-            set { }
+            internal set { }
         }
 
         internal virtual DataTable Table
@@ -70,13 +70,7 @@ namespace BACnet
             obj.Instance = instance;
             obj.objectRow = ObjectTable.AddObjectRow(device.ID, type, instance, "", "");
             if (obj.Table != null)
-            {
-                DataRow row = obj.Table.NewRow();
-                row["Device_ID"] = device.ID;
-                row["Instance"] = instance;
-                obj.Table.Rows.Add(row);
-                obj.Row = row;
-            }
+                obj.AddRow(device.ID);
             return obj;
         }
 
@@ -93,13 +87,17 @@ namespace BACnet
                     if ((uint)row["Device_ID"] == device.ID && (uint)row["Instance"] == obj.Instance)
                         obj.Row = row;
             if (obj.Table != null && obj.Row == null)
-            {
-                obj.Row = obj.Table.NewRow();
-                obj.Row["Device_ID"] = device.ID;
-                obj.Row["Instance"] = obj.Instance;
-                obj.Table.Rows.Add(obj.Row);
-            }
+                obj.AddRow(device.ID);
             return obj;
+        }
+
+        /// <summary>A new row of the type's own table for the object.</summary>
+        void AddRow(uint deviceId)
+        {
+            Row = Table.NewRow();
+            Row["Device_ID"] = deviceId;
+            Row["Instance"] = Instance;
+            Table.Rows.Add(Row);
         }
 
         /// <summary>Moves the object's rows to the device's new instance.</summary>
@@ -142,10 +140,10 @@ namespace BACnet
         public static BACnetDataSet.AIDataTable AITable = new BACnetDataSet.AIDataTable();
         public BACnetDataSet.AIRow data;
 
-        internal override DataRow Row
+        public override DataRow Row
         {
             get { return data; }
-            set { data = (BACnetDataSet.AIRow)value; }
+            internal set { data = (BACnetDataSet.AIRow)value; }
         }
 
         internal override DataTable Table
@@ -160,10 +158,10 @@ namespace BACnet
         public static BACnetDataSet.AODataTable AOTable = new BACnetDataSet.AODataTable();
         public BACnetDataSet.AORow data;
 
-        internal override DataRow Row
+        public override DataRow Row
         {
             get { return data; }
-            set { data = (BACnetDataSet.AORow)value; }
+            internal set { data = (BACnetDataSet.AORow)value; }
         }
 
         internal override DataTable Table
@@ -178,10 +176,10 @@ namespace BACnet
         public static BACnetDataSet.BIDataTable BITable = new BACnetDataSet.BIDataTable();
         public BACnetDataSet.BIRow data;
 
-        internal override DataRow Row
+        public override DataRow Row
         {
             get { return data; }
-            set { data = (BACnetDataSet.BIRow)value; }
+            internal set { data = (BACnetDataSet.BIRow)value; }
         }
 
         internal override DataTable Table
@@ -196,10 +194,10 @@ namespace BACnet
         public static BACnetDataSet.BODataTable BOTable = new BACnetDataSet.BODataTable();
         public BACnetDataSet.BORow data;
 
-        internal override DataRow Row
+        public override DataRow Row
         {
             get { return data; }
-            set { data = (BACnetDataSet.BORow)value; }
+            internal set { data = (BACnetDataSet.BORow)value; }
         }
 
         internal override DataTable Table
@@ -214,10 +212,10 @@ namespace BACnet
         public static BACnetDataSet.BSVDataTable BSVTable = new BACnetDataSet.BSVDataTable();
         public BACnetDataSet.BSVRow data;
 
-        internal override DataRow Row
+        public override DataRow Row
         {
             get { return data; }
-            set { data = (BACnetDataSet.BSVRow)value; }
+            internal set { data = (BACnetDataSet.BSVRow)value; }
         }
 
         internal override DataTable Table
@@ -232,10 +230,10 @@ namespace BACnet
         public static BACnetDataSet.BVDataTable BVTable = new BACnetDataSet.BVDataTable();
         public BACnetDataSet.BVRow data;
 
-        internal override DataRow Row
+        public override DataRow Row
         {
             get { return data; }
-            set { data = (BACnetDataSet.BVRow)value; }
+            internal set { data = (BACnetDataSet.BVRow)value; }
         }
 
         internal override DataTable Table
@@ -250,10 +248,10 @@ namespace BACnet
         public static BACnetDataSet.DVDataTable DVTable = new BACnetDataSet.DVDataTable();
         public BACnetDataSet.DVRow data;
 
-        internal override DataRow Row
+        public override DataRow Row
         {
             get { return data; }
-            set { data = (BACnetDataSet.DVRow)value; }
+            internal set { data = (BACnetDataSet.DVRow)value; }
         }
 
         internal override DataTable Table
@@ -268,10 +266,10 @@ namespace BACnet
         public static BACnetDataSet.IVDataTable IVTable = new BACnetDataSet.IVDataTable();
         public BACnetDataSet.IVRow data;
 
-        internal override DataRow Row
+        public override DataRow Row
         {
             get { return data; }
-            set { data = (BACnetDataSet.IVRow)value; }
+            internal set { data = (BACnetDataSet.IVRow)value; }
         }
 
         internal override DataTable Table
@@ -286,10 +284,10 @@ namespace BACnet
         public static BACnetDataSet.MSVDataTable MSVTable = new BACnetDataSet.MSVDataTable();
         public BACnetDataSet.MSVRow data;
 
-        internal override DataRow Row
+        public override DataRow Row
         {
             get { return data; }
-            set { data = (BACnetDataSet.MSVRow)value; }
+            internal set { data = (BACnetDataSet.MSVRow)value; }
         }
 
         internal override DataTable Table
@@ -304,10 +302,10 @@ namespace BACnet
         public static BACnetDataSet.TVDataTable TVTable = new BACnetDataSet.TVDataTable();
         public BACnetDataSet.TVRow data;
 
-        internal override DataRow Row
+        public override DataRow Row
         {
             get { return data; }
-            set { data = (BACnetDataSet.TVRow)value; }
+            internal set { data = (BACnetDataSet.TVRow)value; }
         }
 
         internal override DataTable Table
@@ -322,10 +320,10 @@ namespace BACnet
         public static BACnetDataSet.ProgramDataTable PROGTable = new BACnetDataSet.ProgramDataTable();
         public BACnetDataSet.ProgramRow data;
 
-        internal override DataRow Row
+        public override DataRow Row
         {
             get { return data; }
-            set { data = (BACnetDataSet.ProgramRow)value; }
+            internal set { data = (BACnetDataSet.ProgramRow)value; }
         }
 
         internal override DataTable Table

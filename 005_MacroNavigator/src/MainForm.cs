@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Data;
-using System.Reflection;
 using System.Windows.Forms;
 using BACnet;
 
@@ -142,8 +141,7 @@ namespace MacroNavigator
                 dev.Expand();
             }
             string text = BACnet.Name.BACNET_OBJECT_TYPE[obj.Type] + " " + obj.Instance + ": " + obj.Name;
-            FieldInfo data = obj.GetType().GetField("data");
-            DataRow row = data == null ? null : (DataRow)data.GetValue(obj);
+            DataRow row = obj.Row;
             if (row != null && row.Table.Columns.Contains("Present_Value"))
                 text += " = " + row["Present_Value"];
             node.Text = text;
