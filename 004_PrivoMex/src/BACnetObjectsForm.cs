@@ -259,27 +259,23 @@ namespace PrivoMex
 
         private void exportTxt_Click(object sender, EventArgs e)
         {
-            try
-            {
-                WriteFiles();
-                string fn = askFile("Text Files(*.txt)|*.txt", "BACnetObjects.txt");
-                if (fn != null)
-                    File.WriteAllText(fn, Export2.ExportBACnet(conf, hmi(), 0));
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-            }
+            export("Text Files(*.txt)|*.txt", "BACnetObjects.txt", fn => File.WriteAllText(fn, Export2.ExportBACnet(conf, hmi(), 0)));
         }
 
         private void exportXml_Click(object sender, EventArgs e)
         {
+            export("XML Files(*.xml)|*.xml", "BACnetObjects.xml", fn => Export2.ExportBACnet2XML(conf, hmi(), 0).WriteXml(fn));
+        }
+
+        // writes the objects' files, then the export into a file the user names
+        private void export(string filter, string name, Action<string> write)
+        {
             try
             {
                 WriteFiles();
-                string fn = askFile("XML Files(*.xml)|*.xml", "BACnetObjects.xml");
+                string fn = askFile(filter, name);
                 if (fn != null)
-                    Export2.ExportBACnet2XML(conf, hmi(), 0).WriteXml(fn);
+                    write(fn);
             }
             catch (Exception ex)
             {

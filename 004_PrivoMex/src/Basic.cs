@@ -117,6 +117,18 @@ namespace PrivoMex
             }
         }
 
+        /// <summary>The width of the body between the pins.</summary>
+        protected virtual int BodyWidth
+        {
+            get { return Configuration.ObjectWidth; }
+        }
+
+        /// <summary>The body's colour while not selected.</summary>
+        protected virtual Color BodyColor
+        {
+            get { return ObjType == ObjectType.Alarm ? Configuration.AlarmColor : Configuration.BasicColor; }
+        }
+
         public override void Paint(System.Drawing.Graphics g)
         {
             System.Drawing.Pen pen = new System.Drawing.Pen(Color.Black, 1);
@@ -124,19 +136,17 @@ namespace PrivoMex
             System.Drawing.StringFormat sf = new System.Drawing.StringFormat();
             sf.Alignment = StringAlignment.Center;
             
-            Rectangle rt = new Rectangle(RealLocation.X + Configuration.SizeOfPin.X, RealLocation.Y, Configuration.ObjectWidth, Height);
-            if (isSelected) g.FillRectangle(new SolidBrush (Configuration.ObjSelColor), rt);
-            else if (ObjType == ObjectType.Alarm) g.FillRectangle(new SolidBrush(Configuration.AlarmColor), rt);
-            else g.FillRectangle(new SolidBrush(Configuration.BasicColor), rt);            
+            Rectangle rt = new Rectangle(RealLocation.X + Configuration.SizeOfPin.X, RealLocation.Y, BodyWidth, Height);
+            g.FillRectangle(new SolidBrush(isSelected ? Configuration.ObjSelColor : BodyColor), rt);
 
             g.DrawRectangle(pen, rt);
             // The title bar is drawn over the body fill, so it must come after it.
-            g.FillRectangle(new SolidBrush(Configuration.ObjTitleBeldColor), RealLocation.X + Configuration.SizeOfPin.X, RealLocation.Y, Configuration.ObjectWidth, 15);            
-            RectangleF rtf = new RectangleF(RealLocation.X + Configuration.SizeOfPin.X, RealLocation.Y + 1,  Configuration.ObjectWidth, 14);
+            g.FillRectangle(new SolidBrush(Configuration.ObjTitleBeldColor), RealLocation.X + Configuration.SizeOfPin.X, RealLocation.Y, BodyWidth, 15);            
+            RectangleF rtf = new RectangleF(RealLocation.X + Configuration.SizeOfPin.X, RealLocation.Y + 1,  BodyWidth, 14);
             g.DrawString(Name, f, new SolidBrush(Configuration.ObjTitleFontColor), rtf, sf);
 
-            for (int i = 0; i < I_list.Count; i++) ((IOPin)I_list[i]).Paint(g, this.RealLocation.X, this.RealLocation.Y, Configuration.ObjectWidth);
-            for (int i = 0; i < O_list.Count; i++) ((IOPin)O_list[i]).Paint(g, this.RealLocation.X, this.RealLocation.Y, Configuration.ObjectWidth);
+            for (int i = 0; i < I_list.Count; i++) ((IOPin)I_list[i]).Paint(g, this.RealLocation.X, this.RealLocation.Y, BodyWidth);
+            for (int i = 0; i < O_list.Count; i++) ((IOPin)O_list[i]).Paint(g, this.RealLocation.X, this.RealLocation.Y, BodyWidth);
             
             // The selection outline spans the full width, including the pin margins, and is drawn
             // last so it stays on top.

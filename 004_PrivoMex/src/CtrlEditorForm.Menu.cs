@@ -291,11 +291,16 @@ namespace PrivoMex
                 comboBoxCurrentLang.Items.Add(langs[i].Text == "" ? "Language " + (i + 1) : langs[i].Text);
             comboBoxCurrentLang.SelectedIndex = Math.Max(0, Math.Min(cur, n - 1));
             if (treeViewMenu.Nodes.Count > 0)
-            {
-                int j = 1;
-                treeViewMenu.Nodes[0].Text = itemText((CtrlConf.MenuItemRow)treeViewMenu.Nodes[0].Tag);
-                RecUpdateRegsNameInNodes(treeViewMenu.Nodes[0].Nodes, ((CtrlConf.MenuItemRow)treeViewMenu.Nodes[0].Tag).GetMenuItemRows(), ref j);
-            }
+                showNodeTexts();
+        }
+
+        // the menu tree's texts again, in the language shown
+        private void showNodeTexts()
+        {
+            int j = 1;
+            CtrlConf.MenuItemRow root = (CtrlConf.MenuItemRow)treeViewMenu.Nodes[0].Tag;
+            treeViewMenu.Nodes[0].Text = itemText(root);
+            RecUpdateRegsNameInNodes(treeViewMenu.Nodes[0].Nodes, root.GetMenuItemRows(), ref j);
         }
 
         private void textBoxLang_TextChanged(object sender, EventArgs e)
@@ -312,9 +317,7 @@ namespace PrivoMex
         {
             if (treeViewMenu.Nodes.Count == 0)
                 return;
-            int j = 1;
-            treeViewMenu.Nodes[0].Text = itemText((CtrlConf.MenuItemRow)treeViewMenu.Nodes[0].Tag);
-            RecUpdateRegsNameInNodes(treeViewMenu.Nodes[0].Nodes, ((CtrlConf.MenuItemRow)treeViewMenu.Nodes[0].Tag).GetMenuItemRows(), ref j);
+            showNodeTexts();
             showLcd();
         }
 
@@ -341,11 +344,7 @@ namespace PrivoMex
             CtrlConf.MenuItemRow r = selectedItem;
             if (r == null)
                 return;
-            string[] l = VirtualHMIForm.Lines(data, r, currentLang, registersList);
-            lcd2x16.Line1 = l[0];
-            lcd2x16.Line2 = l[1] == null ? "" : l[1];
-            // the lines are set first: OneLine shows them again
-            lcd2x16.OneLine = l[1] == null;
+            VirtualHMIForm.Show(lcd2x16, data, r, currentLang, registersList);
         }
 
         private void treeViewMenu_AfterSelect(object sender, TreeViewEventArgs e)

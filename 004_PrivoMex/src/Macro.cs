@@ -192,6 +192,23 @@ namespace PrivoMex
             get { return Configuration.SizeOfPin.X * 2 + RealWidth; }
         }
 
+        /// <summary>An empty object of the class for an inner object of type t, a variable apart.</summary>
+        private Object newChild(ObjectType t)
+        {
+            switch (t)
+            {
+                case ObjectType.And:
+                case ObjectType.Or:
+                    return new Sizable();
+                case ObjectType.Alarm:
+                    return new Alarm();
+                case ObjectType.Macro:
+                case ObjectType.Device:
+                    return new Macro(mainForm);
+            }
+            return new Basic();
+        }
+
         public override void CopyInstance(ref Object obj)
         {
             base.CopyInstance(ref obj);
@@ -201,24 +218,7 @@ namespace PrivoMex
             m.RealWidth = RealWidth;
             foreach (Object o in Objects)
             {
-                Object ins;
-                switch (o.ObjType)
-                {
-                    case ObjectType.And:
-                    case ObjectType.Or:
-                        ins = new Sizable();
-                        break;
-                    case ObjectType.Alarm:
-                        ins = new Alarm();
-                        break;
-                    case ObjectType.Macro:
-                    case ObjectType.Device:
-                        ins = new Macro(mainForm);
-                        break;
-                    default:
-                        ins = new Basic();
-                        break;
-                }
+                Object ins = newChild(o.ObjType);
                 o.CopyInstance(ref ins);
                 ins.ParentMacro = m;
                 m.Objects.Add(ins);
@@ -228,26 +228,14 @@ namespace PrivoMex
                 m.ConnectionsList.Add(l);
         }
 
-        public override void Paint(Graphics g)
+        protected override int BodyWidth
         {
-            Pen pen = new Pen(Color.Black, 1);
-            Font f = new Font("Microsoft Sans Serif", 8, FontStyle.Bold);
-            StringFormat sf = new StringFormat();
-            sf.Alignment = StringAlignment.Center;
+            get { return RealWidth; }
+        }
 
-            Rectangle rt = new Rectangle(RealLocation.X + Configuration.SizeOfPin.X, RealLocation.Y, RealWidth, Height);
-            Color c = ObjType == ObjectType.Device ? Configuration.DeviceColor : Configuration.MacroColor;
-            g.FillRectangle(new SolidBrush(isSelected ? Configuration.ObjSelColor : c), rt);
-            g.DrawRectangle(pen, rt);
-            g.FillRectangle(new SolidBrush(Configuration.ObjTitleBeldColor), RealLocation.X + Configuration.SizeOfPin.X, RealLocation.Y, RealWidth, 15);
-            g.DrawString(Name, f, new SolidBrush(Configuration.ObjTitleFontColor),
-                new RectangleF(RealLocation.X + Configuration.SizeOfPin.X, RealLocation.Y + 1, RealWidth, 14), sf);
-            foreach (IOPin p in I_list)
-                p.Paint(g, RealLocation.X, RealLocation.Y, RealWidth);
-            foreach (IOPin p in O_list)
-                p.Paint(g, RealLocation.X, RealLocation.Y, RealWidth);
-            if (isSelected)
-                g.DrawRectangle(pen, RealLocation.X, RealLocation.Y, Width, Height);
+        protected override Color BodyColor
+        {
+            get { return ObjType == ObjectType.Device ? Configuration.DeviceColor : Configuration.MacroColor; }
         }
 
         /// <summary>
@@ -365,6 +353,7 @@ namespace PrivoMex
                     deleteLink(l);
             SelectedConnection.Clear();
 
+            bool variables = false, calendar = false;
             foreach (Object o in new ArrayList(SelectedList))
             {
                 if (o.ObjType == ObjectType.VarValue)
@@ -401,9 +390,19 @@ namespace PrivoMex
                 Objects.Remove(o);
                 o.Remove();
                 if (o.ObjType == ObjectType.Variable)
+                {
                     removeVariable((Variable)o);
+                    variables = true;
+                    calendar |= ((Variable)o).isCalendarReg;
+                }
                 else if (o.ObjType == ObjectType.Device)
                     Common.RemoveName(o.Name);
+            }
+            // the HMI menu and the BACnet objects follow the variables left, once
+            if (variables)
+            {
+                mainForm.CtrlUpdate(calendar);
+                mainForm.BACnetUpdate();
             }
             SelectedList.Clear();
 
@@ -413,12 +412,7 @@ namespace PrivoMex
                 SelectedIOPin = null;
                 p.isSelected = false;
                 if (p.ParentObject == this)
-                {
-                    deletePinLinks(p);
-                    mainForm.undo.Delete(this, p);
-                    p.Remove();
-                    noIO[(int)p.IOType]--;
-                }
+                    DeletePin(p);
                 else if ((p.ParentObject.ObjType == ObjectType.And || p.ParentObject.ObjType == ObjectType.Or)
                     && p.IOType == IOType.DI && p.ParentObject.I_list.Count > 1)
                 {
@@ -433,6 +427,23 @@ namespace PrivoMex
             mainForm.panelMain.Invalidate();
         }
 
+        /// <summary>Deletes a pin of this macro with its connections.</summary>
+        public void DeletePin(IOPin p)
+        {
+            deletePinLinks(p);
+            mainForm.undo.Delete(this, p);
+            p.Remove();
+            noIO[(int)p.IOType]--;
+        }
+
+        /// <summary>Gives back the calendar rank of v; the ranks after it move down by one.</summary>
+        public void ReleaseRank(Variable v)
+        {
+            int last = Common.CountRegisterRank() - 1;
+            MoveRegistersRanks(v.Rank, last);
+            Common.RemoveRegisterRank(last);
+        }
+
         // A deleted variable gives back its index, keeping the indexes of the others without
         // gaps, and its UID, calendar rank and trend log.
         private void removeVariable(Variable v)
@@ -442,15 +453,9 @@ namespace PrivoMex
             Common.RemoveRegisterId(last);
             Common.RemoveRegisterUId(v.UID);
             if (v.isCalendarReg)
-            {
-                last = Common.CountRegisterRank() - 1;
-                MoveRegistersRanks(v.Rank, last);
-                Common.RemoveRegisterRank(last);
-            }
+                ReleaseRank(v);
             if (v.isTrendLog && this is Project)
                 ((Project)this).DecTrendLogs();
-            mainForm.CtrlUpdate(v.isCalendarReg);
-            mainForm.BACnetUpdate();
         }
 
         /// <summary>
@@ -707,30 +712,15 @@ namespace PrivoMex
             if (smac.Objects != null)
                 foreach (SerializedObject s in smac.Objects)
                 {
-                    Object o;
-                    switch (s.ObjType)
+                    if (s.ObjType == ObjectType.Variable)
                     {
-                        case ObjectType.Variable:
-                            Variable v = new Variable();
-                            s.Parent = v;
-                            v.Deserialize((SerializedRegisters)s, this, create);
-                            Objects.Add(v);
-                            continue;
-                        case ObjectType.Macro:
-                        case ObjectType.Device:
-                            o = new Macro(mainForm);
-                            break;
-                        case ObjectType.And:
-                        case ObjectType.Or:
-                            o = new Sizable();
-                            break;
-                        case ObjectType.Alarm:
-                            o = new Alarm();
-                            break;
-                        default:
-                            o = new Basic();
-                            break;
+                        Variable v = new Variable();
+                        s.Parent = v;
+                        v.Deserialize((SerializedRegisters)s, this, create);
+                        Objects.Add(v);
+                        continue;
                     }
+                    Object o = newChild(s.ObjType);
                     s.Parent = o;
                     o.Deserialize(s, this, create);
                     Objects.Add(o);

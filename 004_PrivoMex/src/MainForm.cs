@@ -220,12 +220,12 @@ namespace PrivoMex {
 
         public MainForm() {
             InitializeComponent();
-            Configuration.Path = Path.GetDirectoryName(typeof(MainForm).Assembly.Location) + "\\";
+            Configuration.Path = programFolder + "\\";
             try {
                 Configuration.readConfiguration("Privomex.cnf");
             } catch (Exception) {
                 // No settings yet (or unreadable ones): the defaults are kept and saved.
-                try { Configuration.WriteConfiguration(); } catch (Exception) { }
+                saveSettings();
             }
             Common.CreateFonts();
             undo = new Undo();
@@ -340,7 +340,7 @@ namespace PrivoMex {
                     return;
                 }
             }
-            try { Configuration.WriteConfiguration(); } catch (Exception) { }
+            saveSettings();
         }
 
         /// <summary>
@@ -443,8 +443,6 @@ namespace PrivoMex {
             statusBar.Invalidate();
             bool edit = mode == Mode.Edit;
             menuItemEdit.Enabled = menuItemCommands.Enabled = menuItemFile.Enabled = edit;
-            menuItemStartInTargetTest.Enabled = edit && project != null;
-            menuItemStopInTargetTest.Enabled = mode == Mode.Test || mode == Mode.Offline;
             // the selection's values and emulated inputs follow the mode
             SetProperties(PropertiesObject, false);
             panelMain.Invalidate();
@@ -718,7 +716,6 @@ namespace PrivoMex {
                 BACnetUpdate();
             }
             updatePanelSize();
-            updateStatus();
             return o;
         }
 
@@ -965,13 +962,18 @@ namespace PrivoMex {
             menuItemSave.Enabled = menuItemSaveAs.Enabled = project != null;
         }
 
+        // A changed project is offered for saving first, as on closing; false when that is cancelled.
+        private bool changesSettled() {
+            if (project == null || !modified)
+                return true;
+            CancelEventArgs c = new CancelEventArgs();
+            MainForm_Closing(this, c);
+            return !c.Cancel;
+        }
+
         private void menuItemNew_Click(object sender, EventArgs e) {
-            if (project != null && modified) {
-                CancelEventArgs c = new CancelEventArgs();
-                MainForm_Closing(this, c);
-                if (c.Cancel)
-                    return;
-            }
+            if (!changesSettled())
+                return;
             NewProjectForm f;
             try {
                 f = new NewProjectForm();
@@ -990,12 +992,8 @@ namespace PrivoMex {
         }
 
         private void menuItemOpen_Click(object sender, EventArgs e) {
-            if (project != null && modified) {
-                CancelEventArgs c = new CancelEventArgs();
-                MainForm_Closing(this, c);
-                if (c.Cancel)
-                    return;
-            }
+            if (!changesSettled())
+                return;
             OpenFileDialog ofd = new OpenFileDialog();
             ofd.Filter = "Privomex project (*.pmx)|*.pmx";
             if (ofd.ShowDialog(this) != DialogResult.OK)
@@ -1257,10 +1255,8 @@ namespace PrivoMex {
             Macro d = convert();
             if (d == null)
                 return;
-            Common.RemoveName(d.Name);
             d.Rename(Common.NextName("Macro"));
             d.ObjType = ObjectType.Macro;
-            panelMain.Invalidate();
         }
 
         private void menuItemBreakMacro_Click(object sender, EventArgs e) {
@@ -1674,7 +1670,7 @@ namespace PrivoMex {
             string text = error;
             if (newest != null) {
                 Configuration.lastVersionCheck = DateTime.Now;
-                try { Configuration.WriteConfiguration(); } catch (Exception) { }
+                saveSettings();
                 if (new Version(newest[0]) > mine)
                     text = "Privomex " + newest[0] + " is out (this is " + mine + ").\r\n" + newest[1];
                 else if (!quiet)
@@ -1715,10 +1711,15 @@ namespace PrivoMex {
                 "About Privomex", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
+        // Settings that cannot be written (a read-only program folder) hold for this session.
+        private static void saveSettings() {
+            try { Configuration.WriteConfiguration(); } catch (Exception) { }
+        }
+
         private void setLanguage(byte l) {
             Configuration.Language = l;
             showLanguage();
-            try { Configuration.WriteConfiguration(); } catch (Exception) { }
+            saveSettings();
         }
 
         private void showLanguage() {
@@ -1890,6 +1891,14 @@ namespace PrivoMex {
                 buttonSet_Click(sender, e);
         }
 
+        // An empty name, or one used already, is refused with a message.
+        private bool refusedName(string name) {
+            if (name != "" && !Common.CheckName(name))
+                return false;
+            MessageBox.Show(this, "The name \"" + name + "\" is empty or used already.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            return true;
+        }
+
         /// <summary>
         /// Renames the object and sets its description.
         /// </summary>
@@ -1899,10 +1908,8 @@ namespace PrivoMex {
                 return;
             string name = textBoxName.Text.Trim();
             if (!textBoxName.ReadOnly && name != o.Name) {
-                if (name == "" || Common.CheckName(name)) {
-                    MessageBox.Show(this, "The name \"" + name + "\" is empty or used already.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                if (refusedName(name))
                     return;
-                }
                 undo.Rename(o, o.Name);
                 o.Rename(name);
                 if (o is Macro && ((Macro)o).isExpanded)
@@ -1966,16 +1973,8 @@ namespace PrivoMex {
                     currentMacro.SelectedIOPin = last;
                     if (m.isExpanded)
                         m.Delete();
-                    else {
-                        foreach (Link l in new ArrayList(last.ConnectionList)) {
-                            undo.Delete(l.ParentMacro, l);
-                            l.Delete();
-                            l.ParentMacro.ConnectionsList.Remove(l);
-                        }
-                        undo.Delete(m, last);
-                        last.Remove();
-                        m.noIO[(int)t]--;
-                    }
+                    else
+                        m.DeletePin(last);
                 }
                 m.UpdateConnections();
             }
@@ -2025,10 +2024,8 @@ namespace PrivoMex {
                 return;
             string text = textBoxIOName.Text.Trim();
             if (p.ParentObject == project && text != p.Name && !emulated(p)) {
-                if (text == "" || Common.CheckName(text)) {
-                    MessageBox.Show(this, "The name \"" + text + "\" is empty or used already.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                if (refusedName(text))
                     return;
-                }
                 undo.Rename(project, p, p.Name);
                 project.ChangeIOPinName(p, p.Name, text);
             } else if (p.Name == "" || emulated(p)) {
@@ -2090,10 +2087,8 @@ namespace PrivoMex {
                 return;
             string name = textBoxNameReg.Text.Trim();
             if (name != v.Name) {
-                if (name == "" || Common.CheckName(name)) {
-                    MessageBox.Show(this, "The name \"" + name + "\" is empty or used already.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                if (refusedName(name))
                     return;
-                }
                 undo.Rename(v, v.Name);
                 v.Rename(name);
             }
@@ -2142,9 +2137,7 @@ namespace PrivoMex {
                 v.Rank = rank;
                 v.isCalendarReg = true;
             } else {
-                int last = Common.CountRegisterRank() - 1;
-                project.MoveRegistersRanks(v.Rank, last);
-                Common.RemoveRegisterRank(last);
+                project.ReleaseRank(v);
                 v.isCalendarReg = false;
                 v.Rank = -1;
             }

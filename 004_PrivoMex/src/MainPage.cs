@@ -87,8 +87,7 @@ namespace PrivoMex
             data = MainPageTable.NewMainPageRow();
             // after the display's main pages, which the table holds (the icon menu apart)
             data.Index = MainPageTable.Count;
-            data.ForeColor = ForeColor.ToArgb();
-            data.BackgroundColor = BackColor.ToArgb();
+            storeColors();
             MainPageTable.AddMainPageRow(data);
         }
 
@@ -127,7 +126,7 @@ namespace PrivoMex
             return null;
         }
 
-        private void addToList(Item item)
+        protected void addToList(Item item)
         {
             items.Add(item);
             node.Nodes.Add(item.Node);
@@ -332,9 +331,7 @@ namespace PrivoMex
             Array.Sort(rows, delegate (CtrlMain.IconMenuItemRow a, CtrlMain.IconMenuItemRow b) { return a.Index.CompareTo(b.Index); });
             foreach (CtrlMain.IconMenuItemRow r in rows)
             {
-                IconMenuItem item = new IconMenuItem(this, r, regList, ln);
-                items.Add(item);
-                n.Nodes.Add(item.Node);
+                addToList(new IconMenuItem(this, r, regList, ln));
             }
         }
 
@@ -342,8 +339,7 @@ namespace PrivoMex
             : base(n, h, regList, null)
         {
             data = IconMenuTable.NewIconMenuRow();
-            data.ForeColor = ForeColor.ToArgb();
-            data.BackgroundColor = BackColor.ToArgb();
+            storeColors();
             IconMenuTable.AddIconMenuRow(data);
         }
 

@@ -125,7 +125,13 @@ namespace PrivoMex
         {
             if (current == null)
                 return;
-            string[] l = Lines(conf, current, comboBoxLang.SelectedIndex, registers);
+            Show(lcd, conf, current, comboBoxLang.SelectedIndex, registers);
+        }
+
+        /// <summary>Shows the lines of menu item r in language lang on lcd.</summary>
+        public static void Show(LCD2x16 lcd, CtrlConf conf, CtrlConf.MenuItemRow r, int lang, ArrayList registers)
+        {
+            string[] l = Lines(conf, r, lang, registers);
             lcd.Line1 = l[0];
             lcd.Line2 = l[1] == null ? "" : l[1];
             // the lines are set first: OneLine shows them again
@@ -176,7 +182,7 @@ namespace PrivoMex
         /// for an item that shows a value, the value in its variable's HMI format; null when
         /// it shows none.
         /// </summary>
-        public static string[] Lines(CtrlConf conf, CtrlConf.MenuItemRow r, int lang, ArrayList registers)
+        static string[] Lines(CtrlConf conf, CtrlConf.MenuItemRow r, int lang, ArrayList registers)
         {
             object o = r["Name" + (Math.Max(0, lang) + 1)];
             string name = Convert.IsDBNull(o) ? "" : (string)o;
