@@ -36,19 +36,6 @@ namespace Tests
             Directory.Delete(dir, true);
         }
 
-        TreeNode block(string name)
-        {
-            TreeView tree = ToolForms.Field<TreeView>(form, "blocks_tree");
-            foreach (TreeNode lib in tree.Nodes)
-                foreach (TreeNode n in lib.Nodes)
-                    if (n is TreeNodeCtrl && ((TreeNodeCtrl)n).GetName() == name)
-                        return n;
-            foreach (TreeNode n in tree.Nodes)
-                if (n.Text == name)
-                    return n;
-            return null;
-        }
-
         /// <summary>Calls the form's method, closing any message box it shows; returns their texts.</summary>
         List<string> call(string method)
         {
@@ -62,9 +49,9 @@ namespace Tests
         [Test]
         public void CompiledProjectIsUploadedByTheUploader()
         {
-            Basic add = (Basic)form.PlaceBlock(block("ADD"), new Point(200, 100));
-            Variable v = (Variable)form.PlaceBlock(block("Analog Variable"), new Point(20, 100));
-            form.PlaceBlock(block("Alarm"), new Point(200, 300));
+            Basic add = (Basic)form.PlaceBlock(PrivoMexTests.block(form, "ADD"), new Point(200, 100));
+            Variable v = (Variable)form.PlaceBlock(PrivoMexTests.block(form, "Analog Variable"), new Point(20, 100));
+            form.PlaceBlock(PrivoMexTests.block(form, "Alarm"), new Point(200, 300));
             ((VarValue)v.Regs[0]).DefVal = 0x12345678;
             Macro p = MainForm.project;
             Link l = new Link((IOPin)((VarValue)v.Regs[0]).O_list[0], (IOPin)add.I_list[0], p, 1);

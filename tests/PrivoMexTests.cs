@@ -33,7 +33,8 @@ namespace Tests
             Directory.Delete(dir, true);
         }
 
-        TreeNode block(string name)
+        /// <summary>The blocks tree's node of a library block, or a top node, named name.</summary>
+        internal static TreeNode block(MainForm form, string name)
         {
             TreeView tree = ToolForms.Field<TreeView>(form, "blocks_tree");
             foreach (TreeNode lib in tree.Nodes)
@@ -49,8 +50,8 @@ namespace Tests
         [Test]
         public void SavedProjectOpensWithItsBlocksAndConnection()
         {
-            Basic add = (Basic)form.PlaceBlock(block("ADD"), new Point(200, 100));
-            Variable v = (Variable)form.PlaceBlock(block("Analog Variable"), new Point(20, 100));
+            Basic add = (Basic)form.PlaceBlock(block(form, "ADD"), new Point(200, 100));
+            Variable v = (Variable)form.PlaceBlock(block(form, "Analog Variable"), new Point(20, 100));
             Macro p = MainForm.project;
             IOPin from = (IOPin)((VarValue)v.Regs[0]).O_list[0];
             Link l = new Link(from, (IOPin)add.I_list[0], p, p.GetPriority(from, (IOPin)add.I_list[0]));
