@@ -60,21 +60,7 @@ namespace PrivoMex
                 grid.Columns[i].HeaderText = h[i];
             grid.Location = new Point(8, 8);
             grid.Size = new Size(480, 220);
-            Button ok = new Button();
-            ok.Text = "OK";
-            ok.Location = new Point(332, 236);
-            ok.Click += buttonOK_Click;
-            Button cancel = new Button();
-            cancel.Text = "Cancel";
-            cancel.DialogResult = DialogResult.Cancel;
-            cancel.Location = new Point(413, 236);
-            Controls.AddRange(new Control[] { grid, ok, cancel });
-            CancelButton = cancel;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = false;
-            ClientSize = new Size(496, 268);
-            StartPosition = FormStartPosition.CenterParent;
-            Text = "Animation Frames";
+            DialogLayout.Finish(this, "Animation Frames", new Size(496, 268), new Point(332, 236), buttonOK_Click, grid);
         }
     }
 }

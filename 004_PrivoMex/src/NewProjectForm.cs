@@ -111,22 +111,8 @@ namespace PrivoMex
             comboBoxDevice.DropDownStyle = ComboBoxStyle.DropDownList;
             comboBoxDevice.Location = new Point(90, 94);
             comboBoxDevice.Width = 280;
-            Button ok = new Button();
-            ok.Text = "OK";
-            ok.Location = new Point(214, 130);
-            ok.Click += buttonOK_Click;
-            Button cancel = new Button();
-            cancel.Text = "Cancel";
-            cancel.DialogResult = DialogResult.Cancel;
-            cancel.Location = new Point(295, 130);
-            Controls.AddRange(new Control[] { textBoxName, textBoxDescription, textBoxFolder, browse, comboBoxDevice, ok, cancel });
-            AcceptButton = ok;
-            CancelButton = cancel;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = false;
-            ClientSize = new Size(382, 165);
-            StartPosition = FormStartPosition.CenterParent;
-            Text = "New Project";
+            AcceptButton = DialogLayout.Finish(this, "New Project", new Size(382, 165), new Point(214, 130), buttonOK_Click,
+                textBoxName, textBoxDescription, textBoxFolder, browse, comboBoxDevice);
         }
     }
 }

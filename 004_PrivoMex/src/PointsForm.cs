@@ -57,21 +57,7 @@ namespace PrivoMex
             grid.Columns[1].HeaderText = "Y";
             grid.Location = new Point(8, 8);
             grid.Size = new Size(250, 220);
-            Button ok = new Button();
-            ok.Text = "OK";
-            ok.Location = new Point(102, 236);
-            ok.Click += buttonOK_Click;
-            Button cancel = new Button();
-            cancel.Text = "Cancel";
-            cancel.DialogResult = DialogResult.Cancel;
-            cancel.Location = new Point(183, 236);
-            Controls.AddRange(new Control[] { grid, ok, cancel });
-            CancelButton = cancel;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = false;
-            ClientSize = new Size(266, 268);
-            StartPosition = FormStartPosition.CenterParent;
-            Text = "Points";
+            DialogLayout.Finish(this, "Points", new Size(266, 268), new Point(102, 236), buttonOK_Click, grid);
         }
     }
 }

@@ -63,22 +63,7 @@ namespace PrivoMex
             textBoxName.MaxLength = 11;
             textBoxName.Location = new Point(120, 12);
             textBoxName.Width = 150;
-            Button ok = new Button();
-            ok.Text = "OK";
-            ok.Location = new Point(114, 45);
-            ok.Click += buttonOK_Click;
-            Button cancel = new Button();
-            cancel.Text = "Cancel";
-            cancel.DialogResult = DialogResult.Cancel;
-            cancel.Location = new Point(195, 45);
-            Controls.AddRange(new Control[] { label, textBoxName, ok, cancel });
-            AcceptButton = ok;
-            CancelButton = cancel;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = false;
-            ClientSize = new Size(285, 80);
-            StartPosition = FormStartPosition.CenterParent;
-            Text = "Application Info";
+            AcceptButton = DialogLayout.Finish(this, "Application Info", new Size(285, 80), new Point(114, 45), buttonOK_Click, label, textBoxName);
         }
     }
 }
