@@ -23,10 +23,7 @@ namespace Tests
         public void SetUp()
         {
             dir = Path.Combine(Path.GetTempPath(), "pmcompile" + Path.GetRandomFileName()) + "/";
-            form = new MainForm();
-            Devices dv = new Devices();
-            dv.ReadXml(PrivoMex.Configuration.Path + "devices\\Devices.xml");
-            form.NewProject("BoilerControl1", "Test plant", dir, dv.device[0]);
+            form = PrivoMexTests.newProject("BoilerControl1", dir);
         }
 
         [TearDown]

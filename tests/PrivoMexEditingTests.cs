@@ -26,10 +26,7 @@ namespace Tests
         public void SetUp()
         {
             dir = Path.Combine(Path.GetTempPath(), "privomex" + Path.GetRandomFileName());
-            form = new MainForm();
-            Devices dv = new Devices();
-            dv.ReadXml(PrivoMex.Configuration.Path + "devices\\Devices.xml");
-            form.NewProject("Plant", "Test plant", dir + "\\", dv.device[0]);
+            form = PrivoMexTests.newProject("Plant", dir + "\\");
             project = MainForm.project;
         }
 

@@ -25,10 +25,7 @@ namespace Tests
         public void SetUp()
         {
             dir = Path.Combine(Path.GetTempPath(), "privomexhmi" + Path.GetRandomFileName()) + "/";
-            form = new MainForm();
-            Devices dv = new Devices();
-            dv.ReadXml(PrivoMex.Configuration.Path + "devices\\Devices.xml");
-            form.NewProject("Plant", "Test plant", dir, dv.device[0]);
+            form = PrivoMexTests.newProject("Plant", dir);
             TreeView tree = ToolForms.Field<TreeView>(form, "blocks_tree");
             foreach (TreeNode n in tree.Nodes)
                 if (n.Text == "Analog Variable")

@@ -26,13 +26,10 @@ namespace Tests
         public void SetUp()
         {
             dir = Path.Combine(Path.GetTempPath(), "pmtest" + Path.GetRandomFileName()) + "/";
-            form = new MainForm();
+            form = PrivoMexTests.newProject("Plant", dir);
             form.Show();
             messages = new List<string>();
             form.DShowMessageBox = new MainForm.ShowMessageBoxHandler(messages.Add);
-            Devices dv = new Devices();
-            dv.ReadXml(PrivoMex.Configuration.Path + "devices\\Devices.xml");
-            form.NewProject("Plant", "Test plant", dir, dv.device[0]);
         }
 
         [TearDown]

@@ -20,10 +20,7 @@ namespace Tests
         public void SetUp()
         {
             dir = Path.Combine(Path.GetTempPath(), "privomex" + Path.GetRandomFileName());
-            form = new MainForm();
-            Devices dv = new Devices();
-            dv.ReadXml(PrivoMex.Configuration.Path + "devices\\Devices.xml");
-            form.NewProject("Plant", "Test plant", dir + "\\", dv.device[0]);
+            form = newProject("Plant", dir + "\\");
         }
 
         [TearDown]
@@ -31,6 +28,16 @@ namespace Tests
         {
             form.Dispose();
             Directory.Delete(dir, true);
+        }
+
+        /// <summary>A new main form holding a new project, named name, for the first device of Devices.xml in the folder dir.</summary>
+        internal static MainForm newProject(string name, string dir)
+        {
+            MainForm form = new MainForm();
+            Devices dv = new Devices();
+            dv.ReadXml(PrivoMex.Configuration.Path + "devices\\Devices.xml");
+            form.NewProject(name, "Test plant", dir, dv.device[0]);
+            return form;
         }
 
         /// <summary>The blocks tree's node of a library block, or a top node, named name.</summary>
