@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using BACnet;
 using Communication;
@@ -46,7 +44,7 @@ namespace Tests
         public void TearDown()
         {
             // The form puts the library's static tables into its data set; the next form needs them free.
-            ((System.Data.DataSet)form.GetType().GetField("bds", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Tables.Clear();
+            ToolForms.Field<System.Data.DataSet>(form, "bds").Tables.Clear();
             form.Dispose();
             Connection.Close();
             link.Close();
@@ -63,26 +61,20 @@ namespace Tests
 
         void Click(string item)
         {
-            ((ToolStripItem)form.GetType().GetField(item, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).PerformClick();
+            ToolForms.Field<ToolStripItem>(form, item).PerformClick();
         }
 
         TreeView Tree
         {
-            get { return (TreeView)form.GetType().GetField("treeView", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form); }
+            get { return ToolForms.Field<TreeView>(form, "treeView"); }
         }
 
         /// <summary>Scans and waits until the objects and overrides of every new device are read.</summary>
         void Scan()
         {
-            Click("toolStripDropDownButtonScan");
-            ToolStripItem scan = (ToolStripItem)form.GetType().GetField("toolStripDropDownButtonScan", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-            DateTime deadline = DateTime.Now.AddSeconds(30);
-            while (!scan.Enabled && DateTime.Now < deadline)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-            Assert.IsTrue(scan.Enabled, "the scan did not end");
+            ToolStripItem scan = ToolForms.Field<ToolStripItem>(form, "toolStripDropDownButtonScan");
+            scan.PerformClick();
+            Assert.IsTrue(ToolForms.Until(() => scan.Enabled, 30), "the scan did not end");
         }
 
         /// <summary>Fills the override dialog, once it is shown, with the fields' values and accepts it.</summary>

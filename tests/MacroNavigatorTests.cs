@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using BACnet;
 using Communication;
@@ -94,7 +93,7 @@ namespace Tests
             Assert.IsTrue(ToolForms.Until(() => Node(controller.Nodes, "binary-input 1: Input 1 = False") != null));
             tree.SelectedNode = Node(controller.Nodes, "binary-input 1: Input 1 = False");
             BACnetBI bi = (BACnetBI)tree.SelectedNode.Tag;
-            typeof(MainForm).GetMethod("treeView_DoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, null });
+            ToolForms.Call(form, "treeView_DoubleClick", null, null);
             Assert.IsTrue(CommThread.IsRegisteredObject(bi));
             BIpropertiesForm properties = (BIpropertiesForm)form.OwnedForms[0];
 

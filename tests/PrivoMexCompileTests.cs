@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using NUnit.Framework;
 using PrivoMex;
@@ -38,7 +37,7 @@ namespace Tests
         {
             List<string> messages = new List<string>();
             Timer timer = ToolForms.Answer(form, messages, DialogResult.OK);
-            typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+            ToolForms.Call(form, method);
             timer.Stop();
             return messages;
         }

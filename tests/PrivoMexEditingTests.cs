@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using NUnit.Framework;
 using PrivoMex;
@@ -40,14 +39,14 @@ namespace Tests
 
         void click(string handler)
         {
-            typeof(MainForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
+            ToolForms.Call(form, handler, form, EventArgs.Empty);
         }
 
         // the mouse on the canvas at a point of the diagram (zoom 100 %, expanded pins at the left)
         void mouse(string handler, Point p, int clicks = 1)
         {
             MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, clicks, p.X + PrivoMex.Configuration.SizeOfExpandedPin.X, p.Y, 0);
-            typeof(MainForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, e });
+            ToolForms.Call(form, handler, form, e);
         }
 
         void drag(Point from, Point to)
@@ -71,12 +70,7 @@ namespace Tests
 
         Basic place(string name, int x, int y)
         {
-            TreeView tree = ToolForms.Field<TreeView>(form, "blocks_tree");
-            foreach (TreeNode lib in tree.Nodes)
-                foreach (TreeNode n in lib.Nodes)
-                    if (n is TreeNodeCtrl && ((TreeNodeCtrl)n).GetName() == name)
-                        return (Basic)form.PlaceBlock(n, new Point(x, y));
-            return null;
+            return (Basic)form.PlaceBlock(PrivoMexTests.block(form, name), new Point(x, y));
         }
 
         int count(string name)
@@ -292,7 +286,7 @@ namespace Tests
             Assert.AreEqual(1, project.SelectedList.Count);
 
             object[] key = { new Message(), Keys.F1 };
-            Assert.IsTrue((bool)typeof(MainForm).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, key));
+            Assert.IsTrue((bool)ToolForms.Call(form, "ProcessCmdKey", key));
 
             Assert.AreEqual(ObjectType.Device, ((PrivoMex.Object)project.Objects[0]).ObjType);
         }

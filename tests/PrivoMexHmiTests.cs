@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using NUnit.Framework;
 using PrivoMex;
@@ -26,13 +25,9 @@ namespace Tests
         {
             dir = Path.Combine(Path.GetTempPath(), "privomexhmi" + Path.GetRandomFileName()) + "/";
             form = PrivoMexTests.newProject("Plant", dir);
-            TreeView tree = ToolForms.Field<TreeView>(form, "blocks_tree");
-            foreach (TreeNode n in tree.Nodes)
-                if (n.Text == "Analog Variable")
-                {
-                    form.PlaceBlock(n, new Point(300, 100));
-                    form.PlaceBlock(n, new Point(300, 250));
-                }
+            TreeNode n = PrivoMexTests.block(form, "Analog Variable");
+            form.PlaceBlock(n, new Point(300, 100));
+            form.PlaceBlock(n, new Point(300, 250));
         }
 
         [TearDown]
@@ -42,14 +37,9 @@ namespace Tests
             Directory.Delete(dir, true);
         }
 
-        static void call(object o, string method, params object[] args)
-        {
-            o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
-        }
-
         CtrlEditorForm openHmiEditor()
         {
-            call(form, "menuItemCtrlEditor_Click", form, EventArgs.Empty);
+            ToolForms.Call(form, "menuItemCtrlEditor_Click", form, EventArgs.Empty);
             return ToolForms.Field<CtrlEditorForm>(form, "ctrlEditor");
         }
 
@@ -63,19 +53,19 @@ namespace Tests
             for (int i = 0; i < 2; i++)
             {
                 menu.SelectedNode = root;
-                call(ed, "menuItemAdd_Click", ed, EventArgs.Empty);
+                ToolForms.Call(ed, "menuItemAdd_Click", ed, EventArgs.Empty);
                 ToolForms.Field<TextBox>(ed, "textBoxName1").Text = names[i];
                 ToolForms.Field<ComboBox>(ed, "comboBoxType").SelectedItem = "Variable";
                 ToolForms.Field<ComboBox>(ed, "comboBoxRegister").SelectedIndex = i + 1;
             }
-            call(ed, "mainPagesEditorToolStripMenuItem_Click", ed, EventArgs.Empty);
+            ToolForms.Call(ed, "mainPagesEditorToolStripMenuItem_Click", ed, EventArgs.Empty);
             MainPagesEditorForm mp = ToolForms.Field<MainPagesEditorForm>(ed, "mpef");
             ToolForms.Field<ComboBox>(mp, "comboBoxSize").SelectedItem = "480x272";
             HMI_MainPages hmi = ToolForms.Field<HMI_MainPages>(mp, "hmi");
             // two pages: a text on the first, a variable on the second
             foreach (string kind in new string[] { "Text", "Variable" })
             {
-                call(hmi, "buttonAddPage_Click", hmi, EventArgs.Empty);
+                ToolForms.Call(hmi, "buttonAddPage_Click", hmi, EventArgs.Empty);
                 Point p = hmi.CurrentPage.PointToScreen(new Point(20, kind == "Text" ? 20 : 60));
                 mp.MainPage_DragDrop(hmi.CurrentPage, new DragEventArgs(new DataObject(kind), 0, p.X, p.Y, DragDropEffects.Copy, DragDropEffects.Copy));
             }
@@ -92,7 +82,7 @@ namespace Tests
             CtrlConf conf = new CtrlConf();
             conf.ReadXml(dir + "CtrlConf.xml");
             StringAssert.Contains("Setpoint (AR1)  (Fixed ", export("ExportHMI", conf, 0, form.GetRegistersList()));
-            call(ed, "mainPagesEditorToolStripMenuItem_Click", ed, EventArgs.Empty);
+            ToolForms.Call(ed, "mainPagesEditorToolStripMenuItem_Click", ed, EventArgs.Empty);
             hmi = ToolForms.Field<HMI_MainPages>(ToolForms.Field<Form>(ed, "mpef"), "hmi");
             Assert.AreEqual(2, hmi.PagesCount);
             ArrayList items = hmi.CurrentPage.Items;

@@ -46,19 +46,10 @@ namespace Tests
             Directory.Delete(dir, true);
         }
 
-        TreeNode variableNode(string name)
-        {
-            TreeView tree = ToolForms.Field<TreeView>(form, "blocks_tree");
-            foreach (TreeNode n in tree.Nodes)
-                if (n.Text == name)
-                    return n;
-            return null;
-        }
-
         [Test]
         public void PollShowsTheDeviceValuesAndSendsTheEmulatedInput()
         {
-            Variable v = (Variable)form.PlaceBlock(variableNode("Analog Variable"), new Point(20, 100));
+            Variable v = (Variable)form.PlaceBlock(PrivoMexTests.block(form, "Analog Variable"), new Point(20, 100));
             Project p = MainForm.project;
             DeviceSimulator.Device device = new DeviceSimulator.Device("ELP11R32", "Plant", 1, "");
             // variable 0 = 0x00012345, two words low word first; the first output word after the

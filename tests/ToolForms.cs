@@ -60,12 +60,7 @@ namespace Tests
             });
             System.Windows.Forms.Timer timer = Answer(form, messages, answer, dialog);
             thread.Start();
-            DateTime deadline = DateTime.Now.AddSeconds(30);
-            while (thread.IsAlive && DateTime.Now < deadline)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
+            Until(() => !thread.IsAlive, 30);
             timer.Stop();
             if (thread.IsAlive)
             {
@@ -116,10 +111,16 @@ namespace Tests
             return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
-        /// <summary>Pumps the forms' messages until done holds, for 20 s at most; returns done().</summary>
-        public static bool Until(Func<bool> done)
+        /// <summary>Calls the private method name of o with args; returns what it returns.</summary>
+        public static object Call(object o, string name, params object[] args)
         {
-            DateTime end = DateTime.Now.AddSeconds(20);
+            return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+        }
+
+        /// <summary>Pumps the forms' messages until done holds, for seconds at most; returns done().</summary>
+        public static bool Until(Func<bool> done, int seconds = 20)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
             while (!done() && DateTime.Now < end)
             {
                 Application.DoEvents();
