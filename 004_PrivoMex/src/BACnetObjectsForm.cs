@@ -43,11 +43,6 @@ namespace PrivoMex
             }
         }
 
-        public BACnetConf Conf
-        {
-            get { return conf; }
-        }
-
         private Variable variable(int uid)
         {
             foreach (Variable v in registers)

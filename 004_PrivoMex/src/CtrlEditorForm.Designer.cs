@@ -5,16 +5,6 @@ namespace PrivoMex
 {
     public partial class CtrlEditorForm
     {
-        private Label newLabel(Control parent, string text, int x, int y)
-        {
-            Label l = new Label();
-            l.Text = text;
-            l.AutoSize = true;
-            l.Location = new Point(x, y + 3);
-            parent.Controls.Add(l);
-            return l;
-        }
-
         private T place<T>(T c, Control parent, int x, int y, int w) where T : Control
         {
             c.Location = new Point(x, y);
@@ -73,13 +63,13 @@ namespace PrivoMex
             this.panelMenuItem.Location = new Point(4, 16);
             this.panelMenuItem.Size = new Size(322, 370);
             this.groupBoxProperties.Controls.Add(this.panelMenuItem);
-            this.label12 = newLabel(panelMenuItem, "Type:", 4, 4);
+            this.label12 = DialogLayout.Label(panelMenuItem, "Type:", 4, 4);
             this.comboBoxType = place(new ComboBox(), panelMenuItem, 90, 4, 220);
             this.comboBoxType.DropDownStyle = ComboBoxStyle.DropDownList;
             this.comboBoxType.Items.AddRange(new object[] { "Menu", "Variable", "SoftInfo", "Date (RTC)", "Date", "Date (DD)", "Date (DoW)",
                 "Time (RTC)", "Time", "Date (DD-MM-YY)", "Date (DD-MM)", "Time (hh:mm.ss)" });
             this.comboBoxType.SelectedIndexChanged += comboBoxType_SelectedIndexChanged;
-            this.labelRegister = newLabel(panelMenuItem, "Variable:", 4, 30);
+            this.labelRegister = DialogLayout.Label(panelMenuItem, "Variable:", 4, 30);
             this.comboBoxRegister = place(new ComboBox(), panelMenuItem, 90, 30, 220);
             this.comboBoxRegister.DropDownStyle = ComboBoxStyle.DropDownList;
             this.comboBoxRegister.SelectedIndexChanged += comboBoxRegister_SelectedIndexChanged;
@@ -90,7 +80,7 @@ namespace PrivoMex
             Label[] nameLabels = new Label[9];
             for (int i = 0; i < 9; i++)
             {
-                nameLabels[i] = newLabel(panelMenuItem, "Name " + (i + 1) + ":", 4, 56 + i * 24);
+                nameLabels[i] = DialogLayout.Label(panelMenuItem, "Name " + (i + 1) + ":", 4, 56 + i * 24);
                 place(names[i], panelMenuItem, 90, 56 + i * 24, 220);
                 names[i].Tag = i + 1;
                 names[i].TextChanged += textBoxName_TextChanged;
@@ -110,7 +100,7 @@ namespace PrivoMex
             this.comboBoxShowVars = place(new ComboBox(), panelMenuItem, 160, 302, 150);
             this.comboBoxShowVars.DropDownStyle = ComboBoxStyle.DropDownList;
             this.comboBoxShowVars.SelectedIndexChanged += checkBoxItem_CheckedChanged;
-            this.label4 = newLabel(panelMenuItem, "Bit:", 160, 330);
+            this.label4 = DialogLayout.Label(panelMenuItem, "Bit:", 160, 330);
             this.numericUpDownShowBit = place(new NumericUpDown(), panelMenuItem, 200, 330, 60);
             this.numericUpDownShowBit.Maximum = 31;
             this.numericUpDownShowBit.ValueChanged += checkBoxItem_CheckedChanged;
@@ -128,7 +118,7 @@ namespace PrivoMex
             this.groupBox1.Text = "Languages";
             this.groupBox1.Location = new Point(342, 4);
             this.groupBox1.Size = new Size(200, 300);
-            this.label7 = newLabel(groupBox1, "Count:", 6, 18);
+            this.label7 = DialogLayout.Label(groupBox1, "Count:", 6, 18);
             this.numericUpDownLang = place(new NumericUpDown(), groupBox1, 90, 18, 50);
             this.numericUpDownLang.Minimum = 1;
             this.numericUpDownLang.Maximum = 9;
@@ -139,12 +129,12 @@ namespace PrivoMex
             TextBox[] langs = LangBoxes;
             for (int i = 0; i < 9; i++)
             {
-                newLabel(groupBox1, (i + 1) + ":", 6, 44 + i * 24);
+                DialogLayout.Label(groupBox1, (i + 1) + ":", 6, 44 + i * 24);
                 place(langs[i], groupBox1, 30, 44 + i * 24, 160);
                 langs[i].Tag = i + 1;
                 langs[i].TextChanged += textBoxLang_TextChanged;
             }
-            this.label8 = newLabel(groupBox1, "Shown:", 6, 270);
+            this.label8 = DialogLayout.Label(groupBox1, "Shown:", 6, 270);
             this.comboBoxCurrentLang = place(new ComboBox(), groupBox1, 60, 270, 130);
             this.comboBoxCurrentLang.DropDownStyle = ComboBoxStyle.DropDownList;
             this.comboBoxCurrentLang.SelectedIndexChanged += comboBoxCurrentLang_SelectedIndexChanged;
@@ -188,32 +178,32 @@ namespace PrivoMex
             this.groupBoxRegister.Dock = DockStyle.Bottom;
             this.groupBoxRegister.Height = 230;
             this.groupBoxRegister.Enabled = false;
-            this.label9 = newLabel(groupBoxRegister, "Visual:", 6, 18);
+            this.label9 = DialogLayout.Label(groupBoxRegister, "Visual:", 6, 18);
             this.comboBoxVisual = place(new ComboBox(), groupBoxRegister, 90, 18, 120);
             this.comboBoxVisual.DropDownStyle = ComboBoxStyle.DropDownList;
             this.comboBoxVisual.Items.AddRange(new object[] { "Fixed", "Decimal", "Hex", "CheckBoxes", "RadioBoxes", "Enum" });
             this.comboBoxVisual.SelectedIndexChanged += registerProperty_Changed;
-            this.label10 = newLabel(groupBoxRegister, "Digits after dot:", 220, 18);
+            this.label10 = DialogLayout.Label(groupBoxRegister, "Digits after dot:", 220, 18);
             this.numericUpDownDigitsAfterDot = place(new NumericUpDown(), groupBoxRegister, 330, 18, 50);
             this.numericUpDownDigitsAfterDot.Maximum = 3;
             this.numericUpDownDigitsAfterDot.ValueChanged += registerProperty_Changed;
             this.checkBoxEditable = place(new CheckBox(), groupBoxRegister, 8, 46, 100);
             this.checkBoxEditable.Text = "Editable";
             this.checkBoxEditable.CheckedChanged += registerProperty_Changed;
-            this.label11 = newLabel(groupBoxRegister, "Min / max / inc:", 6, 74);
+            this.label11 = DialogLayout.Label(groupBoxRegister, "Min / max / inc:", 6, 74);
             this.numericUpDownMinVal = place(new NumericUpDown(), groupBoxRegister, 110, 74, 90);
             this.numericUpDownMaxVal = place(new NumericUpDown(), groupBoxRegister, 205, 74, 90);
             this.numericUpDownIncVal = place(new NumericUpDown(), groupBoxRegister, 300, 74, 90);
             this.numericUpDownMinVal.ValueChanged += registerProperty_Changed;
             this.numericUpDownMaxVal.ValueChanged += registerProperty_Changed;
             this.numericUpDownIncVal.ValueChanged += registerProperty_Changed;
-            this.label1 = newLabel(groupBoxRegister, "SI unit:", 6, 102);
+            this.label1 = DialogLayout.Label(groupBoxRegister, "SI unit:", 6, 102);
             this.textBoxSIunit = place(new TextBox(), groupBoxRegister, 110, 102, 90);
             this.textBoxSIunit.TextChanged += registerProperty_Changed;
-            this.label3 = newLabel(groupBoxRegister, "Unstable:", 205, 102);
+            this.label3 = DialogLayout.Label(groupBoxRegister, "Unstable:", 205, 102);
             this.textBoxUnstable = place(new TextBox(), groupBoxRegister, 270, 102, 120);
             this.textBoxUnstable.TextChanged += registerProperty_Changed;
-            this.labelBits = newLabel(groupBoxRegister, "Bits:", 6, 130);
+            this.labelBits = DialogLayout.Label(groupBoxRegister, "Bits:", 6, 130);
             this.numericUpDownbitNo = place(new NumericUpDown(), groupBoxRegister, 110, 130, 60);
             this.numericUpDownbitNo.Maximum = 32;
             this.numericUpDownbitNo.ValueChanged += registerProperty_Changed;
@@ -224,7 +214,7 @@ namespace PrivoMex
             this.panelVarAddr.Location = new Point(4, 160);
             this.panelVarAddr.Size = new Size(300, 30);
             this.panelVarAddr.Visible = false;
-            this.label6 = newLabel(panelVarAddr, "Address:", 2, 4);
+            this.label6 = DialogLayout.Label(panelVarAddr, "Address:", 2, 4);
             this.numericUpDownVarAddr = place(new NumericUpDown(), panelVarAddr, 106, 4, 70);
             this.numericUpDownVarAddr.Maximum = 10000;
             this.numericUpDownVarAddr.ValueChanged += numericUpDownVarAddr_ValueChanged;

@@ -166,10 +166,7 @@ namespace PrivoMex
             foreach (Variable v in registers)
             {
                 uids[v.UID] = v;
-                CtrlConf.RegisterRow r = null;
-                foreach (CtrlConf.RegisterRow q in data.Register)
-                    if (q.UID == v.UID)
-                        r = q;
+                CtrlConf.RegisterRow r = FindRegisterByUID(data, v.UID);
                 if (r == null)
                 {
                     r = data.Register.NewRegisterRow();
@@ -512,7 +509,6 @@ namespace PrivoMex
                 return;
             copedData = new CtrlConf();
             copyRows((CtrlConf.MenuItemRow)n.Tag, copedData, -1, false);
-            copedNode = n;
         }
 
         private void menuItemCut_Click(object sender, EventArgs e)

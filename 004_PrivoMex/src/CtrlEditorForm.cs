@@ -261,7 +261,7 @@ namespace PrivoMex
                     type = "Analog";
                 int index1 = registerRow.Index;
                 ListViewItem item = new ListViewItem(new string[] { index1.ToString(), registerRow.Name, type, registerRow.Description });
-                CtrlConf.RegisterRow reg = FindRegisterByUID(registerRow.UID);
+                CtrlConf.RegisterRow reg = FindRegisterByUID(data, registerRow.UID);
 
                 if (selUID == registerRow.UID)
                     selItem = item;
@@ -367,7 +367,7 @@ namespace PrivoMex
         /// <summary>
         /// Returns the first register with this UID, or null when none matches.
         /// </summary>
-        CtrlConf.RegisterRow FindRegisterByUID(int UID)
+        internal static CtrlConf.RegisterRow FindRegisterByUID(CtrlConf data, int UID)
         {
             CtrlConf.RegisterRow reg = null;
             foreach (CtrlConf.RegisterRow regRow in data.Register)

@@ -9,6 +9,17 @@ namespace PrivoMex
     /// </summary>
     internal static class DialogLayout
     {
+        /// <summary>Adds to parent a label whose text stands level with a box at x, y.</summary>
+        public static Label Label(Control parent, string text, int x, int y)
+        {
+            Label l = new Label();
+            l.Text = text;
+            l.AutoSize = true;
+            l.Location = new Point(x, y + 3);
+            parent.Controls.Add(l);
+            return l;
+        }
+
         /// <summary>
         /// Makes form a fixed dialog with the given title and size holding controls, OK at okAt
         /// (its Click handled by ok) and Cancel to its right; returns the OK button.

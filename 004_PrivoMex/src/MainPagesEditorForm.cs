@@ -432,7 +432,7 @@ namespace PrivoMex
 
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
-            if (mainData != null && mainData.HasChanges())
+            if (Modified)
             {
                 DialogResult r = MessageBox.Show(this, "Save changes of the main pages?", "Main Pages Editor",
                     MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
@@ -442,7 +442,7 @@ namespace PrivoMex
                     return;
                 }
                 if (r == DialogResult.Yes)
-                    mainData.WriteXml(filename);
+                    Save();
             }
             base.OnFormClosing(e);
         }

@@ -77,27 +77,17 @@ namespace PrivoMex
             fbd.Dispose();
         }
 
-        private Label label(string text, int y)
-        {
-            Label l = new Label();
-            l.Text = text;
-            l.Location = new Point(10, y + 3);
-            l.AutoSize = true;
-            Controls.Add(l);
-            return l;
-        }
-
         private void InitializeComponent()
         {
-            label("Name:", 10);
+            DialogLayout.Label(this, "Name:", 10, 10);
             textBoxName = new TextBox();
             textBoxName.Location = new Point(90, 10);
             textBoxName.Width = 280;
-            label("Description:", 38);
+            DialogLayout.Label(this, "Description:", 10, 38);
             textBoxDescription = new TextBox();
             textBoxDescription.Location = new Point(90, 38);
             textBoxDescription.Width = 280;
-            label("Folder:", 66);
+            DialogLayout.Label(this, "Folder:", 10, 66);
             textBoxFolder = new TextBox();
             textBoxFolder.Location = new Point(90, 66);
             textBoxFolder.Width = 250;
@@ -106,7 +96,7 @@ namespace PrivoMex
             browse.Location = new Point(344, 65);
             browse.Width = 26;
             browse.Click += buttonBrowse_Click;
-            label("Device:", 94);
+            DialogLayout.Label(this, "Device:", 10, 94);
             comboBoxDevice = new ComboBox();
             comboBoxDevice.DropDownStyle = ComboBoxStyle.DropDownList;
             comboBoxDevice.Location = new Point(90, 94);

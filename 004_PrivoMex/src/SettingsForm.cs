@@ -20,9 +20,6 @@ namespace PrivoMex
 
         public SettingsForm()
         {
-            Text = "Settings";
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterParent;
             for (int i = 0; i < switches.Length; i++)
             {
                 boxes[i] = new CheckBox();
@@ -30,21 +27,9 @@ namespace PrivoMex
                 boxes[i].Checked = (bool)field(i).GetValue(null);
                 boxes[i].AutoSize = true;
                 boxes[i].Location = new Point(12, 12 + i * 24);
-                Controls.Add(boxes[i]);
             }
-            Button ok = new Button();
-            ok.Text = "OK";
-            ok.Location = new Point(120, 20 + switches.Length * 24);
-            ok.Click += ok_Click;
-            Button cancel = new Button();
-            cancel.Text = "Cancel";
-            cancel.DialogResult = DialogResult.Cancel;
-            cancel.Location = new Point(205, 20 + switches.Length * 24);
-            Controls.Add(ok);
-            Controls.Add(cancel);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            ClientSize = new Size(300, 55 + switches.Length * 24);
+            AcceptButton = DialogLayout.Finish(this, "Settings", new Size(300, 55 + switches.Length * 24),
+                new Point(120, 20 + switches.Length * 24), ok_Click, boxes);
         }
 
         private static FieldInfo field(int i)

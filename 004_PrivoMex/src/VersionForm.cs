@@ -54,16 +54,13 @@ namespace PrivoMex
 
         private void InitializeComponent()
         {
-            Label label = new Label();
-            label.Text = "Application name:";
-            label.Location = new Point(12, 15);
-            label.AutoSize = true;
+            DialogLayout.Label(this, "Application name:", 12, 12);
             textBoxName = new TextBox();
             // The device reports the name in 11 bytes.
             textBoxName.MaxLength = 11;
             textBoxName.Location = new Point(120, 12);
             textBoxName.Width = 150;
-            AcceptButton = DialogLayout.Finish(this, "Application Info", new Size(285, 80), new Point(114, 45), buttonOK_Click, label, textBoxName);
+            AcceptButton = DialogLayout.Finish(this, "Application Info", new Size(285, 80), new Point(114, 45), buttonOK_Click, textBoxName);
         }
     }
 }

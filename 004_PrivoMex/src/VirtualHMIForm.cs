@@ -228,10 +228,7 @@ namespace PrivoMex
                 case "Time (hh:mm.ss)":
                     return Common.FormatValue(val, ValFormat.Time);
             }
-            CtrlConf.RegisterRow reg = null;
-            foreach (CtrlConf.RegisterRow q in conf.Register)
-                if (q.UID == v.UID)
-                    reg = q;
+            CtrlConf.RegisterRow reg = CtrlEditorForm.FindRegisterByUID(conf, v.UID);
             if (reg == null || reg.IsVisualNull())
                 return val.ToString();
             string unit = reg.IsSIunitNull() ? "" : reg.SIunit;
