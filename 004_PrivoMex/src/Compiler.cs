@@ -295,8 +295,9 @@ namespace PrivoMex
             writeTable(filename, new byte[0], records);
         }
 
-        static readonly string[] visuals = { "Fixed", "Decimal", "Hex", "CheckBoxes", "RadioBoxes", "Enum" };
-        static readonly string[] menuTypes = { "Menu", "Variable", "SoftInfo", "Date (RTC)", "Date", "Date (DD)", "Date (DoW)",
+        // the HMI editor's lists, whose positions the files hold
+        internal static readonly string[] visuals = { "Fixed", "Decimal", "Hex", "CheckBoxes", "RadioBoxes", "Enum" };
+        internal static readonly string[] menuTypes = { "Menu", "Variable", "SoftInfo", "Date (RTC)", "Date", "Date (DD)", "Date (DoW)",
             "Time (RTC)", "Time", "Date (DD-MM-YY)", "Date (DD-MM)", "Time (hh:mm.ss)" };
 
         /// <summary>

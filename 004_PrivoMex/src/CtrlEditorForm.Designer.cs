@@ -66,8 +66,7 @@ namespace PrivoMex
             this.label12 = DialogLayout.Label(panelMenuItem, "Type:", 4, 4);
             this.comboBoxType = place(new ComboBox(), panelMenuItem, 90, 4, 220);
             this.comboBoxType.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.comboBoxType.Items.AddRange(new object[] { "Menu", "Variable", "SoftInfo", "Date (RTC)", "Date", "Date (DD)", "Date (DoW)",
-                "Time (RTC)", "Time", "Date (DD-MM-YY)", "Date (DD-MM)", "Time (hh:mm.ss)" });
+            this.comboBoxType.Items.AddRange(Compiler.menuTypes);
             this.comboBoxType.SelectedIndexChanged += comboBoxType_SelectedIndexChanged;
             this.labelRegister = DialogLayout.Label(panelMenuItem, "Variable:", 4, 30);
             this.comboBoxRegister = place(new ComboBox(), panelMenuItem, 90, 30, 220);
@@ -181,7 +180,7 @@ namespace PrivoMex
             this.label9 = DialogLayout.Label(groupBoxRegister, "Visual:", 6, 18);
             this.comboBoxVisual = place(new ComboBox(), groupBoxRegister, 90, 18, 120);
             this.comboBoxVisual.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.comboBoxVisual.Items.AddRange(new object[] { "Fixed", "Decimal", "Hex", "CheckBoxes", "RadioBoxes", "Enum" });
+            this.comboBoxVisual.Items.AddRange(Compiler.visuals);
             this.comboBoxVisual.SelectedIndexChanged += registerProperty_Changed;
             this.label10 = DialogLayout.Label(groupBoxRegister, "Digits after dot:", 220, 18);
             this.numericUpDownDigitsAfterDot = place(new NumericUpDown(), groupBoxRegister, 330, 18, 50);
