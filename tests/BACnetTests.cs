@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -293,15 +292,9 @@ namespace Tests
         [Test]
         public void ScanOfTheStandInFindsItsDevicesObjectsAndKeepsAWrite()
         {
-            Process simulator = Process.Start(new ProcessStartInfo("mono", "DeviceSimulator.exe --ip 127.0.0.2 --port 47791 --bacnet-port " + BACnetPort)
-            {
-                WorkingDirectory = TestContext.CurrentContext.TestDirectory,
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            });
+            DeviceSimulator.BACnetLink link = new DeviceSimulator.BACnetLink(new DeviceSimulator.Device("ELP11-SIM", "APP", 1, ""), "127.0.0.2", BACnetPort);
             try
             {
-                simulator.StandardOutput.ReadLine();
                 string ip = null;
                 bool need = false;
                 int n = BACnetDevice.EncodeWhoIs(ref buf, 1001, 2001);
@@ -351,8 +344,7 @@ namespace Tests
             }
             finally
             {
-                simulator.Kill();
-                simulator.WaitForExit();
+                link.Close();
             }
         }
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using BACnet;
@@ -17,7 +16,7 @@ namespace Tests
     public class MacroNavigatorTests
     {
         const int BACnetPort = 47793;
-        Process simulator;
+        DeviceSimulator.BACnetLink link;
         string file;
         MainForm form;
         TreeView tree;
@@ -25,16 +24,7 @@ namespace Tests
         [SetUp]
         public void SetUp()
         {
-            simulator = Process.Start(new ProcessStartInfo("mono", "DeviceSimulator.exe --ip 127.0.0.2 --port 47794 --bacnet-port " + BACnetPort)
-            {
-                WorkingDirectory = TestContext.CurrentContext.TestDirectory,
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            });
-            simulator.StandardOutput.ReadLine();
-            // the stand-in prints a line for each request it answers: its output is read on, or
-            // it would stop once the pipe is full
-            simulator.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
+            link = new DeviceSimulator.BACnetLink(new DeviceSimulator.Device("ELP11-SIM", "APP", 1, ""), "127.0.0.2", BACnetPort);
             file = Path.GetTempFileName();
             Configuration.Current = new CurrentConfiguration();
             Configuration.Current.ComMode = ComModeType.BACnet;
@@ -55,8 +45,7 @@ namespace Tests
         public void TearDown()
         {
             form.Close();
-            simulator.Kill();
-            simulator.WaitForExit();
+            link.Close();
             File.Delete(file);
         }
 
