@@ -111,7 +111,7 @@ namespace PrivoMex
             buttons.Dock = DockStyle.Bottom;
             buttons.Height = 34;
             string[] texts = { "OK", "Cancel", "Add", "Remove", "Export to txt", "Export to XML" };
-            EventHandler[] actions = { ok_Click, delegate { Close(); }, add_Click, remove_Click, exportTxt_Click, exportXml_Click };
+            EventHandler[] actions = { delegate { DialogLayout.Accept(this, WriteFiles); }, delegate { Close(); }, add_Click, remove_Click, exportTxt_Click, exportXml_Click };
             for (int i = 0; i < texts.Length; i++)
             {
                 Button b = new Button();
@@ -217,19 +217,6 @@ namespace PrivoMex
             }
             conf.WriteXml(folder + "BACnetConf.xml");
             BACnetVars.WriteVariables(folder + "BACnetConf.xml", folder + "bacnetconf.bin");
-        }
-
-        private void ok_Click(object sender, EventArgs e)
-        {
-            try
-            {
-                WriteFiles();
-                DialogResult = DialogResult.OK;
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-            }
         }
 
         // the HMI menu gives the objects their names on the display

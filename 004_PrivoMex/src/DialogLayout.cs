@@ -44,5 +44,19 @@ namespace PrivoMex
             form.Text = text;
             return okButton;
         }
+
+        /// <summary>Runs accept and closes form with OK; when accept throws, shows why and keeps form open.</summary>
+        public static void Accept(Form form, Action accept)
+        {
+            try
+            {
+                accept();
+                form.DialogResult = DialogResult.OK;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(form, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
     }
 }

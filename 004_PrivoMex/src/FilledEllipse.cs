@@ -49,7 +49,7 @@ namespace PrivoMex
 		public override void Paint(Graphics g)
 		{
 			base.Paint(g);
-			g.FillEllipse(new SolidBrush(ForeColor), X - data.Width, Y - data.Height, data.Width * 2, data.Height * 2);
+			g.FillEllipse(new SolidBrush(ForeColor), Bound);
 		}
 	}
 }

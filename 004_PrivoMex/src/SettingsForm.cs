@@ -29,7 +29,7 @@ namespace PrivoMex
                 boxes[i].Location = new Point(12, 12 + i * 24);
             }
             AcceptButton = DialogLayout.Finish(this, "Settings", new Size(300, 55 + switches.Length * 24),
-                new Point(120, 20 + switches.Length * 24), ok_Click, boxes);
+                new Point(120, 20 + switches.Length * 24), delegate { DialogLayout.Accept(this, Apply); }, boxes);
         }
 
         private static FieldInfo field(int i)
@@ -45,19 +45,6 @@ namespace PrivoMex
             for (int i = 0; i < switches.Length; i++)
                 field(i).SetValue(null, boxes[i].Checked);
             Configuration.WriteConfiguration();
-        }
-
-        private void ok_Click(object sender, EventArgs e)
-        {
-            try
-            {
-                Apply();
-                DialogResult = DialogResult.OK;
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-            }
         }
     }
 }
