@@ -84,13 +84,13 @@ namespace ApplicationUploader
             }
             else
             {
-                // With a path given, only the progress panel is shown and the upload starts at
-                // once.
+                // With a path given, only the progress panel is shown and the upload starts as
+                // soon as the form is shown.
                 panelManual.Visible = false;
                 this.Height = panelUpdate.Height + 30;
 
                 //Automatically run application uploading from command-line
-                buttonUpdate_Click(null, null);
+                this.Shown += buttonUpdate_Click;
             }
         }
 
@@ -180,6 +180,8 @@ namespace ApplicationUploader
         /// </summary>
         private void buttonUpdate_Click(object sender, EventArgs e)
         {
+            if (thread != null && thread.IsAlive)
+                return;
             textBoxLog.Text = "";
 
             try
@@ -210,6 +212,7 @@ namespace ApplicationUploader
             // is rejected, and 5 after three failed passes. time counts those passes.
             int time = 0;
             byte error = 0;
+            string password = "";
             do
             {
                 FileStream fs = null; FileInfo fi;
@@ -245,7 +248,6 @@ namespace ApplicationUploader
                 byte[] STxBuffer = new byte[2048];
                 byte[] SRxBuffer = new byte[2048];
                 int length, recv_length, i;
-                string password = "";
                 int errors = 0;
                 // The mode command is resent until the device accepts it. A password exchange
                 // counts as a failed round, so the command is sent again after it, and three
@@ -578,6 +580,7 @@ namespace ApplicationUploader
                             this.Invoke(this.showMessageInvoke, "Can't read variables values from device!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             return false;
                         }
+                        time = 0;
 
                         for (int i = 0; i < (length - 3); i++)
                         {
@@ -595,7 +598,7 @@ namespace ApplicationUploader
                         // while the byte count matches that. The first shorter reply ends it; for
                         // example, 300 registers arrive as 126, 126 and 48.
                         address += 126;
-                    } while (buf[2] / 2 == 126);
+                    } while (time > 0 || buf[2] / 2 == 126);
                 }
 
 
