@@ -417,11 +417,12 @@ namespace BACnetIntegrator
 
                 dev.Objects_Processed = 0;
 
-                // && binds tighter than ||, so this keeps sending while slices remain, or while
-                // nothing has decoded yet and attempts remain. Objects_Processed is reset on each
+                // This keeps sending while slices remain or the last request has not decoded, as
+                // long as attempts remain. Objects_Processed is reset on each
                 // outer attempt, so a retry starts slicing from the first object again.
-                while (dev.Objects_Processed < dev.Objects_Count || start == false && tryes < 3)
+                while ((dev.Objects_Processed < dev.Objects_Count || start == false) && tryes < 3)
                 {
+                    uint sliceStart = dev.Objects_Processed;
                     int PDULength;
                     // A list longer than maxLLArraySize is read in slices by array index. A
                     // shorter one is read with a single request for the whole list.
@@ -445,6 +446,7 @@ namespace BACnetIntegrator
                         dev.Objects_Processed = dev.Objects_Count;
                     }
 
+                    start = false;
                     Connection.BACnetSendPDU(dev.IP, buffer, PDULength);
                     int startTime = Environment.TickCount + Communication.Configuration.Current.BACnetTimeout;
                     do
@@ -463,9 +465,8 @@ namespace BACnetIntegrator
                             // for any other device are dropped.
                             if (dev == retDevice)
                             {
-                                // start is set by the decode and is not reset per slice. Once one
-                                // slice decodes, the wait loop for each later slice runs its body
-                                // only once instead of waiting out the timeout.
+                                // start is cleared before each slice and set by the decode, so
+                                // each slice waits for its own reply or the timeout.
                                 start = retDevice.DecodeReadObjectsList(buffer);
                             }
                         }
@@ -474,6 +475,11 @@ namespace BACnetIntegrator
                     if (start == false)
                     {
                         tryes++;
+                        dev.Objects_Processed = sliceStart;
+                    }
+                    else
+                    {
+                        tryes = 0;
                     }
                 }
             }
@@ -773,13 +779,18 @@ namespace BACnetIntegrator
 
                 byte index = 0;
 
-                // This is a single pass that bumps index past each match. It yields the lowest
-                // unused index only when OverrideList is in ascending Index order.
-                foreach (Override io in dev.OverrideList)
+                // Passes repeat until no override uses index, giving the lowest unused index.
+                bool found = true;
+                while (found)
                 {
-                    if (io.Index == index)
+                    found = false;
+                    foreach (Override io in dev.OverrideList)
                     {
-                        index++;
+                        if (io.Index == index)
+                        {
+                            index++;
+                            found = true;
+                        }
                     }
                 }
 
@@ -1200,9 +1211,9 @@ namespace BACnetIntegrator
             ofd.Filter = "Net Files (*.xml)|*.xml";
             ofd.InitialDirectory = Environment.CurrentDirectory;
 
-            bds = new BACnetDataSet();
             if (ofd.ShowDialog(this) == DialogResult.OK)
             {
+                bds = new BACnetDataSet();
                 try
                 {
                     netProject = ofd.FileName;
@@ -1302,8 +1313,8 @@ namespace BACnetIntegrator
             byte[] rBuffer = new byte[2048];
             byte[] buffer = new byte[2048];
             int PDULength;
-            // tries is shared by every step and every device below, and only a good reply resets
-            // it. A failure therefore carries into the count of the next exchange.
+            // tries is reset before each exchange below, so every exchange gets its own three
+            // attempts.
             int tries = 0;
             byte iid = 0;
 
@@ -1319,6 +1330,7 @@ namespace BACnetIntegrator
 
                     // The reset request is built in rBuffer, which the reply then overwrites.
                     rBuffer = new byte[2048];
+                    tries = 0;
 
                     do
                     {
@@ -1364,6 +1376,7 @@ namespace BACnetIntegrator
                     // only serves to find slots to clear.
                     byte index = 0;
                     ArrayList currentOver = new ArrayList();
+                    tries = 0;
 
                     do
                     {
@@ -1464,6 +1477,7 @@ namespace BACnetIntegrator
                     foreach (Override o in deleteOver)
                     {
                         Connection.SetBACnetAddress(new BACNET_ADDRESS(dev.MAC, dev.Net), dev.IP);
+                        tries = 0;
 
                         do
                         {
@@ -1503,6 +1517,7 @@ namespace BACnetIntegrator
                         Connection.SetBACnetAddress(new BACNET_ADDRESS(dev.MAC, dev.Net), dev.IP);
 
                         byte[] oBuffer = new byte[2048];
+                        tries = 0;
 
                         do
                         {
