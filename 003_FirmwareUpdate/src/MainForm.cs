@@ -53,7 +53,7 @@ namespace FirmwareUpdate
             {
                 panelManual.Visible = false;
                 this.Height = panelUpdate.Height + 30;
-                buttonUpdate_Click(null, null);
+                this.Shown += buttonUpdate_Click;
             }
         }
 
@@ -115,6 +115,8 @@ namespace FirmwareUpdate
 
         private void buttonUpdate_Click(object sender, EventArgs e)
         {
+            if (thread != null && thread.IsAlive)
+                return;
             textBoxLog.Text = "";
             try
             {
@@ -293,7 +295,7 @@ namespace FirmwareUpdate
                     }
                 }
             }
-            resp = 0;
+            int tries = 0;
             do
             {
                 buff[1] = (byte)FileTransferFunction.NEGOTIATION;
@@ -345,13 +347,13 @@ namespace FirmwareUpdate
                     for (int i = 0; i < resp; i++)
                         ret = ret + "0x" + buffResp[i].ToString("X2") + ", ";
                     this.Invoke(updateLogInvoke, "Error! Recived " + resp.ToString() + " bytes buff: " + ret + "\r\n");
-                    resp++;
+                    tries++;
                 }
                 else
-                    resp = 0;
+                    tries = 0;
             }
-            while (resp > 0 && resp < 5);
-            if (resp > 0)
+            while (tries > 0 && tries < 5);
+            if (tries > 0)
             {
                 if (stream != null) stream.Close();
                 this.Invoke(updateLogBeltInvoke, "Update error!");
@@ -364,7 +366,7 @@ namespace FirmwareUpdate
             buff[4] = 0x92;
             buff[5] = (byte)intLength;
             buff[6] = (byte)(intLength >> 8);
-            resp = 0;
+            tries = 0;
             do
             {
                 Connection.Send(buff, 7, 0);
@@ -376,8 +378,8 @@ namespace FirmwareUpdate
                     for (int i = 0; i < resp; i++)
                         ret = ret + "0x" + buffResp[i].ToString("X2") + ", ";
                     this.Invoke(updateLogInvoke, "Error! Recived " + resp.ToString() + " bytes buff: " + ret + "\r\n");
-                    resp++;
-                    if (resp < 5)
+                    tries++;
+                    if (tries < 5)
                     {
                         byte dd = 0;
                         do
@@ -407,14 +409,14 @@ namespace FirmwareUpdate
                         }
                         while (dd > 0 && dd < 5);
                         if (dd > 0)
-                            resp = 5;
+                            tries = 5;
                     }
                 }
                 else
-                    resp = 0;
+                    tries = 0;
             }
-            while (resp > 0 && resp < 5);
-            if (resp > 0)
+            while (tries > 0 && tries < 5);
+            if (tries > 0)
             {
                 if (stream != null) stream.Close();
                 this.Invoke(updateLogBeltInvoke, "Update error!");
@@ -476,7 +478,7 @@ namespace FirmwareUpdate
                     uint j = 0;
                     do
                     {
-                        if ((maxstep % step) == 0 && n == 0)
+                        if (n == 0)
                             rd = stream.Read(bf, 0, (int)step * 256);
                         int len = 0;
                         for (j = 0; j < step && j + maxstep < intLength; j++)
@@ -497,7 +499,7 @@ namespace FirmwareUpdate
                             do
                             {
                                 resp = Connection.Receive(ref buffResp, ref dev_status);
-                                if (resp != 0 && dev_status < (byte)(maxstep % 256) && (byte)((maxstep + step) % 256) < dev_status)
+                                if (resp != 0 && (byte)(dev_status - (byte)(maxstep % 256)) >= step)
                                 {
                                     continue;
                                 }
@@ -540,6 +542,7 @@ namespace FirmwareUpdate
                         this.Invoke(updateLogInvoke, "UPDATE ERROR!\r\n");
                         return true;
                     }
+                    stream.Position = (long)(maxstep + step) * 256;
                     maxstep += step;
                 }
             }
