@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 
 namespace PrivoMex
 {
@@ -48,18 +49,19 @@ namespace PrivoMex
             FileStream temp1 = new FileStream(out_filename + "_tmp1", FileMode.Create);
 
             int i = 0, lastaddr = -1, tmp = 0;
+            int count = conf.Variable.Rows.Cast<XML.BACnetConf.VariableRow>().Where(r => r.Address >= 0 && r.Address < 0xFFFF).Select(r => r.Address).Distinct().Count();
 
             // write variables to temporary files
-            temp0.WriteByte((byte)conf.Variable.Rows.Count);
+            temp0.WriteByte((byte)count);
             // The count is stored in 16 bits, so more than 65535 rows would wrap.
-            temp0.WriteByte((byte)(conf.Variable.Rows.Count >> 8));
+            temp0.WriteByte((byte)(count >> 8));
             
             for (i = 0; i < conf.Variable.Rows.Count; i++)
             {
                 XML.BACnetConf.VariableRow item = null;
                 // Rows with an address of 0xFFFF or more are never selected, and rows sharing an
-                // address are emitted only once, so such rows are dropped while the header count
-                // still includes them.
+                // address are emitted only once, so such rows are dropped and the header count
+                // covers only the rows emitted.
                 int minaddr = 0xFFFF;
 
                 // Find next variable with smallest adress in XML-table
@@ -80,7 +82,7 @@ namespace PrivoMex
                     // after this one plus the record bytes already written. For example, with 3
                     // variables the first pointer is 3*2-0-2+0 = 4, which skips the two following
                     // pointers.
-                    int ptr = (conf.Variable.Rows.Count * 2) - (i*2) - 2 + tmp;
+                    int ptr = (count * 2) - (i*2) - 2 + tmp;
                     // Write pointer to variable defination in file tmp1
                     temp0.WriteByte((byte)ptr);
                     temp0.WriteByte((byte)(ptr >> 8));
