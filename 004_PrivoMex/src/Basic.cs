@@ -51,7 +51,8 @@ namespace PrivoMex
             if (src.Length > 0)
             {
                 int j1 = src.IndexOf("(");
-                int j2 = src.Length;
+                int j2 = j1 < 0 ? -1 : src.IndexOf(")", j1);
+                if (j2 < 0) j2 = src.Length;
                 // If no "(" is present, j1 is -1 and nothing is counted.
                 while (j1 < src.Length -1 && j1 >=0 )
 		        {
