@@ -199,6 +199,7 @@ namespace PrivoMex
                 {
                     i++; // Next char    
                     if (i >= s.Length) break;
+                    code = (byte)s[i];
                     if (s[i] == 'x')
                     {
                         try
