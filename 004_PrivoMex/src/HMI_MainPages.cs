@@ -362,7 +362,7 @@ namespace PrivoMex
                 }
                 if (currentPage == item)
                 {
-                    newPageIndex = emptyTabID;
+                    newPageIndex = (byte)this.mainPage.Count;
                 }
                 this.mainPage.Add(item);
                 // The icon menu gets no Index, so Index counts main pages only, from 0.
@@ -437,9 +437,9 @@ namespace PrivoMex
             {
                 if (this.mainPage.Count > 0)
                 {
-                    // A value greater than the page count is clamped to the last page; for example
-                    // 0xff with 3 pages becomes 2.
-                    if (value > this.mainPage.Count)
+                    // A value equal to or greater than the page count is clamped to the last page;
+                    // for example 0xff with 3 pages becomes 2.
+                    if (value >= this.mainPage.Count)
                     {
                         value = (byte)(this.mainPage.Count - 1);
                     }
