@@ -136,6 +136,7 @@ namespace PrivoMex
 			ioinst.isMacroPin = this.isMacroPin;
 			ioinst.isExpanded = this.isExpanded;
 			ioinst.scaleIO = this.scaleIO;
+			ioinst.translateIO = this.translateIO;
 
 			// The copy starts unlinked and collapsed, whatever the source pin's state.
 			ioinst.ConnectionList = new ArrayList();
