@@ -95,6 +95,13 @@ namespace PrivoMex
 			label.Text = info;
 		}
 
+		private delegate void ShowResult(string text);
+
+		private void ShowResultFunc(string text)
+		{
+			MessageBox.Show(this, text, "Result", MessageBoxButtons.OK,  MessageBoxIcon.Information);
+		}
+
 		System.Threading.Thread workerThread = null;
 		UpdateInfo updateInfo;
 		private void Run()
@@ -138,13 +145,13 @@ namespace PrivoMex
 					if(result == 0x12)
 					{
 						DetectedBoudrateIndex = i;
-						MessageBox.Show(this, "Boudrate detected as "+GlobalConst.BoudrateName[i], "Result", MessageBoxButtons.OK,  MessageBoxIcon.Information);
+						this.Invoke(new ShowResult(ShowResultFunc), new object[]{"Boudrate detected as "+GlobalConst.BoudrateName[i]});
 						this.DialogResult = System.Windows.Forms.DialogResult.OK;
 						return;
 					}
 				}
 
-				MessageBox.Show(this, "Can't detect boudrate", "Result", MessageBoxButtons.OK,  MessageBoxIcon.Information);
+				this.Invoke(new ShowResult(ShowResultFunc), new object[]{"Can't detect boudrate"});
 				this.Invoke(updateInfo, new string[]{""});
 				// Every outcome closes with OK, so callers check DetectedBoudrateIndex instead.
 				this.DialogResult = System.Windows.Forms.DialogResult.OK;
