@@ -271,9 +271,10 @@ namespace PrivoMex
 					case 1: // Hex
 						try
 						{
-							// HexNumber does not accept a "0x" prefix, so text shown by format()
-							// as "0x0A" fails to parse, and the caller's catch leaves the old
-							// value unchanged.
+							// HexNumber does not accept a "0x" prefix, so the prefix that format()
+							// adds, as in "0x0A", is removed before parsing.
+							if( text.StartsWith( "0x" ) || text.StartsWith( "0X" ) )
+								text = text.Substring( 2 );
 							val = int.Parse( text, System.Globalization.NumberStyles.HexNumber );
 						}
 						catch( Exception err )
