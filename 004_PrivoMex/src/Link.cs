@@ -721,8 +721,8 @@ namespace PrivoMex
         private int isSelect(int x, int y, int range)
         {
             // The hit box is the segment widened by range on every side. When a segment runs
-            // toward decreasing coordinates, the else-if tests are written with the range
-            // inverted.
+            // toward decreasing coordinates, the else-if tests widen it from the opposite
+            // ends.
             for (int i = 0; i < LinesPoints.Length - 1; i++)
             {
                 if (LinesPoints[i].X == LinesPoints[i + 1].X)
@@ -734,7 +734,7 @@ namespace PrivoMex
                             if (y > (LinesPoints[i].Y - range) && y < (LinesPoints[i + 1].Y + range))
                                 return i;
                         }
-                        else if (y < (LinesPoints[i].Y - range) && y > (LinesPoints[i + 1].Y + range))
+                        else if (y < (LinesPoints[i].Y + range) && y > (LinesPoints[i + 1].Y - range))
                             return i;
                     }
                 }
@@ -747,7 +747,7 @@ namespace PrivoMex
                             if (x > (LinesPoints[i].X - range) && x < (LinesPoints[i + 1].X + range))
                                 return i;
                         }
-                        else if (x < (LinesPoints[i].X - range) && x > (LinesPoints[i + 1].X + range))
+                        else if (x < (LinesPoints[i].X + range) && x > (LinesPoints[i + 1].X - range))
                             return i;
                     }
                 }
