@@ -303,9 +303,10 @@ namespace PrivoMex
                 if (obj.ObjType == ObjectType.Variable)
                 {
                     Variable reg = (Variable)obj;
-                    // Every pasted variable gets a new Index. When the pool is exhausted (-1), the
-                    // variable and all its links are removed below.
-                    reg.Index = Common.NextRegisterId();
+                    // Every pasted variable gets a new Index. Variables belong to the project only,
+                    // so when parent is a macro or the pool is exhausted (-1), the variable and
+                    // all its links are removed below.
+                    reg.Index = parent is Project ? Common.NextRegisterId() : -1;
                     if (reg.Index == -1)
                         delRegs.Add(reg);
                     else
@@ -324,8 +325,8 @@ namespace PrivoMex
                             if (reg.Rank == -1)
                                 reg.isCalendarReg = false;
                         }
-                        // This casts parent to Project, so pasting a variable into a parent that
-                        // is not a Project throws.
+                        // Trend logging is kept only when the project has a free trend log;
+                        // otherwise it is turned off for the pasted variable.
                         if (reg.isTrendLog)
                             if (!((Project)parent).IncTrendLogs())
                                 reg.isTrendLog = false;
