@@ -96,7 +96,12 @@ namespace PrivoMex
         public override void Remove()
         {
             // Points and the polygon record are removed before the base item row, whose ID both of
-            // them refer to.
+            // them refer to. The points are snapshotted first so that Insert can restore them.
+            ArrayList removed_points = GPoints.Copy(si_data.ID);
+            if (removed_points.Count > 0)
+            {
+                points_Copy = removed_points;
+            }
             GPoints.RemovePoints(si_data.ID);
             StaticPolygonTable.RemoveStaticPolygonRow(data);
             base.Remove();
@@ -153,8 +158,8 @@ namespace PrivoMex
             // reverses the order used in Remove.
             StaticPolygonTable.AddStaticPolygonRow(data);
 
-            // Only items that came from Copy carry a point snapshot. Items built from the database
-            // or the shape constructor keep the points already stored.
+            // Only items that came from Copy or were removed carry a point snapshot. Other items
+            // built from the database or the shape constructor keep the points already stored.
             if (points_Copy != null)
             {
                 GPoints.SetPoints(points_Copy, si_data.ID);
