@@ -95,7 +95,7 @@ namespace PrivoMex
 			{
 				int slash_flag = data.IndexOf("//",rec_start_index);
 				int star_flag = data.IndexOf("/*",rec_start_index);
-				if(star_flag >= 0 && slash_flag > star_flag)
+				if(star_flag >= 0 && (slash_flag < 0 || slash_flag > star_flag))
 				{	
 					int end_comment = data.IndexOf("*/",star_flag);
 					if(end_comment < 0)
