@@ -103,8 +103,8 @@ namespace PrivoMex
         }
 
         /// <summary>
-        /// The value is only queued here. The polling thread writes it on its next cycle and clears
-        /// the flag once the device acknowledges it.
+        /// The value is only queued here. The polling thread clears the flag when it starts the
+        /// write on its next cycle and sets it again if the write fails.
         /// </summary>
         public static void SetValue(int addr, int val)
         {
@@ -521,6 +521,7 @@ namespace PrivoMex
                     {
                         if (isSetVal)
                         {
+                            isSetVal = false;
                             num3 = 0;
                             do
                             {
@@ -560,7 +561,6 @@ namespace PrivoMex
                                 // again on the next cycle.
                                 if ((length == 6) && (buffer[1] == 0x10))
                                 {
-                                    isSetVal = false;
                                     num3 = 0;
                                 }
                                 else
@@ -569,6 +569,10 @@ namespace PrivoMex
                                 }
                             }
                             while ((num3 > 0) && (num3 < 3));
+                            if (flag4 || (num3 >= 3))
+                            {
+                                isSetVal = true;
+                            }
                             // The first retry failure switches the display to Offline and the next
                             // pass switches it back to Test. While flag3 is set, any later pass,
                             // failed or not, clears it again, so the mode can alternate on every
@@ -916,7 +920,7 @@ namespace PrivoMex
                         {
                             break;
                         }
-                        for (index = 0; index < noIO[2]; index++)
+                        for (index = 0; (num3 < 3) && (index < noIO[2]); index++)
                         {
                             IOPin pin4 = (IOPin) OutputsList[index];
                             // Digital outputs are packed sixteen to a word, each word big-endian,
@@ -924,7 +928,7 @@ namespace PrivoMex
                             int num9 = (buffer[3 + ((index / 0x10) * 2)] << 8) | buffer[4 + ((index / 0x10) * 2)];
                             pin4.SetValue((num9 >> (index % 0x10)) & 1);
                         }
-                        for (index = 0; index < noIO[3]; index++)
+                        for (index = 0; (num3 < 3) && (index < noIO[3]); index++)
                         {
                             IOPin pin5 = (IOPin) OutputsList[index + noIO[2]];
                             float num10;
