@@ -412,7 +412,7 @@ namespace PrivoMex
             // Store travels in bit 7 of Rank, so Rank must stay within 0..127 to survive a save
             // and reload.
             if (Store)
-                sregs.Rank |= 0x80;
+                sregs.Rank = (Rank == -1 ? 0 : Rank) | 0x80;
             sregs.Regs = new ArrayList();
             foreach (VarValue vv in Regs)
             {
