@@ -204,9 +204,9 @@ namespace PrivoMex
             {
                 // Rounds the range outward to whole steps, e.g. Fixed max 3000 becomes 3840 and
                 // min 1500 becomes 1280.
-                case ValFormat.Fixed: vmax = (max + 1279) / 1280 * 1280; vmin = (min / 1280) * 1280; break;
-                case ValFormat.Decimal: vmax = (max + 4) / 5 * 5; vmin = (min / 5) * 5; break;
-                case ValFormat.Hex: vmax = (max + 15) / 16 * 16; vmin = (min / 16) * 16; break;
+                case ValFormat.Fixed: vmax = (max + 1279) / 1280 * 1280; vmin = (int)Math.Floor(min / 1280.0) * 1280; break;
+                case ValFormat.Decimal: vmax = (max + 4) / 5 * 5; vmin = (int)Math.Floor(min / 5.0) * 5; break;
+                case ValFormat.Hex: vmax = (max + 15) / 16 * 16; vmin = (int)Math.Floor(min / 16.0) * 16; break;
                 // Digital gets one step of headroom above the top value and always starts at 0.
                 case ValFormat.Digital: vmax = vmax + 1; vmin = 0; break;
             }
