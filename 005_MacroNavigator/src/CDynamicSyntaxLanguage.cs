@@ -376,6 +376,7 @@ namespace MacroNavigator
 						// The displayed text is "DEVICE" but the inserted text includes the
 						// opening bracket.
 						mList.Add(new IntelliPromptMemberListItem("DEVICE", result, "Remote Device.", "DEVICE[", ""));
+						mList.Show();
 					}
 					break;
             }
@@ -408,12 +409,13 @@ namespace MacroNavigator
 		protected override void OnSyntaxEditorIntelliPromptParameterInfoParameterIndexChanged(SyntaxEditor syntaxEditor, EventArgs e) 
 		{
             // This runs whenever the highlighted parameter changes. It appends text for the new
-            // index to Info without clearing it first.
+            // index to Info after clearing it first.
             string strMethod = "void Control.Invalidate(<b>System.Drawing.Rectangle rc</b>, bool invalidateChildren)<br/>";
 			if (syntaxEditor.IntelliPrompt.ParameterInfo.ParameterIndex == 0)
 				strMethod += "<b>rc:</b> A System.Drawing.Rectangle object that represents the region to invalidate.";
 			else
 				strMethod += "<b>invalidateChildren:</b> Cos tam coś tam.";
+			syntaxEditor.IntelliPrompt.ParameterInfo.Info.Clear();
 			syntaxEditor.IntelliPrompt.ParameterInfo.Info.Add(strMethod);
 		}
 
