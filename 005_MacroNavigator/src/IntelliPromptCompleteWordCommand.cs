@@ -12,9 +12,8 @@ namespace MacroNavigator {
 		/// </summary>
 		/// <param name="context">The context.</param>
 		public override void Execute(EditCommandContext context) {
-			// Assigning Text replaces the entire document, not just the current word; no
-			// completion list appears.
-			context.SyntaxEditor.Text = "";
+			// The current language completes the word at the caret.
+			context.SyntaxEditor.Document.Language.IntelliPromptCompleteWord(context.SyntaxEditor);
 		}
 	}
 }
