@@ -308,11 +308,15 @@ namespace ModBusVC
                         Send(tmpbuff, 9);
                     }
 
-                    Recive(tmpbuff);
+                    uint wl = Recive(tmpbuff);
 
                     // A set high bit in the function code marks a Modbus exception reply. The next
                     // byte holds the exception code.
-                    if ( tmpbuff[1] > 0x80 ) 
+                    if ( wl < 3 ) 
+                    {
+                        Log = "Communication error!";
+                    }
+                    else if ( tmpbuff[1] > 0x80 ) 
                     {
                         switch(tmpbuff[2]) 
                         {
