@@ -42,9 +42,8 @@ namespace SettingsTool
             {
                 panelManual.Visible = false;
                 Height = panelUpdate.Height + 40; //40 for window header
-                // This runs before the window exists, so the worker thread waits for Created
-                // before it calls Invoke.
-                buttonUpload_Click(null, null);
+                // The upload starts as soon as the form is shown.
+                Shown += buttonUpload_Click;
             }
         }
         #endregion Construct
@@ -130,6 +129,8 @@ namespace SettingsTool
         private Thread thread;
         private void buttonUpload_Click(object sender, EventArgs e)
         {
+            if (thread != null && thread.IsAlive)
+                return;
             //Read configuration
             try
             {
@@ -155,6 +156,8 @@ namespace SettingsTool
         #region Download
         private void buttonDownload_Click(object sender, EventArgs e)
         {
+            if (thread != null && thread.IsAlive)
+                return;
             //Read configuration
             try
             {
@@ -174,8 +177,12 @@ namespace SettingsTool
             saveFileDialog.InitialDirectory = Environment.CurrentDirectory;
             saveFileDialog.Filter = "Settings Files (*.set)|*.set";
 
-            if (saveFileDialog.ShowDialog(this) == DialogResult.OK)
-                textBoxPath.Text = saveFileDialog.FileName;
+            if (saveFileDialog.ShowDialog(this) != DialogResult.OK)
+            {
+                saveFileDialog.Dispose();
+                return;
+            }
+            textBoxPath.Text = saveFileDialog.FileName;
 
             saveFileDialog.Dispose();
 
@@ -369,6 +376,8 @@ namespace SettingsTool
                     }
                     else
                     {
+                        retryErr = 0;
+
                         //Parse data
                         for (int i = 0; i < (rec - 3); i++)
                         {
@@ -389,7 +398,7 @@ namespace SettingsTool
                         // data[252] onward.
                         h += 126;
                     }
-                } while (((int)buffer[2] / 2) == 126);
+                } while (retryErr > 0 || ((int)buffer[2] / 2) == 126);
 
                 //Write...
                 foreach (char i in name)
@@ -454,7 +463,8 @@ namespace SettingsTool
             //IOLT
             if (retryErr > 0)
             {
-                Connection.Close();
+                if (Configuration.Current.ComMode != ComModeType.BACnet)
+                    Connection.Close();
                 this.Invoke(showMessageInvoke, new object[]{"Can't connect to device!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error});
                 return false;
             }
@@ -506,7 +516,8 @@ namespace SettingsTool
             //IOLT
             if (retryErr > 0)
             {
-                Connection.Close();
+                if (Configuration.Current.ComMode != ComModeType.BACnet)
+                    Connection.Close();
                 this.Invoke(showMessageInvoke, new object[]{"Can't get application info!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error});
                 return false;
             }
@@ -635,7 +646,8 @@ namespace SettingsTool
                         if (retryErr >= 3)
                         {
                             this.Invoke(showMessageInvoke, new object[]{"Can't restore variables values to device!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error});
-                            break;
+                            s.Close();
+                            return false;
                         }
                         else
                             Thread.Sleep(200);
