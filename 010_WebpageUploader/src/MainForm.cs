@@ -62,8 +62,8 @@ namespace WebpageUploader
 			{				
 				panelManual.Visible = false;
 				this.Height = panelUpdate.Height + 40;
-				// With a path given, the manual panel is hidden and the upload starts at once.
-				buttonUpdate_Click(null, null);
+				// With a path given, the manual panel is hidden and the upload starts as soon as the form is shown.
+				this.Shown += buttonUpdate_Click;
 			}
 		}
 
@@ -126,6 +126,7 @@ namespace WebpageUploader
 
 		private void buttonUpdate_Click(object sender, EventArgs e)
 		{
+			if (thread != null && thread.IsAlive) return;
 			textBoxLog.Text = "";
 			
 			try
@@ -286,7 +287,7 @@ namespace WebpageUploader
 			
 			if (cnt > 0)
 			{
-				Communication.Connection.Close();
+				if (Communication.Configuration.Current.ComMode != Communication.ComModeType.BACnet) Communication.Connection.Close();
 				Invoke(showMessageInvoke, "Can't connect to device!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return false;
 			}
