@@ -245,8 +245,9 @@ namespace PrivoMex
                     break;
 
                 case 1:     // Hex
-                    // HexNumber style does not accept a "0x" prefix, so the text that format
-                    // produced for hex fails here unless the prefix is removed first.
+                    // HexNumber style does not accept a "0x" prefix, so the prefix that format
+                    // adds is removed first.
+                    if (text.StartsWith("0x") || text.StartsWith("0X")) text = text.Substring(2);
                     try { val = int.Parse(text, System.Globalization.NumberStyles.HexNumber); }
                     catch (Exception ex) { throw ex; }
                     break;
