@@ -59,6 +59,9 @@ namespace PrivoMex
 
         public override void Remove()
         {
+            // The points are snapshotted first so that Insert can restore them.
+            ArrayList points = GPoints.Copy(si_data.ID);
+            if (points.Count > 0) points_Copy = points;
             GPoints.RemovePoints(si_data.ID);
             StaticFilledPolygonTable.RemoveStaticFilledPolygonRow(data);
             base.Remove();
@@ -95,8 +98,8 @@ namespace PrivoMex
         public override void Insert(MainPage parent)
         {
             StaticFilledPolygonTable.AddStaticFilledPolygonRow(data);
-            // A pasted copy takes its points from the snapshot. An item re-inserted without a
-            // snapshot keeps whatever GPoints still holds.
+            // A pasted copy or a removed item takes its points from the snapshot. Other items keep
+            // whatever GPoints still holds.
             if (points_Copy != null) GPoints.SetPoints(points_Copy, si_data.ID);
             base.Insert(parent);
         }

@@ -898,6 +898,10 @@ namespace PrivoMex
 		
 		public override void Remove()
 		{
+			// The points are snapshotted first so that Insert can restore them.
+			ArrayList al = GPoints.Copy( si_data.ID );
+			if( al.Count > 0 )
+				points_Copy = al;
 			GPoints.RemovePoints( si_data.ID );
 			StaticLinesTable.RemoveStaticLinesRow( data );
 			base.Remove();
@@ -938,8 +942,8 @@ namespace PrivoMex
 		{
 			StaticLinesTable.AddStaticLinesRow( data );
 			
-			// Points are restored only when a copy list exists, so a plain reinsert keeps the
-			// points already stored.
+			// Points are restored only when a copy list exists, as for a copy or a removed item;
+			// other items keep the points already stored.
 			if( points_Copy != null )
 				GPoints.SetPoints( points_Copy, si_data.ID );
 			
