@@ -529,7 +529,7 @@ public class Registers : Object {
         sregs.Rank = Rank;
 
         // store there and pin rank into highest bit (0x80) of Rank value
-        if (Store) sregs.Rank |= 0x80;
+        if (Store) sregs.Rank = (Rank == -1 ? 0 : Rank) | 0x80;
 
         sregs.Regs = new ArrayList();
         foreach (Register r in Regs) {
