@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using BACnet;
 using Communication;
@@ -140,6 +142,40 @@ namespace Tests
             Assert.AreEqual(2001u, read.Remote_Device_Instance);
             Assert.AreEqual(3, read.Remote_Object_Type);
             Assert.AreEqual(4u, read.Remote_Object_Instance);
+        }
+
+        [Test]
+        public void OverridesAddedAfterARemovalTakeFreeSlots()
+        {
+            OpenForm();
+            Scan();
+            TreeNode obj = Tree.Nodes[0].Nodes[0].Nodes[0];
+            for (int i = 0; i < 5; i++)
+            {
+                if (i == 3)
+                {
+                    Tree.SelectedNode = obj.Nodes[1];
+                    Click("removeToolStripMenuItem");
+                }
+                Tree.SelectedNode = obj;
+                FillOverrideDialog("2001", "3", i.ToString(), "8", "10");
+                Click("addToolStripMenuItem");
+            }
+            BACnetDevice controller = (BACnetDevice)Tree.Nodes[0].Nodes[0].Tag;
+            CollectionAssert.AreEquivalent(new byte[] { 0, 1, 2, 3 }, controller.OverrideList.Cast<Override>().Select(o => o.Index));
+        }
+
+        [Test]
+        public void CancelledLoadNetKeepsTheScannedNetworkToSave()
+        {
+            OpenForm();
+            Scan();
+            Timer cancel = ToolForms.Answer(form, new List<string>(), DialogResult.OK, d => d.DialogResult = DialogResult.Cancel);
+            Click("loadNetToolStripMenuItem");
+            cancel.Stop();
+            // Save Net writes bds, which still holds the scanned devices.
+            Assert.AreSame(BACnetDevice.DeviceTable.DataSet, ToolForms.Field<System.Data.DataSet>(form, "bds"));
+            Assert.AreEqual(2, BACnetDevice.DeviceTable.Rows.Count);
         }
 
         [Test]

@@ -70,12 +70,15 @@ namespace Tests
                 mp.MainPage_DragDrop(hmi.CurrentPage, new DragEventArgs(new DataObject(kind), 0, p.X, p.Y, DragDropEffects.Copy, DragDropEffects.Copy));
             }
             Assert.IsTrue(ed.Modified);
+            // Store, as its check box sets it, on a variable that has no calendar rank
+            ((Variable)MainForm.project.GetRegisters()[0]).Store = true;
 
             form.SaveProject(dir + "Plant.pmx");
             Assert.IsFalse(ed.Modified);
             form.OpenProject(dir + "Plant.pmx");
 
             Assert.IsTrue(ed.IsDisposed);
+            Assert.IsTrue(((Variable)MainForm.project.GetRegisters()[0]).Store);
             ed = openHmiEditor();
             root = ToolForms.Field<TreeView>(ed, "treeViewMenu").Nodes[0];
             Assert.AreEqual(new string[] { "Temperature (AR0)", "Setpoint (AR1)" }, new string[] { root.Nodes[0].Text, root.Nodes[1].Text });

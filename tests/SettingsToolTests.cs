@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using NUnit.Framework;
 
@@ -52,6 +54,27 @@ namespace Tests
             new Random(5).NextBytes(device.Memory);
             CollectionAssert.AreEqual(new[] { "Settings downloading finished." }, Run("download"));
             CollectionAssert.AreEqual(SetFile("ELP11-SIM", "MYAPP", device.Memory.Take(512).ToArray()), File.ReadAllBytes(file));
+        }
+
+        [Test]
+        public void CancelledSaveDialogStartsNoDownloadOverTheChosenFile()
+        {
+            string settings = Path.Combine(Application.StartupPath, "Communication.cnf");
+            Communication.Configuration.writeConfiguration(settings);
+            File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
+            List<string> messages = new List<string>();
+            using (var form = new SettingsTool.MainForm(null))
+            {
+                ToolForms.Field<TextBox>(form, "textBoxPath").Text = file;
+                form.Show();
+                System.Windows.Forms.Timer cancel = ToolForms.Answer(form, messages, DialogResult.OK, d => d.DialogResult = DialogResult.Cancel);
+                ToolForms.Call(form, "buttonDownload_Click", null, EventArgs.Empty);
+                cancel.Stop();
+                Assert.IsNull(ToolForms.Field<Thread>(form, "thread"));
+            }
+            File.Delete(settings);
+            CollectionAssert.IsEmpty(messages);
+            CollectionAssert.AreEqual(new byte[] { 1, 2, 3 }, File.ReadAllBytes(file));
         }
 
         [Test]
