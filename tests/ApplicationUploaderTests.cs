@@ -8,7 +8,7 @@ using NUnit.Framework;
 namespace Tests
 {
     /// <summary>
-    /// 001 ApplicationUploader: its worker uploads a project folder to the device stand-in.
+    /// ApplicationUploader: its worker uploads a project folder to the device stand-in.
     /// </summary>
     [TestFixture, NonParallelizable]
     public class ApplicationUploaderTests

@@ -10,7 +10,7 @@ using NUnit.Framework;
 namespace Tests
 {
     /// <summary>
-    /// 002 BACnet Integrator's scan and setup against the stand-in's BACnet side, started in this
+    /// BACnet Integrator's scan and setup against the stand-in's BACnet side, started in this
     /// process on 127.0.0.2.
     /// </summary>
     [TestFixture, NonParallelizable]

@@ -9,7 +9,7 @@ using NUnit.Framework;
 namespace Tests
 {
     /// <summary>
-    /// 003 FirmwareUpdate: its worker thread runs against the device stand-in.
+    /// FirmwareUpdate: its worker thread runs against the device stand-in.
     /// </summary>
     [TestFixture, NonParallelizable]
     public class FirmwareUpdateTests

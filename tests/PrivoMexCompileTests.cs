@@ -10,7 +10,7 @@ using PrivoMex.XML;
 namespace Tests
 {
     /// <summary>
-    /// PrivoMex's Project > Compile on a small project, and 001 uploading what it wrote.
+    /// PrivoMex's Project > Compile on a small project, and ApplicationUploader uploading what it wrote.
     /// </summary>
     [TestFixture, NonParallelizable]
     public class PrivoMexCompileTests

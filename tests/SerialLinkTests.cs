@@ -8,8 +8,8 @@ using NUnit.Framework;
 namespace Tests
 {
     /// <summary>
-    /// The RS485 speed setter (008) over a serial pseudo-terminal and over the FTDI "USB" driver,
-    /// and the Modbus tool (006 + 007) over the FTDI driver, against the device stand-in.
+    /// The RS485 speed setter over a serial pseudo-terminal and over the FTDI "USB" driver,
+    /// and the Modbus tool over the FTDI driver, against the device stand-in.
     /// </summary>
     [TestFixture, NonParallelizable]
     public class SerialLinkTests

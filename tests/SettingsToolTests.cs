@@ -10,7 +10,7 @@ using NUnit.Framework;
 namespace Tests
 {
     /// <summary>
-    /// 009 SettingsTool: its download and upload workers run against the device stand-in.
+    /// SettingsTool: its download and upload workers run against the device stand-in.
     /// </summary>
     [TestFixture, NonParallelizable]
     public class SettingsToolTests

@@ -8,7 +8,7 @@ using NUnit.Framework;
 namespace Tests
 {
     /// <summary>
-    /// 010 WebpageUploader: its worker packs webpage.mcw and uploads it to the device stand-in.
+    /// WebpageUploader: its worker packs webpage.mcw and uploads it to the device stand-in.
     /// </summary>
     [TestFixture, NonParallelizable]
     public class WebpageUploaderTests

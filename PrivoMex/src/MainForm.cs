@@ -1444,9 +1444,9 @@ namespace PrivoMex {
             }
         }
 
-        // 001 takes the project folder, then "1" for variables and HMI only, then "1" to restore
-        // the variables after the upload. The folder goes without its closing backslash, which
-        // would escape the quote after it; 001 adds it again.
+        // ApplicationUploader takes the project folder, then "1" for variables and HMI only, then
+        // "1" to restore the variables after the upload. The folder goes without its closing
+        // backslash, which would escape the quote after it; ApplicationUploader adds it again.
         private void upload(bool hmiOnly) {
             if (project == null)
                 return;
@@ -1478,8 +1478,8 @@ namespace PrivoMex {
             upload(true);
         }
 
-        // Whether the uploads keep the variables' values: 001 reads them before and writes them
-        // back after the upload.
+        // Whether the uploads keep the variables' values: ApplicationUploader reads them before and
+        // writes them back after the upload.
         private void menuItemRestore_Click(object sender, EventArgs e) {
             Configuration.Restore = !Configuration.Restore;
         }
