@@ -49,26 +49,26 @@ namespace PrivoMex
 
         public static void SetIO(IOPin iopin, int val)
         {
-            int num;
+            int word;
             if (iopin.IOType == IOType.DI)
             {
-                num = 0;
+                word = 0;
                 // Digital pins are grouped sixteen to a word. The word is rebuilt from the current
                 // values of the other inputs, with the given pin replaced by val.
-                int num4 = iopin.Nr / 0x10;
+                int wordIndex = iopin.Nr / 0x10;
                 // The start index is clamped to the last digital input. The highest index is
                 // shifted in first, so the lowest pin number ends in bit 0.
-                for (int i = Math.Min((num4 * 0x10) + 0x10, noIO[0] - 1); i >= (num4 * 0x10); i--)
+                for (int i = Math.Min((wordIndex * 0x10) + 0x10, noIO[0] - 1); i >= (wordIndex * 0x10); i--)
                 {
-                    num = num << 1;
+                    word = word << 1;
                     if (i == iopin.Nr)
                     {
-                        num |= val;
+                        word |= val;
                         continue;
                     }
-                    num |= ((IOPin) InputsList[i]).GetValue();
+                    word |= ((IOPin) InputsList[i]).GetValue();
                 }
-                setValIO = num;
+                setValIO = word;
                 addressIO = iopin.Nr / 0x10;
                 digitalIO = true;
             }
@@ -81,20 +81,20 @@ namespace PrivoMex
                 }
                 // Number of words used by the digital inputs, rounded up. For 17 inputs this is 2.
                 // It is forced to 0 when there are none, since (0 - 1) / 16 + 1 would give 1.
-                int num3 = ((noIO[0] - 1) / 0x10) + 1;
+                int digitalWords = ((noIO[0] - 1) / 0x10) + 1;
                 if (noIO[0] == 0)
                 {
-                    num3 = 0;
+                    digitalWords = 0;
                 }
                 if (((deviceName == "ELP07") || (deviceName == "ELP09")) || (deviceName == "ELP10"))
                 {
-                    addressIO = num3 + (iopin.Nr - noIO[0]);
+                    addressIO = digitalWords + (iopin.Nr - noIO[0]);
                 }
                 else
                 {
                     // Analog pins are numbered after the digital pins, so Nr - noIO[0] is the
                     // analog index. Outside these devices each analog input takes two words.
-                    addressIO = num3 + ((iopin.Nr - noIO[0]) * 2);
+                    addressIO = digitalWords + ((iopin.Nr - noIO[0]) * 2);
                 }
                 // The scaled value is truncated to an int before it is sent.
                 setValIO = (int) ((val * iopin.scaleIO) + iopin.translateIO);
@@ -132,36 +132,36 @@ namespace PrivoMex
             PrivoMex.Configuration.InTest = true;
             isSetVal = false;
             ArrayList list = new ArrayList();
-            foreach (PrivoMex.Object obj2 in proj.Objects)
+            foreach (PrivoMex.Object obj in proj.Objects)
             {
-                if (obj2.ObjType == ObjectType.Variable)
+                if (obj.ObjType == ObjectType.Variable)
                 {
-                    list.Add(obj2);
-                    foreach (VarValue value2 in ((Variable) obj2).Regs)
+                    list.Add(obj);
+                    foreach (VarValue value in ((Variable) obj).Regs)
                     {
-                        value2.TestInit();
+                        value.TestInit();
                     }
                     continue;
                 }
-                foreach (IOPin pin in obj2.I_list)
+                foreach (IOPin pin in obj.I_list)
                 {
                     pin.TestInit();
                 }
-                foreach (IOPin pin2 in obj2.O_list)
+                foreach (IOPin pin in obj.O_list)
                 {
-                    pin2.TestInit();
+                    pin.TestInit();
                 }
             }
             InputsList = proj.I_list;
             OutputsList = proj.O_list;
             noIO = proj.noIO;
-            foreach (IOPin pin3 in InputsList)
+            foreach (IOPin pin in InputsList)
             {
-                pin3.TestInit();
+                pin.TestInit();
             }
-            foreach (IOPin pin4 in OutputsList)
+            foreach (IOPin pin in OutputsList)
             {
-                pin4.TestInit();
+                pin.TestInit();
             }
             regsList = new ArrayList();
             // Variables are ordered by Index so that list position i matches the register pair the
@@ -224,9 +224,9 @@ namespace PrivoMex
             {
                 while (true)
                 {
-                    bool flag;
-                    byte num = 0;
-                    bool flag2 = false;
+                    bool opened;
+                    byte packetNo = 0;
+                    bool oneWordAnalogs = false;
                     string deviceName = proj.DeviceName;
                     if (proj.DeviceName.Length > 4)
                     {
@@ -236,11 +236,11 @@ namespace PrivoMex
                     // exactly five characters is used whole.
                     if (((deviceName == "ELP07") || (deviceName == "ELP09")) || (deviceName == "ELP10"))
                     {
-                        flag2 = true;
+                        oneWordAnalogs = true;
                     }
                     try
                     {
-                        flag = Communication.Connection.ComOpen(false);
+                        opened = Communication.Connection.ComOpen(false);
                     }
                     catch (Exception exception)
                     {
@@ -248,7 +248,7 @@ namespace PrivoMex
                         abortFromThread();
                         return;
                     }
-                    if (!flag)
+                    if (!opened)
                     {
                         proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { "Can't open communication port!\nPlease check connection." });
                         abortFromThread();
@@ -257,7 +257,7 @@ namespace PrivoMex
                     proj.mainForm.Invoke(updateMode, new object[] { Mode.Test });
                     byte[] buffer = new byte[0x800];
                     int length = 0;
-                    int num3 = 0;
+                    int tries = 0;
                     do
                     {
                         // Request 0x11 reads the device identity. Only an 18-byte reply is
@@ -266,29 +266,28 @@ namespace PrivoMex
                         buffer[1] = 0x11;
                         try
                         {
-                            Communication.Connection.Send(buffer, 2, num);
-                            length = Communication.Connection.Receive(ref buffer, num);
+                            Communication.Connection.Send(buffer, 2, packetNo);
+                            length = Communication.Connection.Receive(ref buffer, packetNo);
                         }
                         catch (Exception)
                         {
                             length = 0;
                         }
-                        // The sequence byte num is passed to every Send and Receive and is
+                        // The sequence byte packetNo is passed to every Send and Receive and is
                         // incremented after each exchange. It wraps at 256.
-                        num = (byte) (num + 1);
+                        packetNo = (byte) (packetNo + 1);
                         if (length != 0x12)
                         {
-                            num3++;
+                            tries++;
                         }
                     }
-                    while ((length != 0x12) && (num3 < 3));
+                    while ((length != 0x12) && (tries < 3));
                     if (length != 0x12)
                     {
                         proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { "Can't connect to device!\nPlease check connection." });
                         abortFromThread();
                         return;
                     }
-                    Encoding aSCII = Encoding.ASCII;
                     // The name starts at byte 7 and ends at the first 0x00 or 0xFF byte, or at
                     // byte 18.
                     int index = 7;
@@ -300,16 +299,16 @@ namespace PrivoMex
                         }
                         index++;
                     }
-                    string str3 = aSCII.GetString(buffer, 7, index - 7);
+                    string connectedName = Encoding.ASCII.GetString(buffer, 7, index - 7);
                     // A name shorter than three characters, on either side, is rejected even when
                     // both names match.
-                    if (((proj.DeviceName.Length < 3) || (str3.Length < 3)) || (proj.DeviceName != str3))
+                    if (((proj.DeviceName.Length < 3) || (connectedName.Length < 3)) || (proj.DeviceName != connectedName))
                     {
-                        proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { "Connected device is different then project!\n\rConnected device name: " + str3 + "\n\rDevice in project: " + proj.DeviceName });
+                        proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { "Connected device is different then project!\n\rConnected device name: " + connectedName + "\n\rDevice in project: " + proj.DeviceName });
                         abortFromThread();
                         return;
                     }
-                    num3 = 0;
+                    tries = 0;
                     do
                     {
                         buffer[0] = Communication.Configuration.Current.DeviceAddr;
@@ -318,27 +317,26 @@ namespace PrivoMex
                         buffer[1] = 0x7c;
                         try
                         {
-                            Communication.Connection.Send(buffer, 2, num);
-                            length = Communication.Connection.Receive(ref buffer, num);
+                            Communication.Connection.Send(buffer, 2, packetNo);
+                            length = Communication.Connection.Receive(ref buffer, packetNo);
                         }
                         catch (Exception)
                         {
                             length = 0;
                         }
-                        num = (byte) (num + 1);
+                        packetNo = (byte) (packetNo + 1);
                         if (length != 0x12)
                         {
-                            num3++;
+                            tries++;
                         }
                     }
-                    while ((length != 0x12) && (num3 < 3));
+                    while ((length != 0x12) && (tries < 3));
                     if (length != 0x12)
                     {
                         proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { "Can't get information about application!\nPlease check connection." });
                         abortFromThread();
                         return;
                     }
-                    Encoding encoding2 = Encoding.ASCII;
                     index = 7;
                     while (index < 0x12)
                     {
@@ -348,12 +346,12 @@ namespace PrivoMex
                         }
                         index++;
                     }
-                    string str4 = encoding2.GetString(buffer, 7, index - 7);
+                    string deviceVersion = Encoding.ASCII.GetString(buffer, 7, index - 7);
                     // VersionForm is not disposed when the versions differ and the method returns.
                     VersionForm form = new VersionForm(Project.ProjectFolder + "version.hex", proj.Name);
-                    if (form.VersionName != str4)
+                    if (form.VersionName != deviceVersion)
                     {
-                        proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { "Connected device have different application then current project!\n\rApplication readed from device: " + str4 + "\n\rCurrent project application: " + form.VersionName });
+                        proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { "Connected device have different application then current project!\n\rApplication readed from device: " + deviceVersion + "\n\rCurrent project application: " + form.VersionName });
                         abortFromThread();
                         return;
                     }
@@ -375,7 +373,7 @@ namespace PrivoMex
                                 setValIO |= pin.GetValue();
                                 index--;
                             }
-                            num3 = 0;
+                            tries = 0;
                             do
                             {
                                 buffer[0] = Communication.Configuration.Current.DeviceAddr;
@@ -386,25 +384,25 @@ namespace PrivoMex
                                 buffer[5] = (byte) setValIO;
                                 try
                                 {
-                                    Communication.Connection.Send(buffer, 6, num);
-                                    length = Communication.Connection.Receive(ref buffer, num);
+                                    Communication.Connection.Send(buffer, 6, packetNo);
+                                    length = Communication.Connection.Receive(ref buffer, packetNo);
                                 }
                                 catch (Exception)
                                 {
                                     length = 0;
                                 }
-                                num = (byte) (num + 1);
+                                packetNo = (byte) (packetNo + 1);
                                 if ((length < 3) || (buffer[1] != 6))
                                 {
-                                    num3++;
+                                    tries++;
                                 }
                                 else
                                 {
-                                    num3 = 0;
+                                    tries = 0;
                                 }
                             }
-                            while ((num3 > 0) && (num3 < 3));
-                            if (num3 >= 3)
+                            while ((tries > 0) && (tries < 3));
+                            if (tries >= 3)
                             {
                                 proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { "Can't set emulation on digital inputs!\nCommunication stopped." });
                                 abortFromThread();
@@ -413,10 +411,10 @@ namespace PrivoMex
                         }
                         for (index = 0; index < noIO[1]; index++)
                         {
-                            num3 = 0;
+                            tries = 0;
                             do
                             {
-                                if (flag2)
+                                if (oneWordAnalogs)
                                 {
                                     if (noIO[0] > 0)
                                     {
@@ -429,10 +427,10 @@ namespace PrivoMex
                                     {
                                         addressIO = index;
                                     }
-                                    IOPin pin2 = (IOPin) InputsList[noIO[0] + index];
+                                    IOPin pin = (IOPin) InputsList[noIO[0] + index];
                                     // The pin value is scaled and offset before sending, then
                                     // truncated to an int.
-                                    setValIO = (int) ((pin2.GetValue() * pin2.scaleIO) + pin2.translateIO);
+                                    setValIO = (int) ((pin.GetValue() * pin.scaleIO) + pin.translateIO);
                                     buffer[0] = Communication.Configuration.Current.DeviceAddr;
                                     buffer[1] = 6;
                                     buffer[2] = 0x80;
@@ -441,14 +439,14 @@ namespace PrivoMex
                                     buffer[5] = (byte) setValIO;
                                     try
                                     {
-                                        Communication.Connection.Send(buffer, 6, num);
-                                        length = Communication.Connection.Receive(ref buffer, num);
+                                        Communication.Connection.Send(buffer, 6, packetNo);
+                                        length = Communication.Connection.Receive(ref buffer, packetNo);
                                     }
                                     catch (Exception)
                                     {
                                         length = 0;
                                     }
-                                    num = (byte) (num + 1);
+                                    packetNo = (byte) (packetNo + 1);
                                 }
                                 else
                                 {
@@ -462,8 +460,8 @@ namespace PrivoMex
                                     {
                                         addressIO = index * 2;
                                     }
-                                    IOPin pin3 = (IOPin) InputsList[noIO[0] + index];
-                                    setValIO = (int) ((pin3.GetValue() * pin3.scaleIO) + pin3.translateIO);
+                                    IOPin pin = (IOPin) InputsList[noIO[0] + index];
+                                    setValIO = (int) ((pin.GetValue() * pin.scaleIO) + pin.translateIO);
                                     buffer[0] = Communication.Configuration.Current.DeviceAddr;
                                     buffer[1] = 6;
                                     buffer[2] = 0x80;
@@ -472,14 +470,14 @@ namespace PrivoMex
                                     buffer[5] = (byte) setValIO;
                                     try
                                     {
-                                        Communication.Connection.Send(buffer, 6, num);
-                                        length = Communication.Connection.Receive(ref buffer, num);
+                                        Communication.Connection.Send(buffer, 6, packetNo);
+                                        length = Communication.Connection.Receive(ref buffer, packetNo);
                                     }
                                     catch (Exception)
                                     {
                                         length = 0;
                                     }
-                                    num = (byte) (num + 1);
+                                    packetNo = (byte) (packetNo + 1);
                                     buffer[0] = Communication.Configuration.Current.DeviceAddr;
                                     buffer[1] = 6;
                                     buffer[2] = 0x80;
@@ -488,26 +486,26 @@ namespace PrivoMex
                                     buffer[5] = (byte) (setValIO >> 0x10);
                                     try
                                     {
-                                        Communication.Connection.Send(buffer, 6, num);
-                                        length = Communication.Connection.Receive(ref buffer, num);
+                                        Communication.Connection.Send(buffer, 6, packetNo);
+                                        length = Communication.Connection.Receive(ref buffer, packetNo);
                                     }
                                     catch (Exception)
                                     {
                                         length = 0;
                                     }
-                                    num = (byte) (num + 1);
+                                    packetNo = (byte) (packetNo + 1);
                                 }
                                 if ((length < 3) || (buffer[1] != 6))
                                 {
-                                    num3++;
+                                    tries++;
                                 }
                                 else
                                 {
-                                    num3 = 0;
+                                    tries = 0;
                                 }
                             }
-                            while ((num3 > 0) && (num3 < 3));
-                            if (num3 >= 3)
+                            while ((tries > 0) && (tries < 3));
+                            if (tries >= 3)
                             {
                                 proj.mainForm.Invoke(proj.mainForm.DShowMessageBox, new string[] { "Can't set emulation on analog inputs!\nCommunication stopped." });
                                 abortFromThread();
@@ -515,23 +513,23 @@ namespace PrivoMex
                             }
                         }
                     }
-                    bool flag3 = false;
-                    bool flag4 = false;
+                    bool offlineShown = false;
+                    bool linkLost = false;
                     while (true)
                     {
                         if (isSetVal)
                         {
                             isSetVal = false;
-                            num3 = 0;
+                            tries = 0;
                             do
                             {
                                 buffer[0] = Communication.Configuration.Current.DeviceAddr;
                                 buffer[1] = 0x10;
                                 // The variable is written as two words at twice its address, low
                                 // word first, the same layout the block read decodes.
-                                int num5 = address * 2;
-                                buffer[2] = (byte) (num5 >> 8);
-                                buffer[3] = (byte) num5;
+                                int register = address * 2;
+                                buffer[2] = (byte) (register >> 8);
+                                buffer[3] = (byte) register;
                                 buffer[4] = 0;
                                 buffer[5] = 2;
                                 buffer[6] = 4;
@@ -541,69 +539,69 @@ namespace PrivoMex
                                 buffer[10] = (byte) (setVal >> 0x10);
                                 try
                                 {
-                                    Communication.Connection.Send(buffer, 11, num);
+                                    Communication.Connection.Send(buffer, 11, packetNo);
                                 }
                                 catch (Exception)
                                 {
-                                    flag4 = true;
+                                    linkLost = true;
                                     break;
                                 }
                                 try
                                 {
-                                    length = Communication.Connection.Receive(ref buffer, num);
+                                    length = Communication.Connection.Receive(ref buffer, packetNo);
                                 }
                                 catch (Exception)
                                 {
                                     length = 0;
                                 }
-                                num = (byte) (num + 1);
+                                packetNo = (byte) (packetNo + 1);
                                 // The pending write stays set after three failures, so it is tried
                                 // again on the next cycle.
                                 if ((length == 6) && (buffer[1] == 0x10))
                                 {
-                                    num3 = 0;
+                                    tries = 0;
                                 }
                                 else
                                 {
-                                    num3++;
+                                    tries++;
                                 }
                             }
-                            while ((num3 > 0) && (num3 < 3));
-                            if (flag4 || (num3 >= 3))
+                            while ((tries > 0) && (tries < 3));
+                            if (linkLost || (tries >= 3))
                             {
                                 isSetVal = true;
                             }
                             // The first retry failure switches the display to Offline and the next
-                            // pass switches it back to Test. While flag3 is set, any later pass,
-                            // failed or not, clears it again, so the mode can alternate on every
-                            // cycle while the link is down.
-                            if ((num3 >= 3) && !flag3)
+                            // pass switches it back to Test. While offlineShown is set, any later
+                            // pass, failed or not, clears it again, so the mode can alternate on
+                            // every cycle while the link is down.
+                            if ((tries >= 3) && !offlineShown)
                             {
                                 proj.mainForm.Invoke(updateMode, new object[] { Mode.Offline });
-                                flag3 = true;
+                                offlineShown = true;
                             }
-                            else if (flag3)
+                            else if (offlineShown)
                             {
                                 proj.mainForm.Invoke(updateMode, new object[] { Mode.Test });
-                                flag3 = false;
+                                offlineShown = false;
                             }
                         }
-                        // A send that throws sets flag4 and ends the polling loop. The outer loop
+                        // A send that throws sets linkLost and ends the polling loop. The outer loop
                         // then closes the port and reconnects from the identification step.
-                        if (flag4)
+                        if (linkLost)
                         {
                             break;
                         }
                         if (PrivoMex.Configuration.EmulateIO && ((noIO[0] + noIO[1]) > 0))
                         {
-                            num3 = 0;
+                            tries = 0;
                             do
                             {
                                 // SetIO leaves one pending value in addressIO and setValIO, and it
                                 // is written again on every cycle. Digital inputs and analog
                                 // inputs on these devices need one word; other analog inputs need
                                 // a second word holding the high half.
-                                if (flag2 || digitalIO)
+                                if (oneWordAnalogs || digitalIO)
                                 {
                                     buffer[0] = Communication.Configuration.Current.DeviceAddr;
                                     buffer[1] = 6;
@@ -613,29 +611,29 @@ namespace PrivoMex
                                     buffer[5] = (byte) setValIO;
                                     try
                                     {
-                                        Communication.Connection.Send(buffer, 6, num);
+                                        Communication.Connection.Send(buffer, 6, packetNo);
                                     }
                                     catch (Exception)
                                     {
-                                        flag4 = true;
+                                        linkLost = true;
                                         break;
                                     }
                                     try
                                     {
-                                        length = Communication.Connection.Receive(ref buffer, num);
+                                        length = Communication.Connection.Receive(ref buffer, packetNo);
                                     }
                                     catch (Exception)
                                     {
                                         length = 0;
                                     }
-                                    num = (byte) (num + 1);
+                                    packetNo = (byte) (packetNo + 1);
                                     if ((length != 6) || (buffer[1] != 6))
                                     {
-                                        num3++;
+                                        tries++;
                                     }
                                     else
                                     {
-                                        num3 = 0;
+                                        tries = 0;
                                     }
                                 }
                                 else
@@ -648,24 +646,24 @@ namespace PrivoMex
                                     buffer[5] = (byte) setValIO;
                                     try
                                     {
-                                        Communication.Connection.Send(buffer, 6, num);
+                                        Communication.Connection.Send(buffer, 6, packetNo);
                                     }
                                     catch (Exception)
                                     {
-                                        flag4 = true;
+                                        linkLost = true;
                                         break;
                                     }
                                     try
                                     {
-                                        length = Communication.Connection.Receive(ref buffer, num);
+                                        length = Communication.Connection.Receive(ref buffer, packetNo);
                                     }
                                     catch (Exception)
                                     {
                                         length = 0;
                                     }
-                                    num = (byte) (num + 1);
+                                    packetNo = (byte) (packetNo + 1);
                                     // The high word is sent only after the low word is
-                                    // acknowledged. If the low word fails, num3 is not counted, so
+                                    // acknowledged. If the low word fails, tries is not counted, so
                                     // the loop ends with no retry.
                                     if ((length == 6) && (buffer[1] == 6))
                                     {
@@ -677,276 +675,276 @@ namespace PrivoMex
                                         buffer[5] = (byte) (setValIO >> 0x10);
                                         try
                                         {
-                                            Communication.Connection.Send(buffer, 6, num);
+                                            Communication.Connection.Send(buffer, 6, packetNo);
                                         }
                                         catch (Exception)
                                         {
-                                            flag4 = true;
+                                            linkLost = true;
                                             break;
                                         }
                                         try
                                         {
-                                            length = Communication.Connection.Receive(ref buffer, num);
+                                            length = Communication.Connection.Receive(ref buffer, packetNo);
                                         }
                                         catch (Exception)
                                         {
                                             length = 0;
                                         }
-                                        num = (byte) (num + 1);
+                                        packetNo = (byte) (packetNo + 1);
                                         if ((length != 6) || (buffer[1] != 6))
                                         {
-                                            num3++;
+                                            tries++;
                                         }
                                         else
                                         {
-                                            num3 = 0;
+                                            tries = 0;
                                         }
                                     }
                                 }
                             }
-                            while ((num3 > 0) && (num3 < 3));
-                            if ((num3 >= 3) && !flag3)
+                            while ((tries > 0) && (tries < 3));
+                            if ((tries >= 3) && !offlineShown)
                             {
                                 proj.mainForm.Invoke(updateMode, new object[] { Mode.Offline });
-                                flag3 = true;
+                                offlineShown = true;
                             }
-                            else if (flag3)
+                            else if (offlineShown)
                             {
                                 proj.mainForm.Invoke(updateMode, new object[] { Mode.Test });
-                                flag3 = false;
+                                offlineShown = false;
                             }
                         }
-                        if (flag4)
+                        if (linkLost)
                         {
                             break;
                         }
-                        int num8 = 0;
+                        int wordOffset = 0;
                         if (regsList.Count > 0)
                         {
                             do
                             {
-                                num3 = 0;
+                                tries = 0;
                                 do
                                 {
                                     buffer[0] = Communication.Configuration.Current.DeviceAddr;
                                     buffer[1] = 3;
-                                    buffer[2] = (byte) (num8 >> 8);
-                                    buffer[3] = (byte) num8;
+                                    buffer[2] = (byte) (wordOffset >> 8);
+                                    buffer[3] = (byte) wordOffset;
                                     buffer[4] = 0;
                                     buffer[5] = 0x7e;
                                     try
                                     {
-                                        Communication.Connection.Send(buffer, 6, num);
+                                        Communication.Connection.Send(buffer, 6, packetNo);
                                     }
                                     catch (Exception)
                                     {
-                                        flag4 = true;
+                                        linkLost = true;
                                         break;
                                     }
                                     try
                                     {
-                                        length = Communication.Connection.Receive(ref buffer, num);
+                                        length = Communication.Connection.Receive(ref buffer, packetNo);
                                     }
                                     catch (Exception)
                                     {
                                         length = 0;
                                     }
-                                    num = (byte) (num + 1);
+                                    packetNo = (byte) (packetNo + 1);
                                     // A block is accepted only when the function code echoes 3 and
                                     // the byte count in buffer[2] matches the received length
                                     // minus the three header bytes; anything else counts as a
                                     // failed try.
                                     if (((length > 2) && (buffer[1] == 3)) && ((length - 3) == buffer[2]))
                                     {
-                                        uint[] numArray = new uint[buffer[2] / 4];
+                                        uint[] values = new uint[buffer[2] / 4];
                                         for (index = 0; index < (buffer[2] / 4); index++)
                                         {
                                             // Each 32-bit value arrives as two 16-bit words, low
                                             // word first, each word big-endian. For bytes 12 34 56
                                             // 78 the result is 0x56781234.
-                                            numArray[index] = (((uint) buffer[3 + (index * 4)]) << 8) | buffer[(3 + (index * 4)) + 1];
-                                            numArray[index] |= ((uint) buffer[(3 + (index * 4)) + 2]) << 0x18;
-                                            numArray[index] |= ((uint) buffer[(3 + (index * 4)) + 3]) << 0x10;
+                                            values[index] = (((uint) buffer[3 + (index * 4)]) << 8) | buffer[(3 + (index * 4)) + 1];
+                                            values[index] |= ((uint) buffer[(3 + (index * 4)) + 2]) << 0x18;
+                                            values[index] |= ((uint) buffer[(3 + (index * 4)) + 3]) << 0x10;
                                         }
-                                        for (index = 0; index < numArray.Length; index++)
+                                        for (index = 0; index < values.Length; index++)
                                         {
                                             // The last block can hold more words than there are
                                             // variables; values past the end of regsList are
                                             // dropped.
-                                            if (((num8 / 2) + index) < regsList.Count)
+                                            if (((wordOffset / 2) + index) < regsList.Count)
                                             {
-                                                Variable variable = (Variable) regsList[(num8 / 2) + index];
-                                                variable.CurVal = (int) numArray[index];
+                                                Variable variable = (Variable) regsList[(wordOffset / 2) + index];
+                                                variable.CurVal = (int) values[index];
                                                 if (variable.SType == SubType.Analog)
                                                 {
-                                                    ((VarValue) variable.Regs[0]).CurVal = (int) numArray[index];
+                                                    ((VarValue) variable.Regs[0]).CurVal = (int) values[index];
                                                 }
                                                 else
                                                 {
                                                     // Non-analog variables spread the value over their
                                                     // registers one bit each, least significant bit into
                                                     // the first register.
-                                                    foreach (VarValue value2 in variable.Regs)
+                                                    foreach (VarValue value in variable.Regs)
                                                     {
-                                                        value2.CurVal = ((int) numArray[index]) & 1;
-                                                        numArray[index] = numArray[index] >> 1;
+                                                        value.CurVal = ((int) values[index]) & 1;
+                                                        values[index] = values[index] >> 1;
                                                     }
                                                 }
                                             }
                                         }
                                         // The read offset counts 16-bit words, so each variable
-                                        // takes two words and the variable index is num8 / 2. Each
-                                        // block asks for 0x7e words, which is 63 variables.
-                                        num8 += 0x7e;
-                                        num3 = 0;
+                                        // takes two words and the variable index is wordOffset / 2.
+                                        // Each block asks for 0x7e words, which is 63 variables.
+                                        wordOffset += 0x7e;
+                                        tries = 0;
                                         continue;
                                     }
                                     // Only a failure on the first block is retried. A failure on a
-                                    // later block leaves num3 at 0, so the inner loop ends without
+                                    // later block leaves tries at 0, so the inner loop ends without
                                     // counting it.
-                                    if (num8 == 0)
+                                    if (wordOffset == 0)
                                     {
-                                        num3++;
+                                        tries++;
                                     }
                                 }
-                                while ((num3 > 0) && (num3 < 3));
-                                if ((num3 >= 3) && !flag3)
+                                while ((tries > 0) && (tries < 3));
+                                if ((tries >= 3) && !offlineShown)
                                 {
                                     proj.mainForm.Invoke(updateMode, new object[] { Mode.Offline });
-                                    flag3 = true;
+                                    offlineShown = true;
                                 }
-                                else if (flag3)
+                                else if (offlineShown)
                                 {
                                     proj.mainForm.Invoke(updateMode, new object[] { Mode.Test });
-                                    flag3 = false;
+                                    offlineShown = false;
                                 }
                             }
-                            while (!flag4 && ((buffer[2] / 2) == 0x7e));
-                            if (flag4)
+                            while (!linkLost && ((buffer[2] / 2) == 0x7e));
+                            if (linkLost)
                             {
                                 break;
                             }
-                            string str5 = PrivoMex.LogValues.StoreValues(regsList);
-                            proj.mainForm.Invoke(proj.mainForm.DUpdateTestLogGraphForm, new object[] { str5 });
+                            string storedValues = PrivoMex.LogValues.StoreValues(regsList);
+                            proj.mainForm.Invoke(proj.mainForm.DUpdateTestLogGraphForm, new object[] { storedValues });
                         }
                         if ((noIO[2] + noIO[3]) > 0)
                         {
-                            num3 = 0;
+                            tries = 0;
                             do
                             {
-                                int num7;
+                                int digitalWords;
                                 buffer[0] = Communication.Configuration.Current.DeviceAddr;
                                 buffer[1] = 3;
                                 buffer[2] = 0x80;
                                 if (noIO[0] > 0)
                                 {
-                                    num7 = ((noIO[0] - 1) / 0x10) + 1;
+                                    digitalWords = ((noIO[0] - 1) / 0x10) + 1;
                                 }
                                 else
                                 {
-                                    num7 = 0;
+                                    digitalWords = 0;
                                 }
-                                if (flag2)
+                                if (oneWordAnalogs)
                                 {
                                     // The read starts after the emulated inputs, which hold the
                                     // digital input words followed by one word per analog input
                                     // here and two words per analog input otherwise. The start
                                     // address fits in a single byte.
-                                    buffer[3] = (byte) (num7 + noIO[1]);
+                                    buffer[3] = (byte) (digitalWords + noIO[1]);
                                 }
                                 else
                                 {
-                                    buffer[3] = (byte) (num7 + (noIO[1] * 2));
+                                    buffer[3] = (byte) (digitalWords + (noIO[1] * 2));
                                 }
                                 buffer[4] = 0;
                                 if (noIO[2] > 0)
                                 {
-                                    num7 = ((noIO[2] - 1) / 0x10) + 1;
+                                    digitalWords = ((noIO[2] - 1) / 0x10) + 1;
                                 }
                                 else
                                 {
-                                    num7 = 0;
+                                    digitalWords = 0;
                                 }
-                                if (flag2)
+                                if (oneWordAnalogs)
                                 {
                                     // The count covers the digital output words plus the analog
                                     // outputs, one word each here and two words each otherwise.
-                                    buffer[5] = (byte) (num7 + noIO[3]);
+                                    buffer[5] = (byte) (digitalWords + noIO[3]);
                                 }
                                 else
                                 {
-                                    buffer[5] = (byte) (num7 + (noIO[3] * 2));
+                                    buffer[5] = (byte) (digitalWords + (noIO[3] * 2));
                                 }
                                 try
                                 {
-                                    Communication.Connection.Send(buffer, 6, num);
+                                    Communication.Connection.Send(buffer, 6, packetNo);
                                 }
                                 catch (Exception)
                                 {
-                                    flag4 = true;
+                                    linkLost = true;
                                     break;
                                 }
                                 try
                                 {
-                                    length = Communication.Connection.Receive(ref buffer, num);
+                                    length = Communication.Connection.Receive(ref buffer, packetNo);
                                 }
                                 catch (Exception)
                                 {
                                     length = 0;
                                 }
-                                num = (byte) (num + 1);
+                                packetNo = (byte) (packetNo + 1);
                                 if ((length < 3) || (buffer[1] != 3))
                                 {
-                                    num3++;
+                                    tries++;
                                 }
                                 else
                                 {
-                                    num3 = 0;
+                                    tries = 0;
                                 }
                             }
-                            while ((num3 > 0) && (num3 < 3));
-                            if ((num3 >= 3) && !flag3)
+                            while ((tries > 0) && (tries < 3));
+                            if ((tries >= 3) && !offlineShown)
                             {
                                 proj.mainForm.Invoke(updateMode, new object[] { Mode.Offline });
-                                flag3 = true;
+                                offlineShown = true;
                             }
-                            else if (flag3)
+                            else if (offlineShown)
                             {
                                 proj.mainForm.Invoke(updateMode, new object[] { Mode.Test });
-                                flag3 = false;
+                                offlineShown = false;
                             }
                         }
-                        if (flag4)
+                        if (linkLost)
                         {
                             break;
                         }
-                        for (index = 0; (num3 < 3) && (index < noIO[2]); index++)
+                        for (index = 0; (tries < 3) && (index < noIO[2]); index++)
                         {
-                            IOPin pin4 = (IOPin) OutputsList[index];
+                            IOPin pin = (IOPin) OutputsList[index];
                             // Digital outputs are packed sixteen to a word, each word big-endian,
                             // with output n at bit n % 16 of word n / 16.
-                            int num9 = (buffer[3 + ((index / 0x10) * 2)] << 8) | buffer[4 + ((index / 0x10) * 2)];
-                            pin4.SetValue((num9 >> (index % 0x10)) & 1);
+                            int word = (buffer[3 + ((index / 0x10) * 2)] << 8) | buffer[4 + ((index / 0x10) * 2)];
+                            pin.SetValue((word >> (index % 0x10)) & 1);
                         }
-                        for (index = 0; (num3 < 3) && (index < noIO[3]); index++)
+                        for (index = 0; (tries < 3) && (index < noIO[3]); index++)
                         {
-                            IOPin pin5 = (IOPin) OutputsList[index + noIO[2]];
-                            float num10;
-                            if (flag2)
+                            IOPin pin = (IOPin) OutputsList[index + noIO[2]];
+                            float analog;
+                            if (oneWordAnalogs)
                             {
                                 // On these devices each analog output takes one 16-bit word after
                                 // the digital words. On other devices it takes two words, low word
                                 // first, as in the variable block.
-                                num10 = (buffer[3 + (((noIO[2] + 15) / 0x10) * 2) + (index * 2)] * 0x100) + buffer[4 + (((noIO[2] + 15) / 0x10) * 2) + (index * 2)];
+                                analog = (buffer[3 + (((noIO[2] + 15) / 0x10) * 2) + (index * 2)] * 0x100) + buffer[4 + (((noIO[2] + 15) / 0x10) * 2) + (index * 2)];
                             }
                             else
                             {
-                                num10 = buffer[3 + (((noIO[2] + 15) / 0x10) * 2) + (index * 4)] * 0x100;
-                                num10 += buffer[4 + (((noIO[2] + 15) / 0x10) * 2) + (index * 4)];
-                                num10 += (buffer[5 + (((noIO[2] + 15) / 0x10) * 2) + (index * 4)] << 0x18) + (buffer[6 + (((noIO[2] + 15) / 0x10) * 2) + (index * 4)] << 0x10);
+                                analog = buffer[3 + (((noIO[2] + 15) / 0x10) * 2) + (index * 4)] * 0x100;
+                                analog += buffer[4 + (((noIO[2] + 15) / 0x10) * 2) + (index * 4)];
+                                analog += (buffer[5 + (((noIO[2] + 15) / 0x10) * 2) + (index * 4)] << 0x18) + (buffer[6 + (((noIO[2] + 15) / 0x10) * 2) + (index * 4)] << 0x10);
                             }
-                            num10 = (num10 * pin5.scaleIO) + pin5.translateIO;
-                            pin5.SetValue((int) num10);
+                            analog = (analog * pin.scaleIO) + pin.translateIO;
+                            pin.SetValue((int) analog);
                         }
                         proj.mainForm.panelMain.Invalidate();
                         // The polling interval is about half a second plus the time spent
