@@ -103,5 +103,12 @@ namespace Tests
             CollectionAssert.AreEqual(defs, device.Files[2].ToArray());
             CollectionAssert.AreEqual(File.ReadAllBytes(dir + "menuctrl.bin"), device.Files[7].ToArray());
         }
+
+        [Test]
+        public void UnreadableBACnetObjectsFailTheCompile()
+        {
+            File.WriteAllText(dir + "BACnetConf.xml", "<BACnetConf><Variable>");
+            Assert.AreEqual(1, call("compile").Count);
+        }
     }
 }

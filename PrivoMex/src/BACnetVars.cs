@@ -21,13 +21,13 @@ namespace PrivoMex
             // Create output file
             try
             {
-                // Any failure to create the output file or to read the XML makes the method return
-                // silently, leaving an empty output file when only the XML read failed.
+                // Any failure to create the output file or to read the XML is passed on to the
+                // caller, leaving an empty output file when only the XML read failed.
                 outfile = new FileStream(out_filename, FileMode.Create);
             }
             catch (System.Exception)
             {
-                return;
+                throw;
             }
 
             try
@@ -38,7 +38,7 @@ namespace PrivoMex
             catch (System.Exception)
             {
                 outfile.Close();
-                return;
+                throw;
             }
 
 
