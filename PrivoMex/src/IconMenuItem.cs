@@ -141,8 +141,8 @@ namespace PrivoMex
             // it.
             int _ID = ndata.ID;
             // This copies the whole row and then restores the new row's own ID, so the copy does
-            // not take the source's key. The source values come from mi_data, not from data.
-            ndata.ItemArray = mi_data.ItemArray.Clone() as object[];
+            // not take the source's key.
+            ndata.ItemArray = data.ItemArray.Clone() as object[];
             ndata.ID = _ID;
 
             return new IconMenuItem(Parent, ndata, registersList, langData);
