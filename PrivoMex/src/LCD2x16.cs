@@ -31,6 +31,7 @@ namespace PrivoMex
         {
             InitializeComponent();
             oneLine = true;
+            line1 = line2 = "";
             scrollPos = 0;
             delegateSetScroll = new delegateType(this.setScroll);
             scrollTimer = new System.Timers.Timer();
@@ -81,7 +82,7 @@ namespace PrivoMex
         public bool OneLine
         {
             get { return oneLine; }
-            // Refreshes both lines, so Line1 and Line2 must both be set before OneLine is changed.
+            // Refreshes both lines.
             set 
             { 
                 oneLine = value;
