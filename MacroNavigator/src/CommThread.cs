@@ -31,8 +31,8 @@ namespace MacroNavigator
 		/// cycle.
 		/// </summary>
 		private static ArrayList focusedObjectList = new ArrayList();			// CVs, which are open and should not be refreshed by this threat
-		private static ArrayList setPropertiesList = new ArrayList();			// set property job list (PC -> Device )
-		private static ArrayList deviceServiceCallList = new ArrayList();		// special operation job list (PC -> Device )
+		private static ArrayList setPropertiesList = ArrayList.Synchronized(new ArrayList());			// set property job list (PC -> Device )
+		private static ArrayList deviceServiceCallList = ArrayList.Synchronized(new ArrayList());		// special operation job list (PC -> Device )
 		/// <summary>
 		/// Only one worker thread exists at a time. Kill must be called before a new one is
 		/// started.
@@ -149,11 +149,15 @@ namespace MacroNavigator
 		// GUI refresh on monitored devices / objects 
 		public static void RegisterObject(bool device_obj, object obj, Form form, Delegate refreshObj)
 			{
-			// Add monitored item - for refresh GUI function
-			windowObjectList.Add(new object[] {device_obj,obj,form,refreshObj});
-			// The object is also marked as focused, so the table refresh leaves it to the window
-			// refresh.
-			focusedObjectList.Add(obj);
+			// The window lists are locked against the worker, which removes closed windows.
+			lock (windowObjectList)
+				{
+				// Add monitored item - for refresh GUI function
+				windowObjectList.Add(new object[] {device_obj,obj,form,refreshObj});
+				// The object is also marked as focused, so the table refresh leaves it to the window
+				// refresh.
+				focusedObjectList.Add(obj);
+				} // lock
 			} // RegisterObject
 
 			// stop GUI refresh on device / objects - when window has been dissposed
@@ -161,25 +165,31 @@ namespace MacroNavigator
 			{
 			// Removal is deferred to the worker thread through windowObject2RemoveList. Only the
 			// first record for the form is queued.
-			for (int i=0;i<windowObjectList.Count;i++)
+			lock (windowObjectList)
 				{
-				object[] rec=(object[])windowObjectList[i];
-				Form ff=(Form)rec[2];
-				if (ff==f)
+				for (int i=0;i<windowObjectList.Count;i++)
 					{
-					windowObject2RemoveList.Add(rec);
-					return;
-					} // if ff==f
-				} // for
+					object[] rec=(object[])windowObjectList[i];
+					Form ff=(Form)rec[2];
+					if (ff==f)
+						{
+						windowObject2RemoveList.Add(rec);
+						return;
+						} // if ff==f
+					} // for
+				} // lock
 			} // UnregisterObject
 
 		public static bool IsRegisteredObject(object obj)
 			{
-			foreach (object[] rec in windowObjectList)
+			lock (windowObjectList)
 				{
-				if (rec[1]==obj)
-					return true;
-				} // foreach
+				foreach (object[] rec in windowObjectList)
+					{
+					if (rec[1]==obj)
+						return true;
+					} // foreach
+				} // lock
 			return false;
 			} // IsRegisteredObject
 
@@ -762,20 +772,24 @@ namespace MacroNavigator
 				while (!tim.IsElapsed);
 				} // if loop
 
-			// remove dead windows from the list
-			foreach (object[] rec in list2remove)
+			// the GUI thread registers and unregisters windows meanwhile
+			lock (windowObjectList)
 				{
-				focusedObjectList.Remove(rec[1]);
-				windowObjectList.Remove(rec);
-				} // foreach
+				// remove dead windows from the list
+				foreach (object[] rec in list2remove)
+					{
+					focusedObjectList.Remove(rec[1]);
+					windowObjectList.Remove(rec);
+					} // foreach
 
-			// remove deleted windows from the list
-			foreach (object[] rec in windowObject2RemoveList)
-				{
-				focusedObjectList.Remove(rec[1]);
-				windowObjectList.Remove(rec);
-				} // foreach
-			windowObject2RemoveList.Clear();
+				// remove deleted windows from the list
+				foreach (object[] rec in windowObject2RemoveList)
+					{
+					focusedObjectList.Remove(rec[1]);
+					windowObjectList.Remove(rec);
+					} // foreach
+				windowObject2RemoveList.Clear();
+				} // lock
 
 			} // propertyWindowsRefresh
 
